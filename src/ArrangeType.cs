@@ -1,0 +1,5 @@
+public enum ArrangeType
+{
+    ASCENDING,
+    DESCENDING
+}

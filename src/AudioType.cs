@@ -1,0 +1,5 @@
+public enum AudioType
+{
+    MUSIC,
+    SFX
+}

@@ -1,0 +1,7 @@
+public enum AwakenType
+{
+    low,
+    mid,
+    high,
+    none
+}

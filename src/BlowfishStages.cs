@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class BlowfishStages : BossLevelDTO
+{
+    public BlowfishBossConfig[] Stages;
+}

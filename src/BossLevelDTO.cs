@@ -1,0 +1,9 @@
+using UnityEngine;
+
+[System.Serializable]
+public class BossLevelDTO {
+	
+    public string Prefab;
+    public int Time;
+    public string AssetBundle;
+}

@@ -1,0 +1,6 @@
+ enum BottomNotificationType
+{
+    NEW_HAMMER,
+    NEW_CHEST,
+    NEW_SHOP_OFFER
+}

@@ -1,0 +1,12 @@
+public enum BranchCondition
+{
+    OTHER,
+    NEW,
+    GOOD,
+    FAIR,
+    POOR,
+    USED,
+    REFURBISHED,
+    EXCELLENT,
+    NONE,
+}

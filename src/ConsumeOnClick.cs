@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class ConsumeOnClick : MonoBehaviour
+{
+    private  void OnClick()
+    {
+
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class GameSpeedTest : MonoBehaviour
+{
+    void Start()
+    {
+        Debug.Log(Time.timeScale);
+    }
+}

@@ -1,0 +1,10 @@
+using Midelio;
+using UnityEngine;
+
+public class Hacks : Singleton<Hacks>
+{
+    public bool HideLogs = true;
+
+
+    
+}

@@ -1,0 +1,6 @@
+public class Hammer_Food
+{
+    public string InstanceId;
+    public int Stars;
+    public int Level;
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class HideChestOnClick : MonoBehaviour
+{
+    public GameObject ChestToHide;
+
+    void OnClick()
+    {
+        ChestToHide.SetActive(false);
+    }
+}

@@ -1,0 +1,6 @@
+public enum IXTERELGroupItemKeys
+{
+    Shipyard,
+    Mine,
+    Other,
+}

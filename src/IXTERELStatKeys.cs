@@ -1,0 +1,5 @@
+public enum IXTERELStatKeys
+{
+	Damage,
+	Speed,
+}

@@ -1,0 +1,13 @@
+using PlayFab;
+using PlayFab.ClientModels;
+
+public class Loader_PFInventory : ILoadable
+{
+    public override void StartLoading()
+    {
+        PFPlayerData.LoadUserInventory(() =>
+        {
+            FinishedLoading();
+        });
+    }
+}

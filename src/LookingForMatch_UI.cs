@@ -1,0 +1,10 @@
+using DG.Tweening;
+using PlayFab;
+using PlayFab.ClientModels;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class LookingForMatch_UI : MonoBehaviour
+{
+
+}

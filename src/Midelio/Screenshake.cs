@@ -1,0 +1,120 @@
+/*
+ * Moves this object's local position randomly for a set time whenever any script calls ShakeScreen
+ * or ShakeScreenMaster. Those calls reach every enabled instance through static events subscribed
+ * in OnEnable. Each accepted request stops the running shake and restarts it with the new values.
+ * A master shake sets a flag that makes ordinary requests be ignored until a shake coroutine
+ * finishes.
+ */
+using System;
+using DG.Tweening;
+using System.Collections;
+using UnityEngine;
+using Random = UnityEngine.Random;
+
+namespace Midelio
+{
+    public class ScreenShake : MonoBehaviour
+    {
+        public static Action<Shake> OnShakeScreen;
+        public static Action<Shake> OnShakeScreenMaster;
+
+        private float shake;
+        private float shakeAmount;
+        private Animator _anim;
+        
+        private Camera _cam;
+        public float FixedCamSize = .95f;
+        
+        private Vector3 _originalPosition;
+        
+        public bool ShouldDisableAnimators = true;
+
+        private bool _masterShakeActive;
+
+        public static void ShakeScreen(Shake s)
+        {
+            OnShakeScreen?.Invoke(s);
+        }
+
+        public static void ShakeScreenMaster(Shake s)
+        {
+            OnShakeScreenMaster?.Invoke(s);
+        }
+        private void OnEnable()
+        {
+            // The rest position is captured here and restored when a shake ends. An attached
+            // camera's orthographic size is also scaled: for example, 5 times the default .95
+            // gives 4.75.
+            _originalPosition = transform.localPosition;
+            
+            _cam = GetComponent<Camera>();
+            if (_cam != null)
+            {
+                _cam.orthographicSize *= FixedCamSize;            
+            }
+            
+            OnShakeScreen += ShakeCamera;
+            OnShakeScreenMaster += ShakeCameraMaster;
+            
+            _anim = GetComponent<Animator>();
+        }
+
+        private void OnDisable()
+        {
+            OnShakeScreen -= ShakeCamera;
+            OnShakeScreenMaster -= ShakeCameraMaster;            
+        }
+
+        public void ShakeCamera(Shake shake)
+        {
+            // Ordinary requests are dropped while the master flag is set.
+            if (_masterShakeActive) return;
+            StopAllCoroutines();
+            StartCoroutine(ShakeCameraForSeconds(shake));
+        }
+        
+        public void ShakeCameraMaster(Shake shake)
+        {
+            _masterShakeActive = true;
+            StopAllCoroutines();
+            StartCoroutine(ShakeCameraForSeconds(shake));
+        }
+
+        public void StopShake()
+        {
+            StopAllCoroutines();
+        }
+
+        IEnumerator ShakeCameraForSeconds(Shake shakeAnim)
+        {
+            if (ShouldDisableAnimators && _anim != null)
+            {
+                _anim.enabled = false;
+            }
+            shake = shakeAnim.shakeDuration;
+            shakeAmount = shakeAnim.shakeAmount;
+            // Time counts down only while timeScale is nonzero, so a pause holds the shake in
+            // place; a 0.2 second shake at 60 frames per second runs for about 12 frames.
+            while (shake > 0)
+            {
+                if (Time.timeScale != 0)
+                {
+                    // Only x and y of the random point inside a sphere of radius shakeAmount are
+                    // used.
+                    var randomVector = Random.insideUnitSphere * shakeAmount;
+                    transform.localPosition = new Vector3(randomVector.x, randomVector.y, -10);
+                    shake -= Time.deltaTime;
+                }
+
+                yield return new WaitForEndOfFrame();
+            }
+            transform.localPosition = _originalPosition;
+            if (ShouldDisableAnimators && _anim != null)
+            {
+                _anim.enabled = true;
+
+            }
+            _masterShakeActive = false;
+        }
+    }
+}

@@ -1,0 +1,53 @@
+using Spine.Unity;
+using UnityEngine;
+using System;
+using Midelio;
+
+public class PowerCell : Enemy
+{
+    public GameObject CellEnabled;
+    public GameObject CellDisabled;
+
+    public Transform[] ElectroConnections;
+
+    public override void OnEnable()
+    {
+        base.OnEnable();
+    }
+
+    public override void OnDisable()
+    {
+        base.OnDisable();
+    }
+
+    protected override void Start()
+    {
+        base.Start();
+        Config.WhackStayTime = Single.MaxValue;
+        ConfigEnemy(null);
+    }
+
+    void StartPowerCell(int hp)
+    {
+        ConfigEnemy(null);
+        Config.Health = hp;
+        Config.HealthMultiplier = 1;
+    }
+
+    public override bool Smash(float damage, bool hitByPlayer)
+    {
+        return !hitByPlayer && base.Smash(damage, hitByPlayer);
+    }
+
+    protected override void HandleEnemyDeath()
+    {
+        base.HandleEnemyDeath();
+        Bunnyzord.PowerCellDestroyed();
+        CellDisabled.SetActive(true);
+        CellEnabled.SetActive(false);
+        for (int i = 0; i < ElectroConnections.Length; i++)
+        {
+        }
+    }
+
+}

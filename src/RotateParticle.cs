@@ -1,0 +1,16 @@
+using UnityEngine;
+using Midelio;
+
+public class RotateParticle : MonoBehaviour
+{
+
+    void Start()
+    {
+
+    }
+
+    void Update()
+    {
+
+    }
+}

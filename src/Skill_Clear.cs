@@ -1,0 +1,16 @@
+using UnityEngine;
+
+public class Skill_Clear : Skill_Gameplay 
+{
+	public override void ConfigSkill (Skill_Model skillConfig, Hammer_Instance hammer, bool IsPlayer)
+	{
+		base.ConfigSkill (skillConfig, hammer, IsPlayer);
+		this.SkillModel.Cooldown = (!hammer.Awaken ? skillConfig.Base : skillConfig.Awaken);
+	}
+
+	public override void HandleUse (Hammer_Instance instance)
+	{
+		base.HandleUse (instance);
+		GameEvents.Clear();
+	}
+}

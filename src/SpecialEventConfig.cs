@@ -1,0 +1,8 @@
+using Midelio;
+using UnityEngine;
+
+[System.Serializable]
+public class SpecialEventConfig
+{
+    public EventDTO[] SpecialEvents;
+}

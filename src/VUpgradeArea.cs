@@ -1,0 +1,7 @@
+using PlayFab.ClientModels;
+using TMPro;
+using UnityEngine;
+
+public class VUpgradeArea : MonoBehaviour
+{
+}
