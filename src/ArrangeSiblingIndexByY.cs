@@ -16,7 +16,7 @@ public class ArrangeSiblingIndexByY : MonoBehaviour
         this.SortedItems = this.ToArrangeItems.OrderBy(x => x.transform.position.y).ToList();
         for (int i = 0; i < this.SortedItems.Count; i++)
         {
-            if (this.Order == ArrangeType.LOW)
+            if (this.Order == ArrangeType.ASCENDING)
             {
                 this.SortedItems[i].transform.SetSiblingIndex(i);
             }

@@ -98,8 +98,8 @@ public class BlowfishBoss : Enemy
         EnemyEvents.EnemyHit(new EnemyStatusDTO(
             this, 
             true, 
-            czm - _hits, 
-            czm,
+            _maxHealth - _hits, 
+            _maxHealth,
             true)
         );
 
@@ -189,7 +189,7 @@ public class BlowfishBoss : Enemy
 		for (int i = 0; i < Stages.Length; i++)
 			_currentHealth += Stages[i].Health;
 
-        this.czm = _currentHealth;
+        this._maxHealth = _currentHealth;
 	}
 
 	private void ConfigNextStage()

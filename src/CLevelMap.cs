@@ -412,7 +412,7 @@ public class CLevelMap : MonoBehaviour, IClickableMap
 			BFEventsGameFlow.ShowPanelAndKeepPrevious(IXTERELPanelNames.AreYouSure, go =>
 			{
 					GameEvents.GoToBuyCell(_worldId, _levelIndex);
-				go.GetComponent<SmartDialog>().Config(buyCellTitle, buyCellDescription, BuyCell, CancelBuyCell, instantSmartDialog:false);
+				go.GetComponent<SmartDialog>().Config(buyCellTitle, buyCellDescription, BuyCell, CancelBuyCell, isOk:false);
 			}, 0);
 		}
 		else if (State == LevelState.UNLOCKED || State == LevelState.ATTACKED)

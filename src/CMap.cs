@@ -144,7 +144,7 @@ public class CMap : MonoBehaviour
 				var towerRnd = Random.Range(0f, 1f);
 				if (towerRnd < world.BossProbability)
 				{
-					mode = (int) GameMode.TOWER;
+					mode = (int) GameMode.BOSS;
 				}
 			}
 

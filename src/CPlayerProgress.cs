@@ -198,9 +198,9 @@ public class CPlayerProgress : Singleton<CPlayerProgress>
 		if (worldProgress.CurrentParts != partAmount)
 		{
 			worldProgress.CurrentParts = partAmount;
-			SPlayfab.UpdateCurrentParts(worldId, partAmount, callback: (PFBaseResponse result) =>
+			SPlayfab.UpdateCurrentParts(worldId, partAmount, onSuccess: (PFBaseResponse result) =>
 			{	
-			}, errorCallback: (string error) =>
+			}, onFail: (string error) =>
 			{
 			});
 		}
@@ -208,7 +208,7 @@ public class CPlayerProgress : Singleton<CPlayerProgress>
 
 	public void GetTierReward(int worldId, Action<MRewardResult> callback)
 	{
-		SPlayfab.GetTierReward(worldId, callback: (PFBaseResponse result) =>
+		SPlayfab.GetTierReward(worldId, onSuccess: (PFBaseResponse result) =>
 		{
 			var reward = JsonWrapper.DeserializeObject<MRewardResult>(result.Data);
 
@@ -231,7 +231,7 @@ public class CPlayerProgress : Singleton<CPlayerProgress>
 			PFPlayerData.SetCounter(counter, true);
 
 			callback(reward);
-		}, errorCallback: (string error) =>
+		}, onFail: (string error) =>
 		{
 		});
 	}

@@ -188,7 +188,7 @@ public class CShop : Singleton<CShop>
                         UnityEngine.Debug.Log("reward is null");
                     }
 
-                    SPlayfab.CompleteOfferPurchase(reward, counters, callback: (PFBaseResponse rewardResultData) => {
+                    SPlayfab.CompleteOfferPurchase(reward, counters, onSuccess: (PFBaseResponse rewardResultData) => {
                         BFHelpers.HideSpinner();
 
                         PFPlayerData.SetCounters(counters, true);
@@ -197,7 +197,7 @@ public class CShop : Singleton<CShop>
                         SPlayfab.AddRewardLocal(reward_result);
 
                         Singleton<CShop>.Instance.BoughtIAP(offerIap.ItemId, reward_result, offerIap.ItemClass);
-                    }, errorCallback: (string error)=>{});
+                    }, onFail: (string error)=>{});
 
                 } else
                 {

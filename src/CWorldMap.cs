@@ -123,7 +123,7 @@ public class CWorldMap : MonoBehaviour, IClickableMap
 		{
 			for (int i = 0; i < OtherWorldAdjacents.Length; i++)
 			{
-				if (OtherWorldAdjacents[i].State != (int)LevelState.LOCKED)
+				if (OtherWorldAdjacents[i].State != LevelState.LOCKED)
 				{
 					_visible = true;
 				}
@@ -206,7 +206,7 @@ public class CWorldMap : MonoBehaviour, IClickableMap
 			anyAdjacentAvailable = false;
 			for (int i = 0; i < OtherWorldAdjacents.Length; i++)
 			{
-				if (OtherWorldAdjacents[i].State != (int)LevelState.LOCKED)
+				if (OtherWorldAdjacents[i].State != LevelState.LOCKED)
 				{
 					anyAdjacentAvailable = true;
 				}
@@ -223,7 +223,7 @@ public class CWorldMap : MonoBehaviour, IClickableMap
 			anyAdjacentAvailable = false;
 			for (int i = 0; i < OtherWorldAdjacents.Length; i++)
 			{
-				if (Singleton<MidelioTutorial>.Instance.IsCompleted("MapFTUE") && OtherWorldAdjacents[i].State != (int)LevelState.LOCKED)
+				if (Singleton<MidelioTutorial>.Instance.IsCompleted("MapFTUE") && OtherWorldAdjacents[i].State != LevelState.LOCKED)
 				{
                     anyAdjacentAvailable = true;
                 }

@@ -9,7 +9,7 @@ public static class DailyEvents
     public static System.Action OnResetMissionsProgress;
     public static System.Action OnSaveMissionsProgress;
 
-    public static void DailyUpdated(string id, int amount, bool onlyLocal)
+    public static void DailyUpdated(string id, int amount, bool onlyLocal = true)
     {
         if(OnDailyUpdated != null)
         {

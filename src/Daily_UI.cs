@@ -59,7 +59,7 @@ public class Daily_UI : MonoBehaviour
         _model.IsComplete = true;
         _model.IsCollected = true;
         name = "Z_" + name;
-        SPlayfab.CollectReward(_model.Id, RewardCollected);
+        SPlayfab.CollectReward(_model.Id, RewardCollected, null);
     }
 
     private void SetDisabledMaterial()

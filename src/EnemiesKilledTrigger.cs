@@ -20,7 +20,7 @@ public class EnemiesKilledTrigger : BFTutorialTrigger {
 
 	private void Count(Enemy e, bool b)
 	{
-		if(e.Config.Type == EnemyType.NORMAL || e.Config.Type == EnemyType.SPECIAL){
+		if(e.Config.Type == EnemyType.BAD || e.Config.Type == EnemyType.SPECIAL){
 			_currentAmount++;
 		}
 		if(_currentAmount == Amount)

@@ -108,7 +108,7 @@ public class Enemy : MonoBehaviour {
   protected SkeletonAnimation _anim;
   protected AutoScale _autoScale;
   protected float _currentHealth;
-  protected float czm;
+  protected float _maxHealth;
   protected float _damage;
   public int _sortingOrder;
   public enum EnemyState {
@@ -197,7 +197,7 @@ public class Enemy : MonoBehaviour {
       SpawnPos = parent;
     }
     _currentHealth = Config.BaseHealth;
-    czm = Config.BaseHealth;
+    _maxHealth = Config.BaseHealth;
     _damage = Config.CurrentDamage;
     _autoScale.ApplyScale();
     StartCoroutine(AppearOverSeconds(Config.WhackAppearTime));

@@ -47,7 +47,7 @@ public class EnemyStatus_Controller : MonoBehaviour
                 Cross.SetActive(false);
                 Check.SetActive(false);
 
-                if (statusDto.Type == EnemyType.EVIL || statusDto.Type == EnemyType.SPECIAL)
+                if (statusDto.Type == EnemyType.BAD || statusDto.Type == EnemyType.SPECIAL)
                 {
                     if (statusDto.IsFirstHit)
                     {

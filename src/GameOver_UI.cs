@@ -71,7 +71,7 @@ public class GameOver_UI : MonoBehaviour
             var iconName = _baseChest.Name;
             for (int i = 0; i < ChestsImages.Length; i++)
             {
-                ChestsImages[i].sprite = iconName.LoadChestIcon();
+                ChestsImages[i].sprite = SAssetBundles.LoadChestIcon(iconName);
             }
             if (PFUserLevelController.Instance.LeveledUp())
             {

@@ -143,7 +143,7 @@ public class Hammer_Damage : MonoBehaviour
             SendSkillTrigger(Enum_SkillTrigger.HAMMER_HIT);
             if (_currentHammer.CanFreeze)
             {
-                en.Freeze(_currentHammer.OnHitFreezeDuration); 
+                en.Freeze(_currentHammer.OnHitFreezeDuration, false, _currentHammer.CanIgnoreDefense); 
             }
         }
         

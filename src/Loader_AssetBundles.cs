@@ -1,6 +1,7 @@
 using AssetBundles;
 using Midelio;
 using System.Collections;
+using UnityEngine;
 
 public class Loader_AssetBundles : ILoadable
 {
@@ -30,7 +31,7 @@ public class Loader_AssetBundles : ILoadable
         AssetBundleManager.BundleFinishedDownloading(Id);
 
         for (int i = 0; i<SpriteAtlasToLoad.Length; i++)
-            Singleton<SpriteAtlasHelper>.Instance.LoadSpriteAtlas(SpriteAtlasToLoad[i]);
+            Singleton<SpriteAtlasHelper>.Instance.LoadSpriteAtlas(SpriteAtlasToLoad[i], null);
 
         FinishedLoading();
     }

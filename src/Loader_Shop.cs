@@ -2,6 +2,7 @@ using AssetBundles;
 using Midelio;
 using PlayFab.ClientModels;
 using System.Collections;
+using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
 

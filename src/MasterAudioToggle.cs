@@ -13,7 +13,7 @@ public class MasterAudioToggle : MonoBehaviour
 
     void Awake()
     {
-        if (Type == AudioType.Music)
+        if (Type == AudioType.MUSIC)
         {
             _isOn = PlayerPrefs.GetInt("MusicSetting", 1) == 1? true : false;
             if (!_isOn)
@@ -40,7 +40,7 @@ public class MasterAudioToggle : MonoBehaviour
     {
         MasterAudio.PlaySound(ClickSound);
         _isOn = !_isOn;
-        if (Type == AudioType.Music)
+        if (Type == AudioType.MUSIC)
         {
             MasterAudio.ToggleMuteAllPlaylists();
             PlayerPrefs.SetInt("MusicSetting", Convert.ToInt32(_isOn));

@@ -48,7 +48,7 @@ public class OrderedEnemy : Enemy
         if (OrderNumber == 1)
         {
             foreach (string sib in SiblingNames)
-                GameController.Instance.SpawnSpecificEnemies(sib);
+                GameController.Instance.SpawnSpecificEnemies(sib, 1);
         }
     }
 

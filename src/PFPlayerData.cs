@@ -319,7 +319,7 @@ public class PFPlayerData : Loggable {
 		}
 	}
 
-	public static void AddItemToPlayerInventory(ItemInstance instance, bool forceAdd) {
+	public static void AddItemToPlayerInventory(ItemInstance instance, bool forceAdd = true) {
 		var hasInInventory = _playerInventory.Where(it => it.ItemId == instance.ItemId && it.ItemClass == instance.ItemClass).FirstOrDefault();
 		if ( hasInInventory != null && !forceAdd ) {
 			_playerInventory.Remove(hasInInventory);

@@ -61,7 +61,7 @@ public class SkillButton : MonoBehaviour
     {
 		var dto = GameController.Instance.Dto;
 		
-		if (dto.LevelNumber == -1 && ((EventDTO)dto).EventType==EventType.SHEEP_HUNT)
+		if (dto.LevelNumber == -1 && ((EventDTO)dto).EventType==EventTypes.SHEEP_HUNT)
 		{
 			this.gameObject.SetActive(false);
 			return;

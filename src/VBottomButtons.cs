@@ -191,7 +191,7 @@ public class VBottomButtons : MonoBehaviour
             chests += newChest;
         }
 
-        var chestsItems = PFPlayerData.GetAllItemsOfClass("chests");
+        var chestsItems = PFPlayerData.GetAllItemsOfClass("shop_chest");
         for (int i = 0; i < chestsItems.Count; i++)
         {
             var chest = Chest_Instance.GetInstance(chestsItems[i]);

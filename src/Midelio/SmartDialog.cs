@@ -24,7 +24,7 @@ namespace Midelio
 
 		public string ClickSound = "boton";
 
-		public void Config(string titleKey, string descriptionKey, System.Action yesCallback, System.Action noCallback, bool isOk = false)
+		public void Config(string titleKey, string descriptionKey, System.Action yesCallback = null, System.Action noCallback = null, bool isOk = false)
 		{
 			Title.text = Localization.Get(titleKey);
 			Description.text = Localization.Get(descriptionKey);

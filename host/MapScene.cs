@@ -1,0 +1,104 @@
+// "02 Map": the world map. The map holds one area per world of the title (worlds 1 and 2), each a
+// row of hexagon cells: the first next to the world's base and open, the others locked behind it,
+// each one step further from the base. The event area sits next to the first world's last cell.
+using System.Collections.Generic;
+using System.Linq;
+using Midelio;
+using TMPro;
+using UnityEngine;
+
+namespace Host
+{
+    public static class MapScene
+    {
+        public const string Name = "02 Map";
+        public static readonly int[] WorldIds = { 1, 2 };
+        public const int CellsPerWorld = 4;
+
+        public static void Build()
+        {
+            Scenes.Camera();
+            Scenes.Add<FinishedLoading>("FinishedLoading");
+
+            var mapGo = Scenes.New("Map");
+            var map = mapGo.AddComponent<CMap>();
+            map.Pool = Scenes.Add<ObjectPool>("MapPool", mapGo.transform);
+            map.Pool.ObjectPrefabs = new List<GameObject> { MapBubble(), PriceText() };
+
+            map.Worlds = WorldIds.Select((id, i) => World(id, mapGo.transform, new Vector3(i * 6f, 0f, 0f))).ToArray();
+            for (var i = 1; i < map.Worlds.Length; i++)
+            {
+                map.Worlds[i].OtherWorldAdjacents = new[] { map.Worlds[i - 1].Levels.Last() };
+                map.Worlds[i - 1].Levels.Last().AdjacentBase = map.Worlds[i];
+            }
+
+            var eventsGo = Scenes.New("EventArea", mapGo.transform);
+            map.Events = eventsGo.AddComponent<CEventMap>();
+            map.Events.Adjacents = new[] { map.Worlds[0].Levels.Last() };
+            map.Events.Hexagons = new[] { Cell(eventsGo.transform) };
+            map.Events.Overlay = Scenes.New("Overlay", eventsGo.transform);
+        }
+
+        private static CWorldMap World(int id, Transform map, Vector3 position)
+        {
+            var go = Scenes.New("World" + id, map);
+            go.transform.localPosition = position;
+            var world = go.AddComponent<CWorldMap>();
+            world.WorldId = id;
+            world.Overlay = Scenes.New("Overlay", go.transform);
+            world.BackLight = Scenes.New("BackLight", go.transform);
+            world.Obstacles = new List<CObstacleMap>();
+            world.Adjacents = new CLevelMap[0];
+            world.OtherWorldAdjacents = new CLevelMap[0];
+            world.Levels = new CLevelMap[CellsPerWorld];
+            for (var i = 0; i < CellsPerWorld; i++)
+            {
+                var cell = Cell(go.transform).gameObject.AddComponent<CLevelMap>();
+                cell.name = "Level" + i;
+                cell.transform.localPosition = new Vector3(i + 1f, 0f, 0f);
+                cell.WorldId = id;
+                cell.DistanceToBase = i + 1;
+                cell.State = i == 0 ? LevelState.UNLOCKED : LevelState.LOCKED;
+                cell.Adjacents = new List<CLevelMap>();
+                cell.AdjacentObstacles = new List<CObstacleMap>();
+                world.Levels[i] = cell;
+            }
+            for (var i = 0; i < CellsPerWorld; i++)
+            {
+                if (i > 0) world.Levels[i].Adjacents.Add(world.Levels[i - 1]);
+                if (i < CellsPerWorld - 1) world.Levels[i].Adjacents.Add(world.Levels[i + 1]);
+            }
+            world.Adjacents = new[] { world.Levels[0] };
+            world.Hexagons = new[] { Cell(go.transform) }.Concat(world.Levels.Select(l => l.GetComponent<Hexagon>())).ToArray();
+            return world;
+        }
+
+        /// <summary>A hexagon cell with its ground sprite.</summary>
+        private static Hexagon Cell(Transform parent)
+        {
+            var go = Scenes.New("Hexagon", parent);
+            go.AddComponent<SpriteRenderer>();
+            return go.AddComponent<Hexagon>();
+        }
+
+        /// <summary>The bubble shown over a playable cell.</summary>
+        private static GameObject MapBubble()
+        {
+            return EngineLoop.Prefab("MapBubble", go =>
+            {
+                var bubble = go.AddComponent<VMapBubbleV2>();
+                bubble.Bg = Scenes.New("Bg", go.transform).AddComponent<SpriteRenderer>();
+                bubble.Icon = Scenes.New("Icon", go.transform).AddComponent<SpriteRenderer>();
+                bubble.Icon2 = Scenes.New("Icon2", go.transform).AddComponent<SpriteRenderer>();
+                bubble.Anim = go.AddComponent<Animator>();
+                bubble.GrayMat = new Material((Shader)null) { name = "Gray" };
+            });
+        }
+
+        /// <summary>The price shown over a cell that can be bought.</summary>
+        private static GameObject PriceText()
+        {
+            return EngineLoop.Prefab("PriceText", go => go.AddComponent<TextMeshPro>());
+        }
+    }
+}

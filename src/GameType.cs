@@ -1,0 +1,4 @@
+public enum GameType
+{
+    VS_AI
+}

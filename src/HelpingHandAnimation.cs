@@ -1,0 +1,7 @@
+public enum HelpingHandAnimation
+{
+    NONE,
+    HOLD,
+    SWIPE,
+    SMASH
+}

@@ -1,0 +1,5 @@
+// CCamera calls it on the map object a tap hits.
+public interface IClickableMap
+{
+    void OnClick();
+}

@@ -1,0 +1,7 @@
+public enum LevelState
+{
+    LOCKED,
+    UNLOCKED,
+    ATTACKED,
+    PLAYED
+}

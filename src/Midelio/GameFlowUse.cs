@@ -1,0 +1,12 @@
+namespace Midelio
+{
+    public enum GameFlowUse
+    {
+        PlayAgain,
+        GoToMenu,
+        GameWon,
+        GameLost,
+        Pause,
+        Unpause
+    }
+}

@@ -1,0 +1,6 @@
+public enum NotchValues
+{
+    ADJUST_ALL,
+    ADJUST_TOP,
+    ADJUST_BOTTOM
+}

@@ -1,0 +1,43 @@
+// Stand-in for Unity's UnityEngine.Events: UnityAction delegates and UnityEvent, whose Invoke calls
+// the listeners added with AddListener (runtime listeners; Instantiate does not copy them, like Unity).
+using System;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+
+    public delegate void UnityAction<T0>(T0 arg0);
+
+    [Serializable]
+    public abstract class UnityEventBase
+    {
+    }
+
+    [Serializable]
+    public class UnityEvent : UnityEventBase
+    {
+        private UnityAction m_Calls;
+
+        public void AddListener(UnityAction call) => m_Calls += call;
+
+        public void RemoveListener(UnityAction call) => m_Calls -= call;
+
+        public void RemoveAllListeners() => m_Calls = null;
+
+        public void Invoke() => m_Calls?.Invoke();
+    }
+
+    [Serializable]
+    public class UnityEvent<T0> : UnityEventBase
+    {
+        private UnityAction<T0> m_Calls;
+
+        public void AddListener(UnityAction<T0> call) => m_Calls += call;
+
+        public void RemoveListener(UnityAction<T0> call) => m_Calls -= call;
+
+        public void RemoveAllListeners() => m_Calls = null;
+
+        public void Invoke(T0 arg0) => m_Calls?.Invoke(arg0);
+    }
+}
