@@ -115,7 +115,6 @@ namespace Host
             Scenes.Add<SPlayfab>("SPlayfab", r).LogLevel = ELogMode.ALL;
             Scenes.Add<BFHelpers>("BFHelpers", r);
             Scenes.Add<StaticCoroutine>("StaticCoroutine", r);
-            Scenes.Add<CAnalytics>("CAnalytics", r);
             Scenes.Add<DailyMissionPersistent>("DailyMissionPersistent", r);
             Scenes.Add<CLevels>("CLevels", r);
             Scenes.Add<CWorlds>("CWorlds", r);
@@ -125,6 +124,8 @@ namespace Host
             Scenes.Add<CPlayerProgress>("CPlayerProgress", r);
             Scenes.Add<CShop>("CShop", r);
             Scenes.Add<StoreController>("StoreController", r);
+            // Listens to CShop from its OnEnable, so it comes after it.
+            Scenes.Add<CAnalytics>("CAnalytics", r);
             // Its data comes from title data, player data and the new player's set-up: parsed on the third.
             Scenes.Add<PFUserLevelController>("PFUserLevelController", r).PlayfabDepencies = 3;
             Scenes.Add<AudioManagerController>("AudioManager", r).MasterMixer = new AudioMixer { name = "MasterMixer" };

@@ -166,16 +166,34 @@ namespace UnityEngine
                 posts = new List<Action>(s_Posts);
                 s_Posts.Clear();
             }
-            foreach (var post in posts) post();
+            foreach (var post in posts) Guarded(post);
 
             RunPendingStarts();
             foreach (var mb in LiveBehaviours()) if (mb.isActiveAndEnabled) mb.SendMessageToSelf("Update");
             foreach (var mb in LiveBehaviours()) mb.RunCoroutinesAndInvokes();
-            foreach (var tick in s_Tickers.ToArray()) if (!tick()) s_Tickers.Remove(tick);
+            foreach (var tick in s_Tickers.ToArray())
+            {
+                var keep = false;
+                Guarded(() => keep = tick());
+                if (!keep) s_Tickers.Remove(tick);
+            }
             foreach (var mb in LiveBehaviours()) if (mb.isActiveAndEnabled) mb.SendMessageToSelf("LateUpdate");
             FlushDestroyQueue();
             SceneManagement.SceneManager.LoadPending();
             FrameCount++;
+        }
+
+        /// <summary>As Unity does, an exception in a callback is logged and the frame goes on.</summary>
+        private static void Guarded(Action action)
+        {
+            try
+            {
+                action();
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
+            }
         }
 
         public static void Run(int frames)
@@ -197,7 +215,7 @@ namespace UnityEngine
         /// <summary>Destroys every object and forgets all pending work: a fresh engine.</summary>
         public static void Reset()
         {
-            foreach (var go in AllObjects.ToArray()) go.MarkDestroyed();
+            foreach (var go in AllObjects.Where(g => g.transform.parent == null).ToArray()) go.DestroyNow();
             AllObjects.Clear();
             PendingAwake.Clear();
             PendingStart.Clear();

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 
 namespace UnityEngine
 {
@@ -99,11 +100,28 @@ namespace UnityEngine
                 }
             }
             var c = (Component)NewInstance(componentType);
+            EmptySerializedFields(c);
             c.AttachTo(this);
             ComponentList.Add(c);
             if (c is Transform t) transform = t;
             if (c is MonoBehaviour mb) EngineLoop.Created(mb);
             return c;
+        }
+
+        /// <summary>As Unity's serializer does, null list, array and string fields that it serializes start empty.</summary>
+        private static void EmptySerializedFields(Component c)
+        {
+            for (var type = c.GetType(); type != typeof(MonoBehaviour) && type != typeof(Component) && type != null; type = type.BaseType)
+            {
+                foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (f.IsInitOnly || f.IsNotSerialized || f.GetValue(c) != null || !f.IsPublic && !f.IsDefined(typeof(SerializeField))) continue;
+                    var ft = f.FieldType;
+                    if (ft == typeof(string)) f.SetValue(c, "");
+                    else if (ft.IsArray) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
+                    else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(ft));
+                }
+            }
         }
 
         internal void RemoveComponent(Component c)
@@ -219,12 +237,6 @@ namespace UnityEngine
             }
             go.Destroyed = true;
             EngineLoop.AllObjects.Remove(go);
-        }
-
-        internal override void MarkDestroyed()
-        {
-            Destroyed = true;
-            foreach (var c in ComponentList) c.Destroyed = true;
         }
     }
 

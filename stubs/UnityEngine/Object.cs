@@ -101,11 +101,6 @@ namespace UnityEngine
             Destroyed = true;
         }
 
-        internal virtual void MarkDestroyed()
-        {
-            Destroyed = true;
-        }
-
         public static T FindObjectOfType<T>() where T : Object
         {
             return (T)FindObjectOfType(typeof(T));
