@@ -28,7 +28,6 @@ namespace Host
             if (GameObject.Find(Managers.RootName) == null) Managers.Build();
 
             Scenes.Camera();
-            new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
             Scenes.Add<InitLocalization>("InitLocalization");
 
             var loaderGo = Scenes.New("DependencyLoader");

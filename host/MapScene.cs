@@ -1,5 +1,5 @@
 // "02 Map": the world map. The map holds one area per world of the title (worlds 1 and 2), each a
-// row of hexagon cells: the first next to the world's base and open, the others locked behind it,
+// row of hexagon cells: the first two next to the world's base (the first open), the others locked,
 // each one step further from the base. The event area sits next to the first world's last cell.
 using System.Collections.Generic;
 using System.Linq;
@@ -57,7 +57,7 @@ namespace Host
                 cell.name = "Level" + i;
                 cell.transform.localPosition = new Vector3(i + 1f, 0f, 0f);
                 cell.WorldId = id;
-                cell.DistanceToBase = i + 1;
+                cell.DistanceToBase = System.Math.Max(1, i);
                 cell.State = i == 0 ? LevelState.UNLOCKED : LevelState.LOCKED;
                 cell.Adjacents = new List<CLevelMap>();
                 cell.AdjacentObstacles = new List<CObstacleMap>();

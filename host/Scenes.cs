@@ -16,6 +16,7 @@ namespace Host
             SceneManager.RegisterBuilder(LoaderScene.Name, LoaderScene.Build);
             SceneManager.RegisterBuilder(MapScene.Name, MapScene.Build);
             SceneManager.RegisterBuilder(GameScene.Name, GameScene.Build);
+            GameScene.RegisterScenarios();
         }
 
         /// <summary>A new scene object, under parent when given.</summary>
@@ -42,7 +43,7 @@ namespace Host
         }
 
         /// <summary>
-        /// Gives each unset inspector reference of a script to plain objects (a GameObject, or an
+        /// Sets each unset inspector reference of a script to a plain object (a GameObject, or an
         /// engine component such as Image, TextMeshProUGUI, Transform) on children named after the field.
         /// </summary>
         public static T Ui<T>(T script) where T : Component

@@ -3,8 +3,10 @@
 using System;
 using System.IO;
 using AssetBundles;
+using Midelio;
 using PlayFab.Internal;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -32,6 +34,36 @@ namespace Tests
             AssetBundleManager.Reset();
             DarkTonic.MasterAudio.MasterAudio.Reset();
             Input.SetTouches();
+        }
+
+        protected static string SceneName => SceneManager.GetActiveScene().name;
+
+        /// <summary>Starts the game at its loading scene and runs frames until it has left it.</summary>
+        protected static string StartGame()
+        {
+            SceneManager.LoadScene(Host.Scenes.First);
+            EngineLoop.Step();
+            EngineLoop.RunUntil(() => SceneName != Host.Scenes.First, 3000);
+            return SceneName;
+        }
+
+        /// <summary>Waits until every server answer, timer and coroutine has run.</summary>
+        protected static void Settle(int maxFrames = 600)
+        {
+            EngineLoop.RunUntil(() => EngineLoop.IsIdle, maxFrames);
+        }
+
+        /// <summary>
+        /// A player who has been through the first tutorial: a new player starts, the game records the
+        /// FTUE tutorial as done in the player's data, and the game starts again, opening the map.
+        /// </summary>
+        protected static string StartAsReturningPlayer()
+        {
+            StartGame();
+            Singleton<MidelioTutorial>.Instance.SkipTutorial("FTUE");
+            Settle();
+            Restart();
+            return StartGame();
         }
 
         public void Dispose()

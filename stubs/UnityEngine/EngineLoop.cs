@@ -20,6 +20,7 @@ namespace UnityEngine
         internal static bool CreatingAsset;
         private static readonly List<Action> s_Posts = new List<Action>();
         private static readonly List<Func<bool>> s_Tickers = new List<Func<bool>>();
+        private static readonly HashSet<Func<bool>> s_Background = new HashSet<Func<bool>>();
 
         /// <summary>
         /// True when no server answer, tween, timer, coroutine or Invoke is pending: only Update runs.
@@ -32,7 +33,7 @@ namespace UnityEngine
                 {
                     if (s_Posts.Count > 0) return false;
                 }
-                return s_Tickers.Count == 0 && !SceneManagement.SceneManager.HasPending
+                return s_Tickers.Count == s_Background.Count && !SceneManagement.SceneManager.HasPending
                     && LiveBehaviours().All(mb => !mb.HasPendingWork);
             }
         }
@@ -151,10 +152,14 @@ namespace UnityEngine
             mb.StopEverything(true);
         }
 
-        /// <summary>Adds a function run once a frame after Update until it returns false.</summary>
-        internal static void AddTicker(Func<bool> tick)
+        /// <summary>
+        /// Adds a function run once a frame after Update until it returns false; a background one
+        /// (the engine's own upkeep) doesn't keep the game from counting as idle.
+        /// </summary>
+        internal static void AddTicker(Func<bool> tick, bool background = false)
         {
             s_Tickers.Add(tick);
+            if (background) s_Background.Add(tick);
         }
 
         public static void Step()
@@ -175,7 +180,9 @@ namespace UnityEngine
             {
                 var keep = false;
                 Guarded(() => keep = tick());
-                if (!keep) s_Tickers.Remove(tick);
+                if (keep) continue;
+                s_Tickers.Remove(tick);
+                s_Background.Remove(tick);
             }
             foreach (var mb in LiveBehaviours()) if (mb.isActiveAndEnabled) mb.SendMessageToSelf("LateUpdate");
             FlushDestroyQueue();
@@ -223,6 +230,7 @@ namespace UnityEngine
             DestroyQueue.Clear();
             lock (s_Posts) s_Posts.Clear();
             s_Tickers.Clear();
+            s_Background.Clear();
             FrameCount = 0;
             Time.ResetClock();
             Random.InitState(0);

@@ -22,7 +22,7 @@ namespace UnityEngine
             if (s_Live.Count == 0)
             {
                 var generation = ++s_Generation;
-                EngineLoop.AddTicker(() => Tick(generation));
+                EngineLoop.AddTicker(() => Tick(generation), true);
             }
             s_Live.Add(c);
         }
