@@ -1,11 +1,16 @@
 // "02 Map": the world map. The map holds one area per world of the title (worlds 1 and 2), each a
 // row of hexagon cells: the first two next to the world's base (the first open), the others locked,
 // each one step further from the base. The event area sits next to the first world's last cell.
+// A tap on the map goes through the camera (CCamera) to the clickable cell, world or event area;
+// the map's panels (dialogs, area info, rewards, events, leaderboard) are shown by its PanelController.
 using System.Collections.Generic;
 using System.Linq;
+using AssetBundles;
 using Midelio;
 using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
 
 namespace Host
 {
@@ -17,8 +22,14 @@ namespace Host
 
         public static void Build()
         {
-            Scenes.Camera();
+            var cam = Scenes.Camera().gameObject.AddComponent<CCamera>();
+            cam.MinX = cam.MaxX = 5f;
+            cam.MinSize = cam.MaxSize = 10f;
+            cam.StartDragDistance = 0.2f;
+            cam.Sensibility = 1f;
+            Scenes.Add<EventSystem>("EventSystem");
             Scenes.Add<FinishedLoading>("FinishedLoading");
+            Panels();
 
             var mapGo = Scenes.New("Map");
             var map = mapGo.AddComponent<CMap>();
@@ -33,6 +44,8 @@ namespace Host
             }
 
             var eventsGo = Scenes.New("EventArea", mapGo.transform);
+            eventsGo.transform.localPosition = new Vector3(CellsPerWorld, -1f, 0f);
+            eventsGo.AddComponent<BoxCollider2D>();
             map.Events = eventsGo.AddComponent<CEventMap>();
             map.Events.Adjacents = new[] { map.Worlds[0].Levels.Last() };
             map.Events.Hexagons = new[] { Cell(eventsGo.transform) };
@@ -73,12 +86,72 @@ namespace Host
             return world;
         }
 
+        /// <summary>The map's UI: one PanelController (id 0) with the panels the map shows, each made from a prefab.</summary>
+        private static void Panels()
+        {
+            var canvas = Scenes.New("MapCanvas");
+            canvas.AddComponent<RectTransform>();
+            canvas.AddComponent<Canvas>();
+            var panels = canvas.AddComponent<PanelController>();
+            panels.Panels = new List<Panel>
+            {
+                Panel(IXTERELPanelNames.AreYouSure, Ui<SmartDialog>(d =>
+                {
+                    foreach (var name in new[] { "Yes", "No" }) Scenes.Image(name, d.Grid.transform).gameObject.AddComponent<Button>();
+                })),
+                Panel(IXTERELPanelNames.AreaInfoUI, Ui<AreaInfoUI>()),
+                Panel(IXTERELPanelNames.ChestOpenUI, Ui<ChestOpen>()),
+                Panel(IXTERELPanelNames.LeaderboardPanel, Ui<LeaderboardController>(l =>
+                    l.PlayerLeaderboardPrefab = EngineLoop.Prefab("PlayerLeaderboard", Ui<PlayerLeaderboardUI>()))),
+                Panel(IXTERELPanelNames.EventsUI, go => { Ui<Event_Controller>()(go); Ui<Daily_Controller>()(go); }),
+                Panel(IXTERELPanelNames.UserNameTaken)
+            };
+            if (s_RowsRegistered) return;
+            s_RowsRegistered = true;
+            AssetBundleManager.RegisterAsset("ui/events", "Event", EngineLoop.Prefab("Event", Ui<Event_UI>(e =>
+            {
+                e.Backgrounds = Row(e);
+                e.LeaderboardButton.SetActive(false);
+            })));
+            AssetBundleManager.RegisterAsset("ui/events", "DailyMission", EngineLoop.Prefab("DailyMission", Ui<Daily_UI>(d => d.Backgrounds = Row(d))));
+        }
+
+        private static bool s_RowsRegistered;
+
+        private static Panel Panel(string name, System.Action<GameObject> build = null)
+        {
+            var prefab = EngineLoop.Prefab(name, go =>
+            {
+                go.AddComponent<RectTransform>();
+                build?.Invoke(go);
+            });
+            return new Panel { PanelName = name, Prefab = prefab, LoadingType = PanelLoadingType.Instantiate };
+        }
+
+        /// <summary>Adds the script with its inspector references set (Scenes.Ui), then the rest of its set-up.</summary>
+        private static System.Action<GameObject> Ui<T>(System.Action<T> then = null) where T : MonoBehaviour
+        {
+            return go =>
+            {
+                var script = Scenes.Ui(go.AddComponent<T>());
+                then?.Invoke(script);
+            };
+        }
+
+        /// <summary>A list row's two background images.</summary>
+        private static Image[] Row(Component row)
+        {
+            return new[] { Scenes.Image("Background0", row.transform), Scenes.Image("Background1", row.transform) };
+        }
+
         /// <summary>A hexagon cell with its ground sprite.</summary>
         private static Hexagon Cell(Transform parent)
         {
             var go = Scenes.New("Hexagon", parent);
-            go.AddComponent<SpriteRenderer>();
-            return go.AddComponent<Hexagon>();
+            var hexagon = go.AddComponent<Hexagon>();
+            hexagon.Sprites = new[] { go.AddComponent<SpriteRenderer>() };
+            hexagon.AddMaterial = new Material((Shader)null) { name = "Add" };
+            return hexagon;
         }
 
         /// <summary>The bubble shown over a playable cell.</summary>

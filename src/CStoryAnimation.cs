@@ -39,6 +39,7 @@ public class CStoryAnimation : ILoadable {
 		}
 		else
 		{
+			Shown = false;
 			if (OnStartStory != null)
 				OnStartStory();
 

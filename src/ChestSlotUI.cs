@@ -212,7 +212,9 @@ public class ChestSlotUI : MonoBehaviour
 
 	private void OnStartChestSuccess(ItemInstance obj)
 	{
-		PFPlayerData.AddItemToPlayerInventory(obj, false);
+		// Replaces this chest's own copy; another chest of the same type keeps its slot.
+		PFPlayerData.DeleteItemFromPlayerInventory(obj.ItemInstanceId);
+		PFPlayerData.AddItemToPlayerInventory(obj);
 		GameEvents.EconomyUpdated();
 	}
 }

@@ -36,8 +36,7 @@ public class DailyMissionPersistent : MonoBehaviour
 
         if(!dm.IsComplete)
         {
-            dm.Amount += amount;
-            SPlayfab.SetAmount(dm.Id, dm.Amount, onlyLocal);
+            SPlayfab.SetAmount(dm.Id, amount, onlyLocal);
             if(dm.Amount >= dm.Total)
             {
                 dm.IsComplete = true;

@@ -52,7 +52,7 @@ public class DetectGameMode : MonoBehaviour
                 var timeLevelData = JsonUtility.FromJson<TimeLevelDTO>(dto.LevelGameMode_Data);
                 var timeGameController = gameObject.AddComponent<TimeGameController>();
                 timeGameController.ConfigTimeGameController(dto, timeLevelData);
-            } else if (dto.LevelGameMode == GameMode.OBJECTIVE)
+            } else if (dto.LevelGameMode == GameMode.OBJECTIVE || dto.LevelGameMode == GameMode.CLASSIC)
             {
                 var controller = gameObject.AddComponent<ObjectiveGameController>();
                 controller.ConfigObjectiveGameController(dto);

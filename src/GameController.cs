@@ -732,8 +732,8 @@ public class GameController : Singleton<GameController> {
 
 		if (killedByPlayer)
 		{
-			GameEvents.PointsScored(0, en.Config.Points);
 			_enemiesKilledByPlayer++;
+			GameEvents.PointsScored(0, en.Config.Points);
 		}
 		else
 		{

@@ -400,7 +400,8 @@ public class SPlayfab : MonoBehaviour
     {
         Dictionary<string, string> data = new Dictionary<string, string>();
         data["selected_hammer"] = instance.InstanceId;
-        PFPlayerData.SetPlayerData(data);
+        // Also kept locally: GetCurrentHammer reads the local copy.
+        PFPlayerData.SetPlayerData(data, true);
         SelectedHammerChanged();
     }
 
@@ -690,6 +691,7 @@ public class SPlayfab : MonoBehaviour
             
             var speedupChestAndGrantChestModel = JsonConvert.DeserializeObject<SpeedUpAndGrant_Model>(baseResponse.Data);
             var chestInstance = Chest_Instance.GetInstance(speedupChestAndGrantChestModel.Granted);
+            PFPlayerData.DeleteItemFromPlayerInventory(chestToSpeedUp.InstanceId);
             AddRewardLocal(speedupChestAndGrantChestModel.Reward);
             onSuccess.Invoke(speedupChestAndGrantChestModel);
             GameEvents.ChestSpeededUp(chestToSpeedUp.BaseChest, cost, origin, false);
@@ -887,7 +889,7 @@ public class SPlayfab : MonoBehaviour
     {
         Dictionary<string, string> data = new Dictionary<string, string>();
         data.Add("daily_missions", JsonUtility.ToJson(_dailyMissions));
-        PFPlayerData.SetPlayerData(data);
+        PFPlayerData.SetPlayerData(data, true);
     }
     
     public static void ResetToLocal()

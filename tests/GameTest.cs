@@ -1,7 +1,11 @@
 // What every test starts from: a fresh engine, fresh data folders for the saved PlayerPrefs and the
 // PlayFab stand-in's players, and the host's scene builders.
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using AssetBundles;
 using Midelio;
 using PlayFab.Internal;
@@ -29,11 +33,37 @@ namespace Tests
         protected static void Restart()
         {
             EngineLoop.Reset();
+            ForgetGameStatics();
             PlayerPrefs.Reload();
             PlayFabServer.Reset();
             AssetBundleManager.Reset();
             DarkTonic.MasterAudio.MasterAudio.Reset();
             Input.SetTouches();
+        }
+
+        private static Dictionary<FieldInfo, object> s_InitialStatics;
+
+        /// <summary>
+        /// A new process starts without the game's static caches and event subscribers: every static
+        /// field of the game's own classes goes back to the value it had before the first test ran.
+        /// </summary>
+        private static void ForgetGameStatics()
+        {
+            if (s_InitialStatics == null)
+            {
+                s_InitialStatics = typeof(SPlayfab).Assembly.GetTypes()
+                    .Where(t => !t.ContainsGenericParameters)
+                    .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    .Where(f => !f.IsLiteral && !f.IsInitOnly)
+                    .ToDictionary(f => f, f => Fresh(f.GetValue(null)));
+            }
+            foreach (var pair in s_InitialStatics) pair.Key.SetValue(null, Fresh(pair.Value));
+        }
+
+        private static object Fresh(object value)
+        {
+            if (value is Array array) return array.Clone();
+            return value is ICollection ? Activator.CreateInstance(value.GetType(), value) : value;
         }
 
         protected static string SceneName => SceneManager.GetActiveScene().name;
