@@ -20,7 +20,6 @@ namespace UnityEngine
         public static float realtimeSinceStartup => unscaledTime;
         public static float deltaTime => EngineLoop.FrameTime * s_TimeScale;
         public static float unscaledDeltaTime => EngineLoop.FrameTime;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
         public static int frameCount => EngineLoop.FrameCount;
 
         public static float timeScale
@@ -151,11 +150,8 @@ namespace UnityEngine
             OpenedUrls.Add(url);
         }
 
-        public static bool QuitRequested { get; private set; }
-
         public static void Quit()
         {
-            QuitRequested = true;
         }
 
         internal static void RaiseLog(string condition, string stackTrace, LogType type)
@@ -216,21 +212,6 @@ namespace UnityEngine
             Values[key] = value;
         }
 
-        public static bool HasKey(string key)
-        {
-            return Values.ContainsKey(key);
-        }
-
-        public static void DeleteKey(string key)
-        {
-            Values.Remove(key);
-        }
-
-        public static void DeleteAll()
-        {
-            Values.Clear();
-        }
-
         public static void Save()
         {
             File.WriteAllText(FilePath, JsonConvert.SerializeObject(Values));
@@ -272,13 +253,6 @@ namespace UnityEngine
         {
             return Object.FindObjectsOfType<T>();
         }
-
-        public static AsyncOperation UnloadUnusedAssets()
-        {
-            var op = new AsyncOperation();
-            op.Complete();
-            return op;
-        }
     }
 
     public static class JsonUtility
@@ -307,11 +281,6 @@ namespace UnityEngine
         public static object FromJson(string json, Type type)
         {
             return string.IsNullOrEmpty(json) ? null : JsonConvert.DeserializeObject(json, type, s_Settings);
-        }
-
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
-        {
-            JsonConvert.PopulateObject(json, objectToOverwrite, s_Settings);
         }
 
         /// <summary>Public fields and [SerializeField] private ones, never properties: what Unity serializes.</summary>
@@ -393,21 +362,6 @@ namespace UnityEngine
         }
     }
 
-    public sealed class TextAreaAttribute : PropertyAttribute
-    {
-        public TextAreaAttribute()
-        {
-        }
-
-        public TextAreaAttribute(int minLines, int maxLines)
-        {
-        }
-    }
-
-    public sealed class MultilineAttribute : PropertyAttribute
-    {
-    }
-
     public sealed class ContextMenu : Attribute
     {
         public ContextMenu(string itemName)
@@ -442,17 +396,6 @@ namespace UnityEngine
             m_Type0 = requiredComponent;
             m_Type1 = requiredComponent2;
             m_Type2 = requiredComponent3;
-        }
-    }
-
-    public sealed class DisallowMultipleComponent : Attribute
-    {
-    }
-
-    public sealed class AddComponentMenu : Attribute
-    {
-        public AddComponentMenu(string menuName)
-        {
         }
     }
 }

@@ -31,8 +31,6 @@ namespace UnityEngine
         public string tag { get; set; }
         public int layer { get; set; }
         public GameObject gameObject => this;
-        public bool isStatic { get; set; }
-        public SceneManagement.Scene scene => SceneManagement.SceneManager.GetActiveScene();
 
         public bool activeSelf => m_ActiveSelf;
 
@@ -139,11 +137,6 @@ namespace UnityEngine
             return ComponentList.FirstOrDefault(c => !c.Destroyed && type.IsInstanceOfType(c));
         }
 
-        public Component GetComponent(string type)
-        {
-            return ComponentList.FirstOrDefault(c => !c.Destroyed && c.GetType().Name == type);
-        }
-
         public T[] GetComponents<T>()
         {
             return ComponentList.Where(c => !c.Destroyed).OfType<T>().ToArray();
@@ -205,19 +198,9 @@ namespace UnityEngine
             return EngineLoop.AllObjects.FirstOrDefault(g => g.name == name && g.activeInHierarchy);
         }
 
-        public static GameObject FindWithTag(string tag)
-        {
-            return FindGameObjectWithTag(tag);
-        }
-
         public static GameObject FindGameObjectWithTag(string tag)
         {
             return EngineLoop.AllObjects.FirstOrDefault(g => g.tag == tag && g.activeInHierarchy);
-        }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            return EngineLoop.AllObjects.Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
         }
 
         internal override void DestroyNow()

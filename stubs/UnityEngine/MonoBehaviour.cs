@@ -61,18 +61,6 @@ namespace UnityEngine
             return co;
         }
 
-        public Coroutine StartCoroutine(string methodName)
-        {
-            var method = FindMethod(GetType(), methodName, 0);
-            return method == null ? null : StartCoroutine((IEnumerator)method.Invoke(this, null));
-        }
-
-        public Coroutine StartCoroutine(string methodName, object value)
-        {
-            var method = FindMethod(GetType(), methodName, 1);
-            return method == null ? null : StartCoroutine((IEnumerator)method.Invoke(this, new[] { value }));
-        }
-
         public void StopCoroutine(Coroutine routine)
         {
             if (routine == null) return;
@@ -113,16 +101,6 @@ namespace UnityEngine
         public void CancelInvoke(string methodName)
         {
             m_Invokes.RemoveAll(i => i.Method == methodName);
-        }
-
-        public bool IsInvoking(string methodName)
-        {
-            return m_Invokes.Any(i => i.Method == methodName);
-        }
-
-        public bool IsInvoking()
-        {
-            return m_Invokes.Count > 0;
         }
 
         internal bool HasPendingWork => m_Coroutines.Count > 0 || m_Invokes.Count > 0;
@@ -252,10 +230,6 @@ namespace UnityEngine
     {
     }
 
-    public sealed class WaitForFixedUpdate : YieldInstruction
-    {
-    }
-
     public abstract class CustomYieldInstruction : IEnumerator
     {
         public abstract bool keepWaiting { get; }
@@ -321,14 +295,10 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
-        public float progress => isDone ? 1f : 0f;
-        public bool allowSceneActivation { get; set; } = true;
-        public event Action<AsyncOperation> completed;
 
         internal void Complete()
         {
             isDone = true;
-            completed?.Invoke(this);
         }
     }
 }

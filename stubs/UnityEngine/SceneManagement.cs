@@ -53,11 +53,6 @@ namespace UnityEngine.SceneManagement
             LoadSceneAsync(sceneName);
         }
 
-        public static void LoadScene(int sceneBuildIndex)
-        {
-            LoadScene(s_Order[sceneBuildIndex]);
-        }
-
         public static AsyncOperation LoadSceneAsync(string sceneName)
         {
             var op = new AsyncOperation();

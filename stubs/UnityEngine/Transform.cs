@@ -66,11 +66,6 @@ namespace UnityEngine
             return new Vector3(Div(p.x, localScale.x), Div(p.y, localScale.y), Div(p.z, localScale.z));
         }
 
-        public Vector3 TransformDirection(Vector3 direction)
-        {
-            return rotation * direction;
-        }
-
         private static float Div(float a, float b)
         {
             return b == 0f ? 0f : a / b;
@@ -138,11 +133,6 @@ namespace UnityEngine
             m_Parent.Children.Insert(Mathf.Clamp(index, 0, m_Parent.Children.Count), this);
         }
 
-        public void SetAsFirstSibling()
-        {
-            SetSiblingIndex(0);
-        }
-
         public void SetAsLastSibling()
         {
             SetSiblingIndex(int.MaxValue);
@@ -162,40 +152,6 @@ namespace UnityEngine
         public Transform FindChild(string n)
         {
             return Find(n);
-        }
-
-        public bool IsChildOf(Transform other)
-        {
-            for (var t = this; t != null; t = t.m_Parent)
-            {
-                if (t == other) return true;
-            }
-            return false;
-        }
-
-        public void DetachChildren()
-        {
-            foreach (var child in Children.ToArray()) child.SetParent(null);
-        }
-
-        public void Translate(Vector3 translation)
-        {
-            position += translation;
-        }
-
-        public void Translate(float x, float y, float z)
-        {
-            Translate(new Vector3(x, y, z));
-        }
-
-        public void Rotate(Vector3 eulers)
-        {
-            localRotation = localRotation * Quaternion.Euler(eulers);
-        }
-
-        public void Rotate(float x, float y, float z)
-        {
-            Rotate(new Vector3(x, y, z));
         }
 
         public void LookAt(Transform target)
