@@ -41,6 +41,7 @@ namespace Host
             };
             var pause = Scenes.Image("PauseButton", ui.transform).gameObject;
             pause.AddComponent<Button>().onClick.AddListener(pause.AddComponent<PauseButton>().OnClick);
+            Menu(ui.transform);
 
             var detect = Scenes.Add<DetectGameMode>("GameMode");
             detect.EnemyController = enemyStatus;
@@ -48,6 +49,78 @@ namespace Host
             Scenes.Add<ObjectPool>("Pool");
             Scenes.Ui(Scenes.Add<InGameHelp>("InGameHelp"));
             Hammer();
+
+            // The first tutorial: when the level is won, its stages open one after the other over the
+            // game over, each a second after the last (a "click" trigger: nothing here is clicked).
+            Scenes.Add<GameWonTrigger>("FTUE").TriggerConfigs = new[] { "FTUEWelcomeStage", "FTUELevel1", "FTUEGameOver" }.Select(step =>
+            {
+                var config = Trigger(step, TutorialTriggers.OnClick, TutorialAction.StartStage);
+                config.TriggerAfterSeconds = 1f;
+                config.ListenForRetriggers = true;
+                return config;
+            }).ToList();
+        }
+
+        /// <summary>The menu's buttons along the bottom of the screen (the first tutorial turns them off).</summary>
+        private static void Menu(Transform ui)
+        {
+            var menu = Scenes.New("Menu", ui);
+            menu.AddComponent<RectTransform>().anchoredPosition = new Vector2(0f, -880f);
+            var names = new[] { "Menu_Normal", "Menu_Hard", "Menu_Events", "Menu_Hammers" };
+            for (var i = 0; i < names.Length; i++)
+            {
+                var image = Scenes.Image(names[i], menu.transform);
+                image.rectTransform.anchoredPosition = new Vector2((i - 1.5f) * 200f, 0f);
+                image.gameObject.AddComponent<BoxCollider>();
+                var button = image.gameObject.AddComponent<Menu_Button>();
+                button.GridPosition = i;
+                button.ImagesToDisable = new[] { image };
+            }
+        }
+
+        private static BFTutorialTriggerConfig Trigger(string step, TutorialTriggers trigger, TutorialAction action)
+        {
+            return new BFTutorialTriggerConfig { TutorialId = "FTUE", StepName = step, Trigger = trigger, Action = action, ListenForRetriggers = false };
+        }
+
+        /// <summary>The first tutorial's stages in bundle "ui/ftue", each waiting for a tap on its button.</summary>
+        public static void RegisterTutorial()
+        {
+            Stage<FTUEWelcomeStage>();
+            Stage<FTUELevel1>();
+            // Its button and the rest show a moment after it opens, while the mad scientist is glad.
+            Stage<FTUEGameOver>((stage, button) =>
+            {
+                stage.ToShow = new[] { button };
+                stage.MadScientist = Scenes.Add<SkeletonAnimation>("MadScientist", stage.transform);
+                stage.MadScientist.gameObject.AddComponent<MeshRenderer>();
+                stage.MadScientist.skeletonDataAsset = Skeleton(new[] { "joy", "joy loop" });
+            });
+        }
+
+        private static void Stage<T>(System.Action<T, GameObject> set = null) where T : BFTutorialStage
+        {
+            var step = typeof(T).Name;
+            AssetBundleManager.RegisterAsset(Managers.TutorialBundle, step, EngineLoop.Prefab(step, go =>
+            {
+                go.AddComponent<RectTransform>();
+                var stage = go.AddComponent<T>();
+                stage.TutorialId = "FTUE";
+                var button = TapToGoOn(go.transform, step);
+                set?.Invoke(stage, button);
+            }));
+        }
+
+        /// <summary>The stage's button at the bottom of the screen: a tap on it goes on to the next stage.</summary>
+        private static GameObject TapToGoOn(Transform stage, string step)
+        {
+            var image = Scenes.Image("TapToContinue", stage);
+            image.rectTransform.anchoredPosition = new Vector2(0f, -700f);
+            image.gameObject.AddComponent<BFTutorialTrigger>().TriggerConfigs = new List<BFTutorialTriggerConfig>
+            {
+                Trigger(step, TutorialTriggers.OnClick, TutorialAction.Next)
+            };
+            return image.gameObject;
         }
 
         /// <summary>

@@ -1,16 +1,25 @@
 // The player's part of a run: taps each of the given buttons once, after it has been on screen
-// for a moment (as a player taps "continue" when the story shows it).
+// for a moment (as a player taps "continue" when the story shows it). In a level it also plays:
+// it taps what a shown tutorial stage offers to tap, after a moment, and otherwise smashes the
+// soldiers standing out of their holes with a finger on the screen (down one frame, up the next).
+using System.Collections.Generic;
+using System.Linq;
+using Midelio;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace Host
 {
     public class PlayerTaps : MonoBehaviour
     {
-        public Button[] Buttons;
+        public Button[] Buttons = new Button[0];
         public float SecondsBeforeTap = 0.5f;
+        public bool PlaysTheLevel;
 
         private float?[] _shownSince;
+        private readonly Dictionary<IPointerClickHandler, float> _tutorialShownSince = new Dictionary<IPointerClickHandler, float>();
+        private readonly Queue<Touch[]> _finger = new Queue<Touch[]>();
 
         private void Update()
         {
@@ -25,10 +34,49 @@ namespace Host
                 }
                 if (_shownSince[i] == null) _shownSince[i] = Time.time;
                 if (Time.time - _shownSince[i].Value < SecondsBeforeTap) continue;
-                Debug.Log("[player] taps " + button.name);
+                Tap(button);
                 Buttons[i] = null;
-                button.OnPointerClick(null);
             }
+            if (PlaysTheLevel) PlayLevel();
+        }
+
+        private static void Tap(Component target)
+        {
+            Debug.Log("[player] taps " + target.name);
+            ((IPointerClickHandler)target).OnPointerClick(null);
+        }
+
+        private void PlayLevel()
+        {
+            if (_finger.Count > 0)
+            {
+                var touches = _finger.Dequeue();
+                EngineLoop.Post(() => Input.SetTouches(touches));
+                return;
+            }
+            // What a shown tutorial stage asks to tap: the player reads it, then taps it.
+            var targets = FindObjectsOfType<BFTutorialTrigger>().Where(t => t.GetComponentInParent<BFTutorialStage>() != null && t.GetComponent<Graphic>() != null
+                && t.TriggerConfigs.Any(c => c.Trigger == TutorialTriggers.OnClick)).ToList();
+            foreach (var gone in _tutorialShownSince.Keys.Where(k => !targets.Contains(k)).ToList()) _tutorialShownSince.Remove(gone);
+            if (targets.Count > 0)
+            {
+                var target = targets[0];
+                if (!_tutorialShownSince.ContainsKey(target)) _tutorialShownSince[target] = Time.time;
+                if (Time.time - _tutorialShownSince[target] >= SecondsBeforeTap)
+                {
+                    _tutorialShownSince.Remove(target);
+                    Tap(target);
+                }
+                return;
+            }
+            var soldier = FindObjectsOfType<Enemy>().FirstOrDefault(e => e.State == Enemy.EnemyState.STAYING && e.GetCurrentHealth() > 0f && e.Config != null && e.Config.Type == EnemyType.BAD);
+            if (soldier == null || Camera.main == null) return;
+            Vector2 at = Camera.main.WorldToScreenPoint(soldier.transform.position);
+            Debug.Log("[player] smashes " + soldier.name);
+            _finger.Enqueue(new[] { new Touch { position = at, phase = TouchPhase.Began } });
+            _finger.Enqueue(new[] { new Touch { position = at, phase = TouchPhase.Ended } });
+            _finger.Enqueue(new Touch[0]);
+            PlayLevel();
         }
     }
 }

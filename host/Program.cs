@@ -13,6 +13,12 @@ namespace Host
         public static int Main(string[] args)
         {
             Scenes.RegisterAll();
+            // The player plays the levels: the scene as built, and the player's finger on it.
+            SceneManager.RegisterBuilder(GameScene.Name, () =>
+            {
+                GameScene.Build();
+                Scenes.Add<PlayerTaps>("Player").PlaysTheLevel = true;
+            });
             SceneManager.LoadScene(Scenes.First);
             var idle = 0;
             while (EngineLoop.FrameCount < FrameCap && idle < 120)

@@ -17,6 +17,7 @@ namespace Host
             SceneManager.RegisterBuilder(MapScene.Name, MapScene.Build);
             SceneManager.RegisterBuilder(GameScene.Name, GameScene.Build);
             GameScene.RegisterScenarios();
+            GameScene.RegisterTutorial();
         }
 
         /// <summary>A new scene object, under parent when given.</summary>
