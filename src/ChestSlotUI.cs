@@ -212,7 +212,6 @@ public class ChestSlotUI : MonoBehaviour
 
 	private void OnStartChestSuccess(ItemInstance obj)
 	{
-		// Replaces this chest's own copy; another chest of the same type keeps its slot.
 		PFPlayerData.DeleteItemFromPlayerInventory(obj.ItemInstanceId);
 		PFPlayerData.AddItemToPlayerInventory(obj);
 		GameEvents.EconomyUpdated();

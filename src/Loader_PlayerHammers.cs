@@ -8,7 +8,6 @@ public class Loader_PlayerHammers : ILoadable
     public override void StartLoading()
     {
         List<ItemInstance> hammersDownloaded = PFPlayerData.GetAllItemsOfClass("hammer");
-        // The owned hammers complete world sets: their bonus goes into the player's progress.
         Singleton<CPlayerProgress>.Instance.CheckAllWorldsBonus();
         FinishedLoading();
     }

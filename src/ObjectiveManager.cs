@@ -121,7 +121,7 @@ public class ObjectiveController : MonoBehaviour
 	{
 		CurrentObjective = baseDTO.LevelObjective;
 
-		if (CurrentObjective == Objective.DEFAULT || CurrentObjective == Objective.POINTS)
+		if (CurrentObjective == Objective.DEFAULT)
 		{
 			ObjectiveProgress = JsonUtility.FromJson<PointsObjective>(baseDTO.Objective_Data);
 		}
@@ -150,7 +150,7 @@ public class ObjectiveController : MonoBehaviour
 	
 	private void PointsScored(int playerId, int points)
 	{
-		if (CurrentObjective == Objective.DEFAULT || CurrentObjective == Objective.POINTS)
+		if (CurrentObjective == Objective.DEFAULT)
 		{
 			PointsObjective _pointsObjective = (PointsObjective)ObjectiveProgress;
 			

@@ -400,7 +400,6 @@ public class SPlayfab : MonoBehaviour
     {
         Dictionary<string, string> data = new Dictionary<string, string>();
         data["selected_hammer"] = instance.InstanceId;
-        // Also kept locally: GetCurrentHammer reads the local copy.
         PFPlayerData.SetPlayerData(data, true);
         SelectedHammerChanged();
     }

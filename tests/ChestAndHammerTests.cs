@@ -397,7 +397,7 @@ namespace Tests
         /// <summary>A tap on a UI script that reacts to the click message (OnClick).</summary>
         private static void Click(Component target)
         {
-            target.GetType().GetMethod("OnClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(target, null);
+            target.SendMessage("OnClick");
             Settle();
         }
 

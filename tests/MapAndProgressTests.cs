@@ -4,7 +4,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Midelio;
 using Newtonsoft.Json.Linq;
 using PlayFab.Internal;
@@ -17,10 +16,6 @@ namespace Tests
 {
     public class MapAndProgressTests : GameTest
     {
-        public MapAndProgressTests()
-        {
-        }
-
         // ---- helpers ------------------------------------------------------------------------------
 
         private static string StateFile => Path.Combine(PlayFabServer.DataFolder, "playfab_state.json");

@@ -82,20 +82,12 @@ namespace Tests
             BFEventsAudioManager.OnMusicVolumeChanged += record;
             try
             {
-                GameObject off = null;
-                var toggle = Toggle<AMToogleMusic>((t, on) =>
-                {
-                    t.gameObject.AddComponent<Toggle>();
-                    t.OnEffect = on;
-                    t.OffEffect = off = new GameObject("Off");
-                });
+                var toggle = Toggle<AMToogleMusic>((t, on) => t.gameObject.AddComponent<Toggle>());
                 Assert.True(toggle.GetComponent<Toggle>().isOn);
                 Assert.Equal(new[] { 0f }, volumes);
 
                 toggle.GetComponent<Toggle>().isOn = false;
                 Assert.Equal(new[] { 0f, -80f }, volumes);
-                Assert.False(toggle.OnEffect.activeSelf);
-                Assert.True(off.activeSelf);
             }
             finally
             {

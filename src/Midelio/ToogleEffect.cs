@@ -1,8 +1,7 @@
 /*
  * Base of the toggles that switch a saved on/off setting. PreferenceKey names the PlayerPrefs key
  * (1 on, the default, 0 off). Turning the Toggle on this object saves its state under the key and
- * calls ValueChanged, which shows OnEffect or OffEffect to match; subclasses add what the setting
- * does.
+ * calls ValueChanged; subclasses add what the setting does.
  */
 using UnityEngine;
 using UnityEngine.UI;
@@ -12,12 +11,6 @@ namespace Midelio
     public class ToogleEffect : MonoBehaviour
     {
         public string PreferenceKey;
-
-        [Tooltip("Shown while the setting is on")]
-        public GameObject OnEffect;
-
-        [Tooltip("Shown while the setting is off")]
-        public GameObject OffEffect;
 
         private Toggle _toggle;
 
@@ -29,7 +22,7 @@ namespace Midelio
             _toggle = GetComponent<Toggle>();
             if (_toggle != null)
             {
-                _toggle.isOn = IsOn();
+                _toggle.isOn = PlayerPrefs.GetInt(PreferenceKey, 1) == 1;
                 _toggle.onValueChanged.AddListener(Toggled);
             }
         }
@@ -44,15 +37,6 @@ namespace Midelio
 
         public virtual void ValueChanged()
         {
-            bool isOn = IsOn();
-            if (OnEffect != null)
-            {
-                OnEffect.SetActive(isOn);
-            }
-            if (OffEffect != null)
-            {
-                OffEffect.SetActive(!isOn);
-            }
         }
 
         private void Toggled(bool isOn)
@@ -60,11 +44,6 @@ namespace Midelio
             PlayerPrefs.SetInt(PreferenceKey, isOn ? 1 : 0);
             PlayerPrefs.Save();
             ValueChanged();
-        }
-
-        private bool IsOn()
-        {
-            return PlayerPrefs.GetInt(PreferenceKey, 1) == 1;
         }
     }
 }
