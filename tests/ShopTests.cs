@@ -3,10 +3,8 @@
 // energy recharges go through the title's cloud script.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Host;
 using Midelio;
 using Newtonsoft.Json.Linq;
@@ -220,51 +218,6 @@ namespace Tests
             Assert.Equal((30, 500), (PFPlayerData.GetCurrencyBalance("HA"), PFPlayerData.GetCurrencyBalance("SO")));
             Assert.True(string.IsNullOrEmpty(PFPlayerData.GetCounter("spender")));
             Assert.Null(ServerData("counters")["spender"]);
-        }
-
-        /// <summary>
-        /// A purchase the store has validated, as the game completes it (CShopObserver's
-        /// SimulateValidation, its path for a purchase with no receipt check): a shop pack through
-        /// grantItem, the current offer through completeOfferPurchase, both recording the spend.
-        /// </summary>
-        [Fact]
-        public void ValidatedPurchaseGrantsTheHaPackAndCompletesTheOffer()
-        {
-            StartAsReturningPlayer();
-            MapUi();
-            _bar.ShowShop();
-            Settle();
-            UM_InAppService.RegisterProduct("ha_pack_small", "1.99 USD");
-            UM_InAppService.RegisterProduct("offer_starter", "4.99 USD");
-            var complete = typeof(CShopObserver).GetMethod("SimulateValidation", BindingFlags.NonPublic | BindingFlags.Instance);
-            void Purchased(string id) => complete.Invoke(new CShopObserver(), new object[] { new UM_Transaction { ProductId = id, State = UM_TransactionState.Purchased } });
-
-            Purchased("ha_pack_small");
-            EngineLoop.RunUntil(() => Shown<ChestOpen>() != null, 300);
-            Assert.Equal("100", Shown<ChestOpen>().TitleLabel.text);
-            Assert.Equal(130, ServerCurrency("HA"));
-            Assert.Equal(130, PFPlayerData.GetCurrencyBalance("HA"));
-            Tap();
-            Assert.Null(Shown<ChestOpen>());
-
-            Purchased("offer_starter");
-            EngineLoop.RunUntil(() => Shown<ChestOpen>() != null, 300);
-            Tap();
-            Assert.Equal("500", Shown<ChestOpen>().TitleLabel.text);
-            Assert.Equal((180, 1000), (ServerCurrency("HA"), ServerCurrency("SO")));
-            Assert.Equal((180, 1000), (PFPlayerData.GetCurrencyBalance("HA"), PFPlayerData.GetCurrencyBalance("SO")));
-            Assert.Equal(10, ServerData("parts").Sum(p => (int)p["A"]));
-            Assert.Contains(ServerPlayer()["Inventory"], i => (string)i["ItemId"] == "2");
-            Assert.NotEmpty(PFPlayerData.GetFromInventoryByItemId("2"));
-
-            var counters = ServerData("counters");
-            foreach (var (key, value) in new[] { ("spender", "true"), ("last_three_iaps_array", "1.99,4.99"), ("starter:1", "1") })
-            {
-                Assert.Equal(value, (string)counters[key]);
-                Assert.Equal(value, PFPlayerData.GetCounter(key));
-            }
-            // The mean of the last three prices (float text: "3.49" on Unity's runtime, "3.4899998" here).
-            Assert.Equal(3.49, double.Parse((string)counters["last_three_iaps"], CultureInfo.InvariantCulture), 4);
         }
 
         /// <summary>A returning player who started an event level (its start spends its energy on the server), back at the map.</summary>

@@ -20,7 +20,6 @@ namespace UnityEngine
         public static float realtimeSinceStartup => unscaledTime;
         public static float deltaTime => EngineLoop.FrameTime * s_TimeScale;
         public static float unscaledDeltaTime => EngineLoop.FrameTime;
-        public static int frameCount => EngineLoop.FrameCount;
 
         public static float timeScale
         {
@@ -45,7 +44,6 @@ namespace UnityEngine
     public enum LogType
     {
         Error,
-        Assert,
         Warning,
         Log,
         Exception
@@ -60,11 +58,6 @@ namespace UnityEngine
             Write(LogType.Log, message);
         }
 
-        public static void Log(object message, Object context)
-        {
-            Write(LogType.Log, message);
-        }
-
         public static void LogFormat(string format, params object[] args)
         {
             Write(LogType.Log, string.Format(format, args));
@@ -75,17 +68,7 @@ namespace UnityEngine
             Write(LogType.Warning, message);
         }
 
-        public static void LogWarning(object message, Object context)
-        {
-            Write(LogType.Warning, message);
-        }
-
         public static void LogError(object message)
-        {
-            Write(LogType.Error, message);
-        }
-
-        public static void LogError(object message, Object context)
         {
             Write(LogType.Error, message);
         }
@@ -224,29 +207,17 @@ namespace UnityEngine
         }
     }
 
+    /// <summary>The game's art is not shipped here: nothing is found under any path.</summary>
     public static class Resources
     {
-        private static readonly Dictionary<string, Object> s_Assets = new Dictionary<string, Object>();
-
-        /// <summary>Registers what Resources.Load serves under a path (art is not shipped here).</summary>
-        public static void Register(string path, Object asset)
-        {
-            s_Assets[path] = asset;
-        }
-
         public static Object Load(string path)
         {
-            return s_Assets.TryGetValue(path, out var asset) ? asset : null;
-        }
-
-        public static T Load<T>(string path) where T : Object
-        {
-            return Load(path) as T;
+            return null;
         }
 
         public static T[] LoadAll<T>(string path) where T : Object
         {
-            return s_Assets.Where(p => p.Key == path || p.Key.StartsWith(path.TrimEnd('/') + "/")).Select(p => p.Value).OfType<T>().ToArray();
+            return new T[0];
         }
 
         public static T[] FindObjectsOfTypeAll<T>() where T : Object
@@ -268,19 +239,9 @@ namespace UnityEngine
             return obj == null ? "" : JsonConvert.SerializeObject(obj, s_Settings);
         }
 
-        public static string ToJson(object obj, bool prettyPrint)
-        {
-            return obj == null ? "" : JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, s_Settings);
-        }
-
         public static T FromJson<T>(string json)
         {
             return string.IsNullOrEmpty(json) ? default(T) : JsonConvert.DeserializeObject<T>(json, s_Settings);
-        }
-
-        public static object FromJson(string json, Type type)
-        {
-            return string.IsNullOrEmpty(json) ? null : JsonConvert.DeserializeObject(json, type, s_Settings);
         }
 
         /// <summary>Public fields and [SerializeField] private ones, never properties: what Unity serializes.</summary>
@@ -349,10 +310,6 @@ namespace UnityEngine
         public SpaceAttribute()
         {
         }
-
-        public SpaceAttribute(float height)
-        {
-        }
     }
 
     public sealed class RangeAttribute : PropertyAttribute
@@ -378,7 +335,6 @@ namespace UnityEngine
     {
         internal readonly Type m_Type0;
         internal readonly Type m_Type1;
-        internal readonly Type m_Type2;
 
         public RequireComponent(Type requiredComponent)
         {
@@ -389,13 +345,6 @@ namespace UnityEngine
         {
             m_Type0 = requiredComponent;
             m_Type1 = requiredComponent2;
-        }
-
-        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3)
-        {
-            m_Type0 = requiredComponent;
-            m_Type1 = requiredComponent2;
-            m_Type2 = requiredComponent3;
         }
     }
 }

@@ -185,6 +185,7 @@ namespace UnityEngine
                 s_Background.Remove(tick);
             }
             foreach (var mb in LiveBehaviours()) if (mb.isActiveAndEnabled) mb.SendMessageToSelf("LateUpdate");
+            foreach (var mb in LiveBehaviours()) mb.RunCoroutines(true);
             FlushDestroyQueue();
             SceneManagement.SceneManager.LoadPending();
             FrameCount++;

@@ -92,7 +92,7 @@ namespace UnityEngine
             if (typeof(Transform).IsAssignableFrom(componentType) && transform != null) return transform;
             foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                foreach (var needed in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
+                foreach (var needed in new[] { req.m_Type0, req.m_Type1 })
                 {
                     if (needed != null && GetComponent(needed) == null) AddComponentRaw(needed);
                 }
@@ -196,11 +196,6 @@ namespace UnityEngine
                 return null;
             }
             return EngineLoop.AllObjects.FirstOrDefault(g => g.name == name && g.activeInHierarchy);
-        }
-
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            return EngineLoop.AllObjects.FirstOrDefault(g => g.tag == tag && g.activeInHierarchy);
         }
 
         internal override void DestroyNow()

@@ -68,16 +68,6 @@ namespace UnityEngine
             m_Coroutines.Remove(routine);
         }
 
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (var co in m_Coroutines.Where(c => c.Root == routine).ToList()) StopCoroutine(co);
-        }
-
-        public void StopCoroutine(string methodName)
-        {
-            foreach (var co in m_Coroutines.Where(c => c.MethodName == methodName).ToList()) StopCoroutine(co);
-        }
-
         public void StopAllCoroutines()
         {
             foreach (var co in m_Coroutines.ToList()) StopCoroutine(co);
@@ -85,12 +75,7 @@ namespace UnityEngine
 
         public void Invoke(string methodName, float time)
         {
-            m_Invokes.Add(new InvokeTimer { Method = methodName, Due = Time.time + time, Repeat = -1f });
-        }
-
-        public void InvokeRepeating(string methodName, float time, float repeatRate)
-        {
-            m_Invokes.Add(new InvokeTimer { Method = methodName, Due = Time.time + time, Repeat = repeatRate });
+            m_Invokes.Add(new InvokeTimer { Method = methodName, Due = Time.time + time });
         }
 
         public void CancelInvoke()
@@ -105,19 +90,23 @@ namespace UnityEngine
 
         internal bool HasPendingWork => m_Coroutines.Count > 0 || m_Invokes.Count > 0;
 
-        internal void RunCoroutinesAndInvokes()
+        internal void RunCoroutines(bool endOfFrame)
         {
             foreach (var co in m_Coroutines.ToList())
             {
                 if (Destroyed) return;
-                if (!co.Done && co.IsDue()) co.Advance();
+                if (!co.Done && co.IsDue(endOfFrame)) co.Advance();
                 if (co.Done) m_Coroutines.Remove(co);
             }
+        }
+
+        internal void RunCoroutinesAndInvokes()
+        {
+            RunCoroutines(false);
             foreach (var timer in m_Invokes.ToList())
             {
                 if (Destroyed || !m_Invokes.Contains(timer) || Time.time + 1e-5f < timer.Due) continue;
-                if (timer.Repeat > 0f) timer.Due += timer.Repeat;
-                else m_Invokes.Remove(timer);
+                m_Invokes.Remove(timer);
                 SendMessageToSelf(timer.Method);
             }
         }
@@ -132,7 +121,6 @@ namespace UnityEngine
         {
             public string Method;
             public float Due;
-            public float Repeat;
         }
     }
 
@@ -149,22 +137,19 @@ namespace UnityEngine
         private float m_WaitStart;
         private int m_LastFrame = -1;
 
-        internal readonly IEnumerator Root;
-        internal readonly string MethodName;
         internal bool Done;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             m_Owner = owner;
-            Root = routine;
-            MethodName = routine?.GetType().Name.Split('>')[0].TrimStart('<');
             if (routine != null) m_Stack.Push(routine);
             else Done = true;
         }
 
-        internal bool IsDue()
+        internal bool IsDue(bool endOfFrame)
         {
-            if (m_LastFrame == EngineLoop.FrameCount) return false;
+            if (m_Wait is WaitForEndOfFrame) return endOfFrame;
+            if (endOfFrame || m_LastFrame == EngineLoop.FrameCount) return false;
             switch (m_Wait)
             {
                 case null:
@@ -266,30 +251,6 @@ namespace UnityEngine
                 return false;
             }
         }
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        private readonly Func<bool> m_Predicate;
-
-        public WaitUntil(Func<bool> predicate)
-        {
-            m_Predicate = predicate;
-        }
-
-        public override bool keepWaiting => !m_Predicate();
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> m_Predicate;
-
-        public WaitWhile(Func<bool> predicate)
-        {
-            m_Predicate = predicate;
-        }
-
-        public override bool keepWaiting => m_Predicate();
     }
 
     public class AsyncOperation : YieldInstruction

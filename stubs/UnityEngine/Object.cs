@@ -146,26 +146,6 @@ namespace UnityEngine
             return (T)Clone(original, null, true, position, rotation);
         }
 
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            return (T)Clone(original, parent, true, position, rotation);
-        }
-
-        public static Object Instantiate(Object original)
-        {
-            return Clone(original, null, false, null, null);
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            return Clone(original, null, true, position, rotation);
-        }
-
-        public static Object Instantiate(Object original, Transform parent)
-        {
-            return Clone(original, parent, false, null, null);
-        }
-
         private static Object Clone(Object original, Transform parent, bool worldSpace, Vector3? position, Quaternion? rotation)
         {
             if (!original) throw new ArgumentException("The Object you want to instantiate is null.");
@@ -258,9 +238,12 @@ namespace UnityEngine
             for (var type = source.GetType(); type != null && type != typeof(object); type = type.BaseType)
             {
                 if (s_EngineBases.Contains(type)) continue;
+                var engineType = type.Assembly == typeof(Object).Assembly;
                 foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (f.IsInitOnly && f.FieldType.IsValueType) continue;
+                    if (f.IsInitOnly && (f.FieldType.IsValueType || !engineType)) continue;
+                    // Of the game's scripts, as Unity does, only what it serializes: public or [SerializeField] fields.
+                    if (!engineType && (f.IsNotSerialized || !f.IsPublic && !f.IsDefined(typeof(SerializeField)))) continue;
                     f.SetValue(target, CopyValue(f.GetValue(source), map));
                 }
             }

@@ -149,11 +149,6 @@ namespace UnityEngine
             return t;
         }
 
-        public Transform FindChild(string n)
-        {
-            return Find(n);
-        }
-
         public void LookAt(Transform target)
         {
             LookAt(target.position);
