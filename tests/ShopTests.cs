@@ -182,27 +182,36 @@ namespace Tests
         }
 
         [Fact]
-        public void StorePurchaseGrantsNothingWhenUnpaidOrWhenTheReceiptIsRefused()
+        public void StorePurchaseGrantsNothingUnpaidAndGrantsThePackAndTheOfferOncePaid()
         {
             StartAsReturningPlayer();
             MapUi();
             _bar.ShowShop();
             Settle();
             var store = UM_InAppService.Client;
+            var pack = Shown<VShop>().ContentParent.GetComponentInChildren<VShopItem>();
 
             // The store answers unpaid: the game hides its spinner and finishes the failed transaction.
-            Shown<VShop>().ContentParent.GetComponentInChildren<VShopItem>().ButtonBuy();
+            pack.ButtonBuy();
             Assert.True(SpinnerShown);
             Settle();
             var failed = store.Transactions.Last();
             Assert.Equal(("ha_pack_small", UM_TransactionState.Failed, true), (failed.ProductId, failed.State, failed.Finished));
             Assert.False(SpinnerShown);
+            Assert.Equal(30, ServerCurrency("HA"));
 
-            // Paid (tests only), the game validates the receipt with PlayFab, which refuses it.
+            // Paid (tests only): PlayFab validates the store's receipt and gives the pack; the current
+            // offer is completed through completeOfferPurchase, both recording the spend.
+            UM_InAppService.RegisterProduct("ha_pack_small", "$1.99");
             UM_InAppService.RegisterProduct("offer_starter", "$4.99");
             UM_InAppService.TestPaidForTests = true;
             try
             {
+                pack.ButtonBuy();
+                Settle();
+                Assert.Equal((130, 130), (ServerCurrency("HA"), PFPlayerData.GetCurrencyBalance("HA")));
+                Tap();
+
                 Shown<VOfferShopBanner>().Buy();
                 Settle();
             }
@@ -210,14 +219,16 @@ namespace Tests
             {
                 UM_InAppService.TestPaidForTests = false;
             }
-            var refused = store.Transactions.Last();
-            Assert.Equal(("offer_starter", UM_TransactionState.Purchased, true), (refused.ProductId, refused.State, refused.Finished));
+            var bought = store.Transactions.Last();
+            Assert.Equal(("offer_starter", UM_TransactionState.Purchased, true), (bought.ProductId, bought.State, bought.Finished));
             Assert.False(SpinnerShown);
-            Assert.Null(Shown<ChestOpen>());
-            Assert.Equal((30, 500), (ServerCurrency("HA"), ServerCurrency("SO")));
-            Assert.Equal((30, 500), (PFPlayerData.GetCurrencyBalance("HA"), PFPlayerData.GetCurrencyBalance("SO")));
-            Assert.True(string.IsNullOrEmpty(PFPlayerData.GetCounter("spender")));
-            Assert.Null(ServerData("counters")["spender"]);
+            Assert.NotNull(Shown<ChestOpen>());
+            Assert.Equal((180, 1000), (ServerCurrency("HA"), ServerCurrency("SO")));
+            Assert.Equal((180, 1000), (PFPlayerData.GetCurrencyBalance("HA"), PFPlayerData.GetCurrencyBalance("SO")));
+            Assert.Equal(10, ServerData("parts").Sum(p => (int)p["A"]));
+            Assert.NotEmpty(PFPlayerData.GetFromInventoryByItemId("2"));
+            Assert.Equal("true", (string)ServerData("counters")["spender"]);
+            Assert.Equal("1.99,4.99", PFPlayerData.GetCounter("last_three_iaps_array"));
         }
 
         /// <summary>A returning player who started an event level (its start spends its energy on the server), back at the map.</summary>

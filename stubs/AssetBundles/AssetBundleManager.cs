@@ -111,12 +111,6 @@ namespace AssetBundles
         private static readonly Dictionary<string, LoadedAssetBundle> s_Loaded = new Dictionary<string, LoadedAssetBundle>();
         private static readonly Dictionary<string, HashSet<string>> s_BundlesById = new Dictionary<string, HashSet<string>>();
 
-        /// <summary>Where bundles would be downloaded from (never contacted).</summary>
-        public static string BaseDownloadingURL { get; private set; }
-
-        /// <summary>Progress reported per loading id: 0 when started, 1 once finished.</summary>
-        public static readonly Dictionary<string, float> Downloads = new Dictionary<string, float>();
-
         /// <summary>
         /// For the host and tests: the asset served for bundle (e.g. "ui/gameplay") and name (e.g.
         /// "WhiteOverlay"; an extension such as ".prefab" is ignored). Prefabs should come from
@@ -135,12 +129,11 @@ namespace AssetBundles
         {
             s_Loaded.Clear();
             s_BundlesById.Clear();
-            Downloads.Clear();
         }
 
+        /// <summary>Where bundles would be downloaded from: never contacted.</summary>
         public static void SetSourceAssetBundleURL(string url)
         {
-            BaseDownloadingURL = url;
         }
 
         /// <summary>Reads the bundle manifest: done on the next frame.</summary>
@@ -179,17 +172,14 @@ namespace AssetBundles
 
         public static void BundleStartedDownloading(string id)
         {
-            Downloads[id] = 0f;
         }
 
         public static void BundleProgress(string id, float progress)
         {
-            Downloads[id] = progress;
         }
 
         public static void BundleFinishedDownloading(string id)
         {
-            Downloads[id] = 1f;
         }
 
         public static LoadedAssetBundle GetLoadedAssetBundle(string assetBundleName, out string error)

@@ -1,5 +1,5 @@
 // Stand-in for the Branch deep-link SDK for Unity (Branch, BranchUniversalObject,
-// BranchLinkProperties): sessions are recorded and no deep link is ever created or opened, so a
+// BranchLinkProperties): no deep link is ever created or opened, so a
 // session starts as for an app opened without a link.
 using System.Collections.Generic;
 using Newtonsoft.Json;
@@ -9,13 +9,9 @@ public delegate void BranchCallbackWithBranchUniversalObject(BranchUniversalObje
 
 public class Branch : MonoBehaviour
 {
-    /// <summary>How many sessions were started.</summary>
-    public static int SessionsStarted { get; private set; }
-
     /// <summary>Answers on the next frame with an empty object and link (no link opened the app).</summary>
     public static void initSession(BranchCallbackWithBranchUniversalObject callback)
     {
-        SessionsStarted++;
         EngineLoop.Post(() => callback(new BranchUniversalObject(), new BranchLinkProperties(), null));
     }
 }

@@ -1,16 +1,12 @@
 // Stand-ins for bought visual effects that src drives: FORGE3D's lightning beam (F3DLightning),
 // 2DxFX's disintegration shader driver (_2dxFX_DesintegrationFX) and Sprite Blend Mode FX
-// (BlendModeShader2D.SpriteBlendModeFX). They hold the values the code sets; nothing is drawn.
+// (BlendModeShader2D.SpriteBlendModeFX). They hold the values the code reads; nothing is drawn.
 using UnityEngine;
 
 public class F3DLightning : MonoBehaviour
 {
-    /// <summary>The beam's length, as the last SetDistance gave it.</summary>
-    public float Distance;
-
     public void SetDistance(float distance)
     {
-        Distance = distance;
     }
 }
 
@@ -27,9 +23,7 @@ namespace BlendModeShader2D
     {
         public enum BlendMode
         {
-            Normal, Darken, Multiply, ColorBurn, LinearBurn, DarkerColor, Lighten, Screen, ColorDodge,
-            LinearDodge, LighterColor, Overlay, SoftLight, HardLight, VividLight, LinearLight, PinLight,
-            HardMix, Difference, Exclusion, Subtract, Divide, Hue, Saturation, Color, Luminosity
+            Normal
         }
 
         public BlendMode blendMode;

@@ -1,5 +1,5 @@
-// Stand-in for Fabric Crashlytics (Fabric.Crashlytics.Crashlytics): keeps the log lines and the user
-// name that a crash report would carry; nothing is sent.
+// Stand-in for Fabric Crashlytics (Fabric.Crashlytics.Crashlytics): keeps the log lines that a crash
+// report would carry; nothing is sent.
 using System.Collections.Generic;
 
 namespace Fabric.Crashlytics
@@ -8,8 +8,6 @@ namespace Fabric.Crashlytics
     {
         public static readonly List<string> Logs = new List<string>();
 
-        public static string UserName { get; private set; }
-
         public static void Log(string message)
         {
             Logs.Add(message);
@@ -17,7 +15,6 @@ namespace Fabric.Crashlytics
 
         public static void SetUserName(string name)
         {
-            UserName = name;
         }
     }
 }

@@ -56,7 +56,6 @@ namespace BeardedManStudios.Network
     {
         public enum TransportationProtocolType
         {
-            TCP,
             UDP
         }
 
@@ -69,7 +68,7 @@ namespace BeardedManStudios.Network
             get
             {
                 foreach (var socket in Sockets.Values) return socket;
-                return s_Local ?? (s_Local = new NetWorker(true, "127.0.0.1", 0));
+                return s_Local ?? (s_Local = new NetWorker(true, "local", 0));
             }
         }
 
@@ -141,7 +140,7 @@ namespace BeardedManStudios.Network
                     Debug.LogException(e);
                 }
                 return true;
-            });
+            }, true);
         }
 
         /// <summary>Only the server may hand an object to another player.</summary>

@@ -8,14 +8,12 @@ namespace GameAnalyticsSDK
 {
     public enum GAResourceFlowType
     {
-        Undefined = 0,
         Source = 1,
         Sink = 2
     }
 
     public enum GAProgressionStatus
     {
-        Undefined = 0,
         Start = 1,
         Complete = 2,
         Fail = 3
@@ -23,20 +21,15 @@ namespace GameAnalyticsSDK
 
     public static class GameAnalytics
     {
-        public static bool Initialized { get; private set; }
-        public static string CustomId { get; private set; }
-
         /// <summary>Every event recorded, oldest first.</summary>
         public static readonly List<string> Events = new List<string>();
 
         public static void Initialize()
         {
-            Initialized = true;
         }
 
         public static void SetCustomId(string customId)
         {
-            CustomId = customId;
         }
 
         public static void NewDesignEvent(string eventName, float eventValue)

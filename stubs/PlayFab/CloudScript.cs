@@ -317,8 +317,8 @@ namespace PlayFab.Internal
             return new JsonObject { { "status", true }, { "Data", string.Empty } };
         }
 
-        /// <summary>A shop item: one carrying a Reward (MShopItem) grants its currencies; any other item goes to the inventory.</summary>
-        private static object GrantItem(PlayerState player, JObject args)
+        /// <summary>A shop item: one carrying a Reward (MShopItem) grants its currencies and answers them as giveReward does; any other item goes to the inventory.</summary>
+        internal static object GrantItem(PlayerState player, JObject args)
         {
             var version = Arg<string>(args, "CatalogVersion");
             var itemId = Arg<string>(args, "ItemId");
@@ -330,6 +330,7 @@ namespace PlayFab.Internal
                 var result = NewReward();
                 GiveCurrency(player, result, "HA", (int?)reward["HA"] ?? 0);
                 GiveCurrency(player, result, "SO", (int?)reward["SO"] ?? 0);
+                return result;
             }
             else
             {

@@ -19,19 +19,8 @@ namespace PlayFab
 
     public class PlayFabError
     {
-        public int HttpCode;
-        public PlayFabErrorCode Error;
         public string ErrorMessage;
         public Dictionary<string, List<string>> ErrorDetails;
-
-        public string GenerateErrorReport()
-        {
-            var report = ErrorMessage ?? string.Empty;
-            if (ErrorDetails != null)
-                foreach (var pair in ErrorDetails)
-                    report += "\n" + pair.Key + ": " + string.Join(", ", pair.Value);
-            return report;
-        }
     }
 }
 
@@ -44,14 +33,13 @@ namespace PlayFab.SharedModels
     public class PlayFabResultCommon
     {
         public PlayFabRequestCommon Request;
-        public object CustomData;
     }
 }
 
 namespace PlayFab.GroupsModels
 {
     /// <summary>Only so that `using PlayFab.GroupsModels;` resolves (GameController imports it).</summary>
-    public class EntityKey
+    internal static class GroupsNamespace
     {
     }
 }
@@ -59,7 +47,7 @@ namespace PlayFab.GroupsModels
 namespace PlayFab.DataModels
 {
     /// <summary>Only so that `using PlayFab.DataModels;` resolves (GameController imports it).</summary>
-    public class EntityKey
+    internal static class DataNamespace
     {
     }
 }
@@ -104,7 +92,6 @@ namespace PlayFab.ClientModels
     public class UserDataRecord
     {
         public string Value;
-        public DateTime LastUpdated;
         public UserDataPermission? Permission;
     }
 

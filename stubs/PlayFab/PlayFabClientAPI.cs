@@ -17,7 +17,7 @@ namespace PlayFab
     {
         /// <summary>Runs the work, saves what changed, and posts the answer to the next frame.</summary>
         private static void Call<TResult>(PlayFabRequestCommon request, Action<TResult> resultCallback, Action<PlayFabError> errorCallback,
-            object customData, bool changes, Func<TResult> work) where TResult : PlayFabResultCommon
+            bool changes, Func<TResult> work) where TResult : PlayFabResultCommon
         {
             TResult result = null;
             PlayFabError error = null;
@@ -25,7 +25,6 @@ namespace PlayFab
             {
                 result = work();
                 result.Request = request;
-                result.CustomData = customData;
                 if (changes) PlayFabServer.Save();
             }
             catch (PlayFabException e)
@@ -33,8 +32,6 @@ namespace PlayFab
                 PlayFabServer.Discard();
                 error = new PlayFabError
                 {
-                    HttpCode = e.Code == PlayFabErrorCode.NotAuthenticated ? 401 : 400,
-                    Error = e.Code,
                     ErrorMessage = e.Message
                 };
             }
@@ -53,14 +50,14 @@ namespace PlayFab
         public static void LoginWithAndroidDeviceID(LoginWithAndroidDeviceIDRequest request, Action<LoginResult> resultCallback,
             Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
         {
-            Call(request, resultCallback, errorCallback, customData, true,
+            Call(request, resultCallback, errorCallback, true,
                 () => PlayFabServer.LoginWithDevice(request.AndroidDeviceId, request.CreateAccount == true));
         }
 
         public static void GetAccountInfo(GetAccountInfoRequest request, Action<GetAccountInfoResult> resultCallback,
             Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
         {
-            Call(request, resultCallback, errorCallback, customData, false, () =>
+            Call(request, resultCallback, errorCallback, false, () =>
             {
                 var player = PlayFabServer.Player;
                 return new GetAccountInfoResult
@@ -78,7 +75,7 @@ namespace PlayFab
         public static void UpdateUserTitleDisplayName(UpdateUserTitleDisplayNameRequest request, Action<UpdateUserTitleDisplayNameResult> resultCallback,
             Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
         {
-            Call(request, resultCallback, errorCallback, customData, true, () =>
+            Call(request, resultCallback, errorCallback, true, () =>
             {
                 var player = PlayFabServer.Player;
                 var name = request.DisplayName?.Trim();
@@ -94,7 +91,7 @@ namespace PlayFab
         public static void GetTitleData(GetTitleDataRequest request, Action<GetTitleDataResult> resultCallback,
             Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
         {
-            Call(request, resultCallback, errorCallback, customData, false, () =>
+            Call(request, resultCallback, errorCallback, false, () =>
             {
                 var player = PlayFabServer.Player;
                 return new GetTitleDataResult { Data = new Dictionary<string, string>(PlayFabServer.TitleData) };
@@ -104,7 +101,7 @@ namespace PlayFab
         public static void GetCatalogItems(GetCatalogItemsRequest request, Action<GetCatalogItemsResult> resultCallback,
             Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
         {
-            Call(request, resultCallback, errorCallback, customData, false, () =>
+            Call(request, resultCallback, errorCallback, false, () =>
             {
                 var player = PlayFabServer.Player;
                 return new GetCatalogItemsResult { Catalog = PlayFabServer.Copy(PlayFabServer.Catalog(request.CatalogVersion)) };
@@ -114,7 +111,7 @@ namespace PlayFab
         public static void GetUserData(GetUserDataRequest request, Action<GetUserDataResult> resultCallback,
             Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
         {
-            Call(request, resultCallback, errorCallback, customData, false, () =>
+            Call(request, resultCallback, errorCallback, false, () =>
             {
                 var player = PlayFabServer.Player;
                 if (!string.IsNullOrEmpty(request.PlayFabId) && request.PlayFabId != player.PlayFabId)
@@ -134,7 +131,7 @@ namespace PlayFab
         public static void UpdateUserData(UpdateUserDataRequest request, Action<UpdateUserDataResult> resultCallback,
             Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
         {
-            Call(request, resultCallback, errorCallback, customData, true, () =>
+            Call(request, resultCallback, errorCallback, true, () =>
             {
                 var player = PlayFabServer.Player;
                 if (request.Data != null)
@@ -147,7 +144,7 @@ namespace PlayFab
         public static void GetUserInventory(GetUserInventoryRequest request, Action<GetUserInventoryResult> resultCallback,
             Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
         {
-            Call(request, resultCallback, errorCallback, customData, true, () =>
+            Call(request, resultCallback, errorCallback, true, () =>
             {
                 var player = PlayFabServer.Player;
                 PlayFabServer.Recharge(player);
@@ -163,14 +160,14 @@ namespace PlayFab
         public static void AddUserVirtualCurrency(AddUserVirtualCurrencyRequest request, Action<ModifyUserVirtualCurrencyResult> resultCallback,
             Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
         {
-            Call(request, resultCallback, errorCallback, customData, true,
+            Call(request, resultCallback, errorCallback, true,
                 () => ModifyCurrency(request.VirtualCurrency, request.Amount));
         }
 
         public static void SubtractUserVirtualCurrency(SubtractUserVirtualCurrencyRequest request, Action<ModifyUserVirtualCurrencyResult> resultCallback,
             Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
         {
-            Call(request, resultCallback, errorCallback, customData, true,
+            Call(request, resultCallback, errorCallback, true,
                 () => ModifyCurrency(request.VirtualCurrency, -request.Amount));
         }
 
@@ -185,7 +182,7 @@ namespace PlayFab
         public static void GetLeaderboard(GetLeaderboardRequest request, Action<GetLeaderboardResult> resultCallback,
             Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
         {
-            Call(request, resultCallback, errorCallback, customData, false, () =>
+            Call(request, resultCallback, errorCallback, false, () =>
             {
                 var player = PlayFabServer.Player;
                 if (string.IsNullOrEmpty(request.StatisticName))
@@ -208,7 +205,7 @@ namespace PlayFab
         public static void GetPlayerSegments(GetPlayerSegmentsRequest request, Action<GetPlayerSegmentsResult> resultCallback,
             Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
         {
-            Call(request, resultCallback, errorCallback, customData, false, () =>
+            Call(request, resultCallback, errorCallback, false, () =>
             {
                 var player = PlayFabServer.Player;
                 var segments = new List<GetSegmentResult> { new GetSegmentResult { Name = "All" } };
@@ -224,7 +221,7 @@ namespace PlayFab
         public static void GetContentDownloadUrl(GetContentDownloadUrlRequest request, Action<GetContentDownloadUrlResult> resultCallback,
             Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
         {
-            Call(request, resultCallback, errorCallback, customData, false, () =>
+            Call(request, resultCallback, errorCallback, false, () =>
             {
                 var player = PlayFabServer.Player;
                 if (string.IsNullOrEmpty(request.Key))
@@ -235,21 +232,28 @@ namespace PlayFab
             });
         }
 
-        /// <summary>Google Play billing is not available here: no receipt is ever paid, so validation is refused.</summary>
+        /// <summary>
+        /// A receipt is valid only if the store recorded it as a paid purchase (which the store stand-in
+        /// never does unless a test set it to paid); the purchased Shop item is then given to the player.
+        /// </summary>
         public static void ValidateGooglePlayPurchase(ValidateGooglePlayPurchaseRequest request, Action<ValidateGooglePlayPurchaseResult> resultCallback,
             Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
         {
-            Call<ValidateGooglePlayPurchaseResult>(request, resultCallback, errorCallback, customData, false, () =>
+            Call(request, resultCallback, errorCallback, true, () =>
             {
                 var player = PlayFabServer.Player;
-                throw new PlayFabException(PlayFabErrorCode.InvalidReceipt, "Invalid receipt: the purchase was not paid");
+                if (!SA.Android.Vending.Billing.AN_Billing.Inventory.IsPaid(request.ReceiptJson, request.Signature))
+                    throw new PlayFabException(PlayFabErrorCode.InvalidReceipt, "Invalid receipt: the purchase was not paid");
+                var productId = (string)Newtonsoft.Json.Linq.JObject.Parse(request.ReceiptJson)["productId"];
+                CloudScript.GrantItem(player, new Newtonsoft.Json.Linq.JObject { ["CatalogVersion"] = "Shop", ["ItemId"] = productId });
+                return new ValidateGooglePlayPurchaseResult();
             });
         }
 
         public static void ExecuteCloudScript(ExecuteCloudScriptRequest request, Action<ExecuteCloudScriptResult> resultCallback,
             Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null)
         {
-            Call(request, resultCallback, errorCallback, customData, true,
+            Call(request, resultCallback, errorCallback, true,
                 () => CloudScript.Execute(PlayFabServer.Player, request.FunctionName, request.FunctionParameter));
         }
     }

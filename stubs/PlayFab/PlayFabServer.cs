@@ -49,7 +49,7 @@ namespace PlayFab.Internal
     {
         private static ServerState s_State;
         private static string s_LoggedIn;
-        private static readonly Random s_Random = new Random();
+        private static Random s_Random = new Random(0);
 
         /// <summary>Tests may move the server's clock forward (chest timers, energy recharge).</summary>
         public static TimeSpan ClockOffset = TimeSpan.Zero;
@@ -62,6 +62,7 @@ namespace PlayFab.Internal
             s_State = null;
             s_LoggedIn = null;
             ClockOffset = TimeSpan.Zero;
+            s_Random = new Random(0);
         }
 
         public static string DataFolder
@@ -263,7 +264,6 @@ namespace PlayFab.Internal
             if (!player.Data.TryGetValue(key, out var record))
                 player.Data[key] = record = new UserDataRecord { Permission = UserDataPermission.Private };
             record.Value = value;
-            record.LastUpdated = Now;
         }
 
         // ---- title content --------------------------------------------------------------------

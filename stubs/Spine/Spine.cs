@@ -26,35 +26,19 @@ namespace Spine
 
     public class EventData
     {
-        public EventData(string name)
-        {
-            Name = name;
-        }
-
-        public string Name { get; private set; }
+        public string Name { get; }
     }
 
     /// <summary>An event keyed in an animation at Time seconds.</summary>
     public class Event
     {
-        public Event(float time, EventData data)
-        {
-            Time = time;
-            Data = data;
-        }
-
-        public float Time { get; private set; }
-        public EventData Data { get; private set; }
+        public float Time { get; }
+        public EventData Data { get; }
     }
 
     public class SlotData
     {
-        public SlotData(string name)
-        {
-            Name = name;
-        }
-
-        public string Name { get; private set; }
+        public string Name { get; }
     }
 
     public class Skin

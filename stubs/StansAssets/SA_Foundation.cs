@@ -22,16 +22,6 @@ namespace SA.Foundation.Templates
     {
         public SA_Error Error { get; }
         public bool IsSucceeded => Error == null;
-        public bool IsFailed => Error != null;
-
-        public SA_Result()
-        {
-        }
-
-        public SA_Result(SA_Error error)
-        {
-            Error = error;
-        }
     }
 }
 
@@ -44,11 +34,6 @@ namespace SA.Foundation.Events
         public void AddListener(Action<T> listener)
         {
             m_Listeners.Add(listener);
-        }
-
-        public void Invoke(T value)
-        {
-            foreach (var listener in m_Listeners.ToArray()) listener(value);
         }
     }
 }

@@ -29,7 +29,6 @@ namespace SA.CrossPlatform.InApp
         string ProductId { get; }
         UM_TransactionState State { get; }
         DateTime Timestamp { get; }
-        SA_Error Error { get; }
     }
 
     public interface UM_iTransactionObserver
@@ -50,7 +49,6 @@ namespace SA.CrossPlatform.InApp
         public string ProductId { get; set; }
         public UM_TransactionState State { get; set; }
         public DateTime Timestamp { get; set; }
-        public SA_Error Error { get; set; }
         /// <summary>Set once the game calls FinishTransaction for it.</summary>
         public bool Finished { get; set; }
     }
@@ -85,15 +83,9 @@ namespace SA.CrossPlatform.InApp
         /// <summary>Every transaction the store produced, oldest first.</summary>
         public readonly List<UM_Transaction> Transactions = new List<UM_Transaction>();
 
-        public bool IsConnected { get; private set; }
-
         public void Connect(Action<SA_Result> callback)
         {
-            EngineLoop.Post(() =>
-            {
-                IsConnected = true;
-                callback(new SA_Result());
-            });
+            EngineLoop.Post(() => callback(new SA_Result()));
         }
 
         public void SetTransactionObserver(UM_iTransactionObserver observer)
@@ -115,11 +107,8 @@ namespace SA.CrossPlatform.InApp
                 Timestamp = DateTime.UtcNow,
                 State = UM_TransactionState.Failed
             };
-            if (!UM_InAppService.TestPaidForTests)
-                transaction.Error = new SA_Error(1, "Payment not made: the store answers unpaid");
-            else if (!Products.ContainsKey(productId))
-                transaction.Error = new SA_Error(4, "Item unavailable: " + productId);
-            else
+            // Unpaid (the default), or a product the store doesn't sell: the transaction stays Failed.
+            if (UM_InAppService.TestPaidForTests && Products.ContainsKey(productId))
             {
                 transaction.State = UM_TransactionState.Purchased;
                 AN_Billing.Inventory.Add(transaction);
@@ -164,6 +153,12 @@ namespace SA.Android.Vending.Billing
                 OriginalJson = json,
                 Signature = Convert.ToBase64String(System.Security.Cryptography.SHA256.HashData(System.Text.Encoding.UTF8.GetBytes(json)))
             });
+        }
+
+        /// <summary>Whether this receipt is one the store recorded for a paid purchase.</summary>
+        internal bool IsPaid(string json, string signature)
+        {
+            return m_Purchases.Exists(p => p.OriginalJson == json && p.Signature == signature);
         }
 
         public AN_Purchase GetPurchaseByProductId(string productId)

@@ -11,7 +11,6 @@ namespace SA.CrossPlatform.Notifications
     public class UM_Notification
     {
         public string Title { get; private set; }
-        public string Body { get; private set; }
 
         public UM_Notification SetTitle(string title)
         {
@@ -21,7 +20,6 @@ namespace SA.CrossPlatform.Notifications
 
         public UM_Notification SetBody(string body)
         {
-            Body = body;
             return this;
         }
     }

@@ -1,6 +1,6 @@
 // Stand-in for TextMesh Pro (TMPro): text components (TextMeshProUGUI on canvases, TextMeshPro in the
-// world), the input field and the dropdown. They hold what the code sets; the input field's and the
-// dropdown's onValueChanged call their listeners when the text or value changes, as in Unity.
+// world), the input field and the dropdown. They hold what the code sets; the input field's
+// onValueChanged calls its listeners when the text changes, as in Unity.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -93,28 +93,7 @@ namespace TMPro
             }
         }
 
-        [Serializable]
-        public class DropdownEvent : UnityEvent<int>
-        {
-        }
-
-        private int m_Value;
-
         public List<OptionData> options { get; set; } = new List<OptionData>();
-        public DropdownEvent onValueChanged { get; set; } = new DropdownEvent();
-
-        /// <summary>The chosen option; choosing another (as the player does) calls onValueChanged.</summary>
-        public int value
-        {
-            get { return m_Value; }
-            set
-            {
-                value = Math.Max(0, Math.Min(value, options.Count - 1));
-                if (m_Value == value) return;
-                m_Value = value;
-                onValueChanged.Invoke(value);
-            }
-        }
 
         public void AddOptions(List<string> optionTexts)
         {
@@ -124,7 +103,6 @@ namespace TMPro
         public void ClearOptions()
         {
             options.Clear();
-            m_Value = 0;
         }
     }
 }

@@ -1,6 +1,6 @@
 // Stand-in for Unity's Camera and Screen. Cameras are orthographic: screen pixels map linearly onto
 // the view of height 2*orthographicSize around the camera, looking along its forward. Screen is a
-// fixed-size display (1080x1920 unless the host calls Screen.SetResolution). Each frame, scripts on
+// fixed-size display (1080x1920). Each frame, scripts on
 // an enabled camera's object get OnPostRender; nothing is drawn.
 using System.Linq;
 
@@ -12,12 +12,6 @@ namespace UnityEngine
         public static int height { get; private set; } = 1920;
         public static int sleepTimeout { get; set; } = -2;
         public static Rect safeArea => new Rect(0f, 0f, width, height);
-
-        public static void SetResolution(int width, int height, bool fullscreen)
-        {
-            Screen.width = width;
-            Screen.height = height;
-        }
     }
 
     public sealed class Camera : Behaviour

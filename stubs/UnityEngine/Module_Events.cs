@@ -20,10 +20,6 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction call) => m_Calls += call;
 
-        public void RemoveListener(UnityAction call) => m_Calls -= call;
-
-        public void RemoveAllListeners() => m_Calls = null;
-
         public void Invoke() => m_Calls?.Invoke();
     }
 
@@ -35,8 +31,6 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction<T0> call) => m_Calls += call;
 
         public void RemoveListener(UnityAction<T0> call) => m_Calls -= call;
-
-        public void RemoveAllListeners() => m_Calls = null;
 
         public void Invoke(T0 arg0) => m_Calls?.Invoke(arg0);
     }

@@ -1,6 +1,6 @@
 // Stand-in for Unity's input module: Input (touches, mouse, keys, axes, gyro), Touch, TouchPhase,
-// KeyCode. Nothing reads a device: the host and the tests feed the state with Input.SetTouches,
-// SetMouse, SetKey and SetAxis. A key or button pressed or released between frames reads as
+// KeyCode. Nothing reads a device: the host and the tests feed the state with Input.SetTouches
+// and SetMouse (no key or axis is ever pressed). A key or button pressed or released between frames reads as
 // "Down"/"Up" during the next frame only. Touches set stay until changed: a Began touch reads as
 // Stationary after its first frame, an Ended/Canceled one is gone after its frame. Like a phone,
 // touch 0 also drives the mouse (position, button 0). A press and release also send OnMouseDown /
@@ -67,18 +67,6 @@ namespace UnityEngine
             if (down.HasValue) Press(button, down.Value);
         }
 
-        /// <summary>Presses or releases a key (host/tests).</summary>
-        public static void SetKey(KeyCode key, bool down)
-        {
-            if (!s_Keys.TryGetValue(key, out var k) || k.held != down) s_Keys[key] = (down, EngineLoop.FrameCount);
-        }
-
-        /// <summary>Sets a virtual axis such as "Horizontal" or "Mouse ScrollWheel" (host/tests).</summary>
-        public static void SetAxis(string axisName, float value)
-        {
-            s_Axes[axisName] = value;
-        }
-
         private static void Press(int button, bool down)
         {
             if (s_Buttons.TryGetValue(button, out var b) && b.held == down) return;
@@ -121,7 +109,6 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None = 0,
         Escape = 27,
         Space = 32,
         Alpha0 = 48,

@@ -91,8 +91,8 @@ namespace UnityEngine
 
 namespace UnityEngine.Networking
 {
-    /// <summary>UnityWebRequest's namespace; the code only imports it. There is no network.</summary>
-    public class UnityWebRequest
+    /// <summary>The code only imports this namespace; there is no network.</summary>
+    internal static class NetworkingNamespace
     {
     }
 }
@@ -119,12 +119,8 @@ namespace UnityEngine.U2D
 
 namespace UnityEngine.Serialization
 {
-    /// <summary>Keeps a renamed field's saved value in Unity's serializer; nothing is loaded from scene files here.</summary>
-    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
-    public class FormerlySerializedAsAttribute : Attribute
+    /// <summary>The code only imports this namespace.</summary>
+    internal static class SerializationNamespace
     {
-        public FormerlySerializedAsAttribute(string oldName)
-        {
-        }
     }
 }

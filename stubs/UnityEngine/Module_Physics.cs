@@ -88,8 +88,6 @@ namespace UnityEngine
         /// <summary>The world-space box around the collider.</summary>
         public abstract Bounds bounds { get; }
 
-        internal bool Live => !Destroyed && enabled && gameObject != null && gameObject.activeInHierarchy;
-
         internal virtual bool Intersect(Ray ray, out float distance)
         {
             var b = bounds;
@@ -159,8 +157,6 @@ namespace UnityEngine
         public bool enabled { get; set; } = true;
         public bool isTrigger { get; set; }
         public abstract Bounds bounds { get; }
-
-        internal bool Live => !Destroyed && enabled && gameObject != null && gameObject.activeInHierarchy;
     }
 
     public class BoxCollider2D : Collider2D

@@ -57,7 +57,6 @@ namespace UnityEngine.EventSystems
         {
         }
 
-        public int pointerId { get; set; }
         public Vector2 position { get; set; }
     }
 
@@ -165,7 +164,7 @@ namespace UnityEngine.EventSystems
             }
             else position = Input.mousePosition;
             var results = new List<RaycastResult>();
-            RaycastAll(new PointerEventData(this) { pointerId = pointerId, position = position }, results);
+            RaycastAll(new PointerEventData(this) { position = position }, results);
             return results.Count > 0;
         }
 
@@ -213,7 +212,7 @@ namespace UnityEngine.EventSystems
 
         private void PointerDown(int id, Vector2 position)
         {
-            var data = new PointerEventData(this) { pointerId = id, position = position };
+            var data = new PointerEventData(this) { position = position };
             var hit = Top(data);
             var press = new Press { Entered = hit, Clickable = HandlerFor<IPointerClickHandler>(hit) };
             m_Presses[id] = press;
@@ -226,7 +225,7 @@ namespace UnityEngine.EventSystems
         {
             if (!m_Presses.TryGetValue(id, out var press)) return;
             m_Presses.Remove(id);
-            var data = new PointerEventData(this) { pointerId = id, position = position };
+            var data = new PointerEventData(this) { position = position };
             Execute<IPointerUpHandler>(press.Pressed ?? HandlerFor<IPointerUpHandler>(press.Entered), h => h.OnPointerUp(data));
             if (press.Clickable && HandlerFor<IPointerClickHandler>(Top(data)) == press.Clickable)
             {
