@@ -39,8 +39,6 @@ namespace UnityEngine
         private static int s_TouchFrame;
         private static Vector3 s_MousePosition;
         private static readonly Dictionary<int, (bool held, int frame)> s_Buttons = new Dictionary<int, (bool, int)>();
-        private static readonly Dictionary<KeyCode, (bool held, int frame)> s_Keys = new Dictionary<KeyCode, (bool, int)>();
-        private static readonly Dictionary<string, float> s_Axes = new Dictionary<string, float>();
 
         public static Gyroscope gyro { get; } = new Gyroscope();
 
@@ -98,13 +96,13 @@ namespace UnityEngine
 
         public static bool GetMouseButtonUp(int button) => s_Buttons.TryGetValue(button, out var b) && !b.held && b.frame == EngineLoop.FrameCount;
 
-        public static bool GetKey(KeyCode key) => s_Keys.TryGetValue(key, out var k) && k.held;
+        public static bool GetKey(KeyCode key) => false;
 
-        public static bool GetKeyDown(KeyCode key) => s_Keys.TryGetValue(key, out var k) && k.held && k.frame == EngineLoop.FrameCount;
+        public static bool GetKeyDown(KeyCode key) => false;
 
-        public static bool GetKeyUp(KeyCode key) => s_Keys.TryGetValue(key, out var k) && !k.held && k.frame == EngineLoop.FrameCount;
+        public static bool GetKeyUp(KeyCode key) => false;
 
-        public static float GetAxis(string axisName) => s_Axes.TryGetValue(axisName, out var v) ? v : 0f;
+        public static float GetAxis(string axisName) => 0f;
     }
 
     public enum KeyCode
