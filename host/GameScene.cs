@@ -14,7 +14,7 @@ using UnityEngine.UI;
 
 namespace Host
 {
-    public static class GameScene
+    public static partial class GameScene
     {
         public const string Name = "03 Game";
         public const int SpawnPositions = 9;

@@ -11,7 +11,7 @@ using UnityEngine.UI;
 
 namespace Host
 {
-    public static class LoaderScene
+    public static partial class LoaderScene
     {
         public const string Name = "00b Loaders";
 
@@ -100,7 +100,7 @@ namespace Host
     }
 
     /// <summary>The game's managers: one root kept across scene loads, as the game keeps them.</summary>
-    public static class Managers
+    public static partial class Managers
     {
         public const string RootName = "Managers";
         public const string TutorialBundle = "ui/ftue";

@@ -14,7 +14,7 @@ using UnityEngine.UI;
 
 namespace Host
 {
-    public static class MapScene
+    public static partial class MapScene
     {
         public const string Name = "02 Map";
         public static readonly int[] WorldIds = { 1, 2 };
@@ -29,7 +29,7 @@ namespace Host
             cam.Sensibility = 1f;
             Scenes.Add<EventSystem>("EventSystem");
             Scenes.Add<FinishedLoading>("FinishedLoading");
-            Panels();
+            var panels = Panels();
 
             var mapGo = Scenes.New("Map");
             var map = mapGo.AddComponent<CMap>();
@@ -87,7 +87,7 @@ namespace Host
         }
 
         /// <summary>The map's UI: one PanelController (id 0) with the panels the map shows, each made from a prefab.</summary>
-        private static void Panels()
+        private static PanelController Panels()
         {
             var canvas = Scenes.New("MapCanvas");
             canvas.AddComponent<RectTransform>();
@@ -106,7 +106,7 @@ namespace Host
                 Panel(IXTERELPanelNames.EventsUI, go => { Ui<Event_Controller>()(go); Ui<Daily_Controller>()(go); }),
                 Panel(IXTERELPanelNames.UserNameTaken)
             };
-            if (s_RowsRegistered) return;
+            if (s_RowsRegistered) return panels;
             s_RowsRegistered = true;
             AssetBundleManager.RegisterAsset("ui/events", "Event", EngineLoop.Prefab("Event", Ui<Event_UI>(e =>
             {
@@ -114,6 +114,7 @@ namespace Host
                 e.LeaderboardButton.SetActive(false);
             })));
             AssetBundleManager.RegisterAsset("ui/events", "DailyMission", EngineLoop.Prefab("DailyMission", Ui<Daily_UI>(d => d.Backgrounds = Row(d))));
+            return panels;
         }
 
         private static bool s_RowsRegistered;

@@ -40,6 +40,18 @@ namespace Host
             if (PlaysTheLevel) PlayLevel();
         }
 
+        /// <summary>Where the object shows on the screen: the centre of a UI graphic's rectangle, else its position through the main camera.</summary>
+        public static Vector2 ScreenPoint(GameObject target)
+        {
+            if (target.transform is RectTransform rect && target.GetComponent<Graphic>() != null && rect.GetComponentInParent<Canvas>() != null)
+            {
+                var corners = new Vector3[4];
+                rect.GetWorldCorners(corners);
+                return (corners[0] + corners[2]) / 2f;
+            }
+            return Camera.main.WorldToScreenPoint(target.transform.position);
+        }
+
         private static void Tap(Component target)
         {
             Debug.Log("[player] taps " + target.name);

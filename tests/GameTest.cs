@@ -83,6 +83,18 @@ namespace Tests
             EngineLoop.RunUntil(() => EngineLoop.IsIdle, maxFrames);
         }
 
+        /// <summary>A finger taps the object where it shows on the screen (down one frame, up the next), then the game settles.</summary>
+        protected static void Tap(Component target)
+        {
+            var at = Host.PlayerTaps.ScreenPoint(target.gameObject);
+            Input.SetTouches(new Touch { position = at, phase = TouchPhase.Began });
+            EngineLoop.Step();
+            Input.SetTouches(new Touch { position = at, phase = TouchPhase.Ended });
+            EngineLoop.Step();
+            Input.SetTouches();
+            Settle();
+        }
+
         /// <summary>
         /// A player who has been through the first tutorial: a new player starts, the game records the
         /// FTUE tutorial as done in the player's data, and the game starts again, opening the map.

@@ -55,18 +55,6 @@ namespace Tests
             player["Data"][key] = new JObject { ["Value"] = value.ToString(Newtonsoft.Json.Formatting.None) };
         }
 
-        /// <summary>A finger taps the object on the map (CCamera raycasts for what was hit).</summary>
-        private static void Tap(Component target)
-        {
-            var at = (Vector2)Camera.main.WorldToScreenPoint(target.transform.position);
-            Input.SetTouches(new Touch { position = at, phase = TouchPhase.Began });
-            EngineLoop.Step();
-            Input.SetTouches(new Touch { position = at, phase = TouchPhase.Ended });
-            EngineLoop.Step();
-            Input.SetTouches();
-            Settle();
-        }
-
         /// <summary>Answers the shown yes/no dialog.</summary>
         private static SmartDialog Dialog => Object.FindObjectsOfType<SmartDialog>().FirstOrDefault(d => d.gameObject.activeInHierarchy);
 
