@@ -39,8 +39,7 @@ namespace Host
                 Panel(IXTERELPanelNames.LevelUpUI, EngineLoop.Prefab("LevelUpUI", LevelUp)),
                 Panel(IXTERELPanelNames.PauseUI, EngineLoop.Prefab("PauseUI", Pause))
             };
-            var pause = Scenes.Image("PauseButton", ui.transform).gameObject;
-            pause.AddComponent<Button>().onClick.AddListener(pause.AddComponent<PauseButton>().OnClick);
+            Scenes.Image("PauseButton", ui.transform).gameObject.AddComponent<PauseButton>();
             Menu(ui.transform);
 
             var detect = Scenes.Add<DetectGameMode>("GameMode");

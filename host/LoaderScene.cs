@@ -7,6 +7,7 @@ using Midelio;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Audio;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace Host
@@ -28,6 +29,7 @@ namespace Host
             if (GameObject.Find(Managers.RootName) == null) Managers.Build();
 
             Scenes.Camera();
+            Scenes.Add<EventSystem>("EventSystem");
             Scenes.Add<InitLocalization>("InitLocalization");
 
             var loaderGo = Scenes.New("DependencyLoader");

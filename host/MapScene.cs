@@ -97,7 +97,12 @@ namespace Host
             {
                 Panel(IXTERELPanelNames.AreYouSure, Ui<SmartDialog>(d =>
                 {
-                    foreach (var name in new[] { "Yes", "No" }) Scenes.Image(name, d.Grid.transform).gameObject.AddComponent<Button>();
+                    var yes = Scenes.Image("Yes", d.Grid.transform);
+                    yes.rectTransform.anchoredPosition = new Vector2(-150f, 0f);
+                    yes.gameObject.AddComponent<Button>().onClick.AddListener(d.Yes);
+                    var no = Scenes.Image("No", d.Grid.transform);
+                    no.rectTransform.anchoredPosition = new Vector2(150f, 0f);
+                    no.gameObject.AddComponent<Button>().onClick.AddListener(d.No);
                 })),
                 Panel(IXTERELPanelNames.AreaInfoUI, Ui<AreaInfoUI>()),
                 Panel(IXTERELPanelNames.ChestOpenUI, Ui<ChestOpen>()),

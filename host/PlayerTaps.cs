@@ -1,7 +1,8 @@
 // The player's part of a run: taps each of the given buttons once, after it has been on screen
 // for a moment (as a player taps "continue" when the story shows it). In a level it also plays:
 // it taps what a shown tutorial stage offers to tap, after a moment, and otherwise smashes the
-// soldiers standing out of their holes with a finger on the screen (down one frame, up the next).
+// soldiers standing out of their holes. Every tap is a finger on the screen where the object shows
+// (down one frame, up the next), fed through the input stand-in.
 using System.Collections.Generic;
 using System.Linq;
 using Midelio;
@@ -23,6 +24,12 @@ namespace Host
 
         private void Update()
         {
+            if (_finger.Count > 0)
+            {
+                var touches = _finger.Dequeue();
+                EngineLoop.Post(() => Input.SetTouches(touches));
+                return;
+            }
             if (_shownSince == null) _shownSince = new float?[Buttons.Length];
             for (var i = 0; i < Buttons.Length; i++)
             {
@@ -36,6 +43,7 @@ namespace Host
                 if (Time.time - _shownSince[i].Value < SecondsBeforeTap) continue;
                 Tap(button);
                 Buttons[i] = null;
+                return;
             }
             if (PlaysTheLevel) PlayLevel();
         }
@@ -52,20 +60,18 @@ namespace Host
             return Camera.main.WorldToScreenPoint(target.transform.position);
         }
 
-        private static void Tap(Component target)
+        /// <summary>A finger taps the object where it shows: down one frame, up the next.</summary>
+        private void Tap(Component target)
         {
             Debug.Log("[player] taps " + target.name);
-            ((IPointerClickHandler)target).OnPointerClick(null);
+            var at = ScreenPoint(target.gameObject);
+            _finger.Enqueue(new[] { new Touch { position = at, phase = TouchPhase.Began } });
+            _finger.Enqueue(new[] { new Touch { position = at, phase = TouchPhase.Ended } });
+            _finger.Enqueue(new Touch[0]);
         }
 
         private void PlayLevel()
         {
-            if (_finger.Count > 0)
-            {
-                var touches = _finger.Dequeue();
-                EngineLoop.Post(() => Input.SetTouches(touches));
-                return;
-            }
             // What a shown tutorial stage asks to tap: the player reads it, then taps it.
             var targets = FindObjectsOfType<BFTutorialTrigger>().Where(t => t.GetComponentInParent<BFTutorialStage>() != null && t.GetComponent<Graphic>() != null
                 && t.TriggerConfigs.Any(c => c.Trigger == TutorialTriggers.OnClick)).ToList();
@@ -83,12 +89,8 @@ namespace Host
             }
             var soldier = FindObjectsOfType<Enemy>().FirstOrDefault(e => e.State == Enemy.EnemyState.STAYING && e.GetCurrentHealth() > 0f && e.Config != null && e.Config.Type == EnemyType.BAD);
             if (soldier == null || Camera.main == null) return;
-            Vector2 at = Camera.main.WorldToScreenPoint(soldier.transform.position);
             Debug.Log("[player] smashes " + soldier.name);
-            _finger.Enqueue(new[] { new Touch { position = at, phase = TouchPhase.Began } });
-            _finger.Enqueue(new[] { new Touch { position = at, phase = TouchPhase.Ended } });
-            _finger.Enqueue(new Touch[0]);
-            PlayLevel();
+            Tap(soldier);
         }
     }
 }

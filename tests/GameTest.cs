@@ -83,8 +83,8 @@ namespace Tests
             EngineLoop.RunUntil(() => EngineLoop.IsIdle, maxFrames);
         }
 
-        /// <summary>A finger taps the object where it shows on the screen (down one frame, up the next), then the game settles.</summary>
-        protected static void Tap(Component target)
+        /// <summary>A finger taps the object where it shows on the screen: down one frame, up the next.</summary>
+        protected static void Touch(Component target)
         {
             var at = Host.PlayerTaps.ScreenPoint(target.gameObject);
             Input.SetTouches(new Touch { position = at, phase = TouchPhase.Began });
@@ -92,6 +92,12 @@ namespace Tests
             Input.SetTouches(new Touch { position = at, phase = TouchPhase.Ended });
             EngineLoop.Step();
             Input.SetTouches();
+        }
+
+        /// <summary>A finger taps the object, then the game settles.</summary>
+        protected static void Tap(Component target)
+        {
+            Touch(target);
             Settle();
         }
 

@@ -31,17 +31,6 @@ namespace Tests
             return found;
         }
 
-        /// <summary>A finger's tap on the enemy as the screen shows it: down on one frame, up on the next.</summary>
-        private static void Tap(Enemy enemy)
-        {
-            Vector2 at = Camera.main.WorldToScreenPoint(enemy.transform.position);
-            Input.SetTouches(new Touch { position = at, phase = TouchPhase.Began });
-            EngineLoop.Step();
-            Input.SetTouches(new Touch { position = at, phase = TouchPhase.Ended });
-            EngineLoop.Step();
-            Input.SetTouches();
-        }
-
         /// <summary>Smashes standing soldiers (two taps each) until the level ends.</summary>
         private static int KillSoldiersUntilTheEnd()
         {
@@ -49,8 +38,8 @@ namespace Tests
             Enemy soldier;
             while ((soldier = Standing(EnemyType.BAD)) != null)
             {
-                Tap(soldier);
-                Tap(soldier);
+                Touch(soldier);
+                Touch(soldier);
                 kills++;
                 EngineLoop.RunUntil(() => !Level._enemiesOnScreen.Contains(soldier), 120);
             }
@@ -97,10 +86,10 @@ namespace Tests
 
             var soldier = Standing(EnemyType.BAD);
             Assert.False(counter.gameObject.activeInHierarchy);
-            Tap(soldier);
+            Touch(soldier);
             Assert.Equal(1f, soldier.GetCurrentHealth());
             Assert.Equal("0/50", Score);
-            Tap(soldier);
+            Touch(soldier);
             EngineLoop.Run(60);
             Assert.Equal("10/50", Score);
             Assert.False(soldier.gameObject.activeSelf);
@@ -156,10 +145,10 @@ namespace Tests
             {
                 StartGame();
                 var soldier = Standing(EnemyType.BAD);
-                Tap(soldier);
-                Tap(soldier);
+                Touch(soldier);
+                Touch(soldier);
                 var sheep = Standing(EnemyType.GOOD);
-                Tap(sheep);
+                Touch(sheep);
                 EngineLoop.RunUntil(() => !Level._enemiesOnScreen.Contains(sheep), 120);
                 EngineLoop.RunUntil(() => GameOver != null, 60 * 40);
             }
@@ -195,7 +184,7 @@ namespace Tests
         {
             var level = PlayALevelAsReturningPlayer();
             var soldier = Standing(EnemyType.BAD);
-            GameObject.Find("PauseButton").GetComponent<Button>().onClick.Invoke();
+            Touch(GameObject.Find("PauseButton").transform);
             EngineLoop.Step();
             var pause = Object.FindObjectOfType<PausePanel>();
             Assert.True(pause.MainMenuButton.activeSelf);
@@ -204,18 +193,18 @@ namespace Tests
             var secondsLeft = GameUI.Instance.TimeLeft.text;
             EngineLoop.Run(120);
             Assert.Equal(secondsLeft, GameUI.Instance.TimeLeft.text);
-            Tap(soldier);
+            Touch(soldier);
             Assert.Equal(2f, soldier.GetCurrentHealth());
 
             pause.Resume();
             EngineLoop.Run(30);
             Assert.False(pause.gameObject.activeInHierarchy);
-            Tap(soldier);
+            Touch(soldier);
             Assert.Equal(1f, soldier.GetCurrentHealth());
             EngineLoop.Run(60);
             Assert.NotEqual(secondsLeft, GameUI.Instance.TimeLeft.text);
 
-            GameObject.Find("PauseButton").GetComponent<Button>().onClick.Invoke();
+            Touch(GameObject.Find("PauseButton").transform);
             EngineLoop.Step();
             pause.GoToMain();
             EngineLoop.RunUntil(() => SceneName == "02 Map", 600);
@@ -238,7 +227,7 @@ namespace Tests
             Assert.Equal(6, link.Length);
             var gorilla = Object.FindObjectsOfType<Gorilla>().Single(g => g.gameObject.activeInHierarchy && g.transform.parent != Level.Pool.transform);
             EngineLoop.Run(30);
-            Tap(gorilla);
+            Touch(gorilla);
             Assert.Equal(2f, gorilla.GetCurrentHealth());
 
             // A finger drawn along the link breaks it, segment by segment; the gorilla is shocked.
@@ -250,7 +239,7 @@ namespace Tests
             Input.SetTouches();
             EngineLoop.Step();
             Assert.DoesNotContain(link, l => l.gameObject.activeInHierarchy);
-            Tap(gorilla);
+            Touch(gorilla);
             Assert.Equal(0f, gorilla.GetCurrentHealth());
 
             // Beaten, the player gains a level (and its chest) before the game over.

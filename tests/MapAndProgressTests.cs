@@ -58,10 +58,10 @@ namespace Tests
         /// <summary>Answers the shown yes/no dialog.</summary>
         private static SmartDialog Dialog => Object.FindObjectsOfType<SmartDialog>().FirstOrDefault(d => d.gameObject.activeInHierarchy);
 
+        /// <summary>Taps the shown dialog's Yes button (made with the dialog from its prefab).</summary>
         private static void Yes()
         {
-            Dialog.Yes();
-            Settle();
+            Tap(Dialog.Grid.transform.Find("Yes"));
         }
 
         /// <summary>Clicks through the shown reward (ChestOpen waits for a click per item).</summary>

@@ -26,12 +26,23 @@ namespace Spine
 
     public class EventData
     {
+        public EventData(string name)
+        {
+            Name = name;
+        }
+
         public string Name { get; }
     }
 
     /// <summary>An event keyed in an animation at Time seconds.</summary>
     public class Event
     {
+        public Event(float time, EventData data)
+        {
+            Time = time;
+            Data = data;
+        }
+
         public float Time { get; }
         public EventData Data { get; }
     }

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine's player loop: the one public class that the host and the tests
-// call to run frames. Each frame: queued posts, pending Awake/OnEnable/Start, Update, due
+// call to run frames. Each frame: queued posts, pending Awake/OnEnable/Start, FixedUpdate (one fixed
+// step a frame), Update, due
 // coroutines, Invoke timers, tickers (tweens, animations), LateUpdate, then the destroy queue.
 // Time advances a fixed 1/60 s a frame.
 using System;
@@ -174,6 +175,7 @@ namespace UnityEngine
             foreach (var post in posts) Guarded(post);
 
             RunPendingStarts();
+            foreach (var mb in LiveBehaviours()) if (mb.isActiveAndEnabled) mb.SendMessageToSelf("FixedUpdate");
             foreach (var mb in LiveBehaviours()) if (mb.isActiveAndEnabled) mb.SendMessageToSelf("Update");
             foreach (var mb in LiveBehaviours()) mb.RunCoroutinesAndInvokes();
             foreach (var tick in s_Tickers.ToArray())

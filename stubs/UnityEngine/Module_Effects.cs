@@ -1,8 +1,10 @@
 // Stand-in for Unity's ParticleSystem (with its main, emission and shape modules), Animator, and
 // the audio module (AudioSource, AudioClip, UnityEngine.Audio.AudioMixer). They hold the state the
 // code sets and report playing for the clip's length (or the system's duration unless looping);
-// nothing is drawn or heard.
+// nothing is drawn or heard. An Animator state that the scene gave a clip (its length and events)
+// sends each event's method to the object's scripts when the playing state reaches its time.
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -124,18 +126,48 @@ namespace UnityEngine
         }
     }
 
+    public sealed class AnimationEvent
+    {
+        public string functionName { get; set; }
+        public float time { get; set; }
+    }
+
     public class Animator : Behaviour
     {
+        private readonly Dictionary<string, (float length, AnimationEvent[] events)> m_Clips = new Dictionary<string, (float, AnimationEvent[])>();
         private string m_State;
         private int m_Layer;
         private float m_NormalizedTime;
+        private int m_Plays;
 
-        /// <summary>Switches to the named state; the state is only remembered.</summary>
+        /// <summary>The clip of a state, as the scene's animator controller gives it: its length and its events.</summary>
+        public void AddState(string stateName, float length, params AnimationEvent[] events)
+        {
+            m_Clips[stateName] = (length, events);
+        }
+
+        /// <summary>Switches to the named state and plays its clip from the normalized time (the start if none).</summary>
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
         {
             m_State = stateName;
             m_Layer = layer;
             m_NormalizedTime = normalizedTime;
+            if (!m_Clips.TryGetValue(stateName, out var clip)) return;
+            var play = ++m_Plays;
+            var t = Mathf.Clamp01(normalizedTime) * clip.length;
+            var due = new List<AnimationEvent>(clip.events.Where(e => e.time >= t));
+            EngineLoop.AddTicker(() =>
+            {
+                if (Destroyed || play != m_Plays) return false;
+                if (!isActiveAndEnabled) return true;
+                t += Time.deltaTime;
+                foreach (var e in due.Where(e => e.time <= t).OrderBy(e => e.time).ToList())
+                {
+                    due.Remove(e);
+                    FrameHooks.Send(gameObject, e.functionName);
+                }
+                return due.Count > 0;
+            });
         }
     }
 

@@ -1,5 +1,6 @@
 // Stand-in for Unity's UnityEngine.Events: UnityAction delegates and UnityEvent, whose Invoke calls
-// the listeners added with AddListener (runtime listeners; Instantiate does not copy them, like Unity).
+// the listeners added with AddListener. Those set on a prefab stand for the ones its inspector wires:
+// Instantiate copies them (see Object).
 using System;
 
 namespace UnityEngine.Events

@@ -3,7 +3,10 @@
 // the live, enabled colliders' world bounds. No bodies are simulated; each frame, colliders whose
 // bounds begin to overlap get OnTriggerEnter (if either is a trigger) or OnCollisionEnter.
 // Mouse presses fed through Input send OnMouseDown/OnMouseUp/OnMouseUpAsButton to the scripts on
-// the collider under the pointer, seen from Camera.main.
+// the collider under the pointer, seen from Camera.main; and, as the game's UI input does, OnPress(true)
+// on the press, OnPress(false) and (released over it) OnClick on the release, to the scripts of the
+// topmost UI graphic under the pointer, else of the 3D collider under it (or their nearest parent
+// whose scripts handle these); the map's 2D cells are clicked through its camera script instead.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -174,7 +177,7 @@ namespace UnityEngine
     public static class Physics
     {
         private static readonly HashSet<(Collider, Collider)> s_Touching = new HashSet<(Collider, Collider)>();
-        private static GameObject s_MouseTarget;
+        private static GameObject s_MouseTarget, s_PressTarget;
 
         private static IEnumerable<Collider> LiveColliders() => Object.FindObjectsOfType<Collider>().Where(c => c.enabled);
 
@@ -277,20 +280,38 @@ namespace UnityEngine
             return hit2D.collider != null ? hit2D.collider.gameObject : null;
         }
 
-        /// <summary>Unity's OnMouse* messages for a press (down) or release of the first button or touch.</summary>
+        private static GameObject PressTarget()
+        {
+            var hit = EventSystems.EventSystem.GraphicsUnder(Input.mousePosition).FirstOrDefault()?.gameObject;
+            if (hit == null && Camera.main != null && Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out var h)) hit = h.collider.gameObject;
+            for (var t = hit != null ? hit.transform : null; t != null; t = t.parent)
+            {
+                if (t.GetComponents<MonoBehaviour>().Any(mb => mb.Handles("OnPress") || mb.Handles("OnClick"))) return t.gameObject;
+            }
+            return null;
+        }
+
+        /// <summary>Unity's OnMouse* messages, and the UI input's OnPress/OnClick, for a press (down) or release of the first button or touch.</summary>
         internal static void SendMouseEvents(bool down)
         {
             var target = UnderPointer();
+            var pressTarget = PressTarget();
             if (down)
             {
                 s_MouseTarget = target;
+                s_PressTarget = pressTarget;
                 FrameHooks.Send(target, "OnMouseDown");
+                FrameHooks.Send(pressTarget, "OnPress", true);
                 return;
             }
             var pressed = s_MouseTarget;
             s_MouseTarget = null;
             FrameHooks.Send(pressed, "OnMouseUp");
             if (pressed && pressed == target) FrameHooks.Send(pressed, "OnMouseUpAsButton");
+            var uiPressed = s_PressTarget;
+            s_PressTarget = null;
+            FrameHooks.Send(uiPressed, "OnPress", false);
+            if (uiPressed && uiPressed == pressTarget) FrameHooks.Send(uiPressed, "OnClick");
         }
     }
 

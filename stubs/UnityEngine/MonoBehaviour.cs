@@ -30,6 +30,12 @@ namespace UnityEngine
             return method;
         }
 
+        /// <summary>Whether the script has a method of that name, with no argument or one.</summary>
+        internal bool Handles(string name)
+        {
+            return FindMethod(GetType(), name, 0) != null || FindMethod(GetType(), name, 1) != null;
+        }
+
         /// <summary>Calls a message on this script; a message that returns IEnumerator runs as a coroutine.</summary>
         internal bool SendMessageToSelf(string name, object arg = null)
         {

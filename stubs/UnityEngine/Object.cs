@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Object: names, `== null` and `if (obj)` false once destroyed, Destroy at the
-// end of the frame, Instantiate as a deep copy of a GameObject with its children and components.
+// end of the frame, Instantiate as a deep copy of a GameObject with its children and components (with
+// their UnityEvents' listeners, those aimed inside the original aimed at the copy).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -244,15 +245,22 @@ namespace UnityEngine
                     if (f.IsInitOnly && (f.FieldType.IsValueType || !engineType)) continue;
                     // Of the game's scripts, as Unity does, only what it serializes: public or [SerializeField] fields.
                     if (!engineType && (f.IsNotSerialized || !f.IsPublic && !f.IsDefined(typeof(SerializeField)))) continue;
-                    f.SetValue(target, CopyValue(f.GetValue(source), map));
+                    var value = f.GetValue(source);
+                    f.SetValue(target, value is Delegate calls ? source is Events.UnityEventBase ? Reaim(calls, map) : null : CopyValue(value, map));
                 }
             }
+        }
+
+        /// <summary>A UnityEvent's listeners on the copy: each aimed at an object inside the original is aimed at its counterpart.</summary>
+        private static Delegate Reaim(Delegate calls, Dictionary<object, object> map)
+        {
+            return Delegate.Combine(calls.GetInvocationList().Select(c => c.Target != null && map.TryGetValue(c.Target, out var copy)
+                ? Delegate.CreateDelegate(c.GetType(), copy, c.Method) : c).ToArray());
         }
 
         private static object CopyValue(object value, Dictionary<object, object> map)
         {
             if (value == null || value is string || value.GetType().IsPrimitive || value.GetType().IsEnum) return value;
-            if (value is Delegate) return null;
             if (map.TryGetValue(value, out var mapped)) return mapped;
             if (value is Object) return value;
             var type = value.GetType();

@@ -137,11 +137,16 @@ namespace UnityEngine.EventSystems
         public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
         {
             raycastResults.Clear();
+            raycastResults.AddRange(GraphicsUnder(eventData.position).Select(g => new RaycastResult { gameObject = g.gameObject }));
+        }
+
+        internal static IEnumerable<Graphic> GraphicsUnder(Vector2 position)
+        {
             var order = new List<Graphic>();
             foreach (var root in EngineLoop.AllObjects.Where(g => g.transform.parent == null).ToArray()) Collect(root.transform, order);
             for (var i = order.Count - 1; i >= 0; i--)
             {
-                if (order[i].Hit(eventData.position)) raycastResults.Add(new RaycastResult { gameObject = order[i].gameObject });
+                if (order[i].Hit(position)) yield return order[i];
             }
         }
 
