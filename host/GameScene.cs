@@ -48,6 +48,8 @@ namespace Host
             Scenes.Add<ObjectPool>("Pool");
             Scenes.Ui(Scenes.Add<InGameHelp>("InGameHelp"));
             Hammer();
+            HoldEffect();
+            SkillButton(ui.transform);
 
             // The first tutorial: when the level is won, its stages open one after the other over the
             // game over, each a second after the last (a "click" trigger: nothing here is clicked).
@@ -136,6 +138,8 @@ namespace Host
             AssetBundleManager.RegisterAsset("enemies/sheep", "Sheep", Enemy<Sheep>("Sheep"));
             AssetBundleManager.RegisterAsset("enemies/soldier", "Soldier", Enemy<SoldierEnemy>("Soldier", null, "Hit 2", "Idle 2"));
             RegisterBoss();
+            RegisterEnemies();
+            RegisterSkills();
             AssetBundleManager.RegisterAsset("ui/gameplay", "WhiteOverlay", EngineLoop.Prefab("WhiteOverlay", go =>
             {
                 go.AddComponent<RectTransform>();

@@ -21,7 +21,7 @@ namespace Host
         {
             "scenarios", "ai", "bosses", "hammers", "ui/gameplay", "ui/events", "ui/menu", "ui/icons",
             "ui/hammer_icons", "ui/currency_icons", "ui/chests", "ui/bonus", "ui/bases", "ui/world_upgrade_materials",
-            "ui/wool_icons", "ui/event_icons", "ui/skill_icons", "ui/atlas"
+            "ui/wool_icons", "ui/event_icons", "ui/skill_icons", "ui/atlas", "skills"
         };
 
         public static void Build()

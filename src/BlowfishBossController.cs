@@ -10,7 +10,11 @@ public class BlowfishBossController : TimeGameController, IBossController {
         _levelNumber = baseLevelDTO.LevelNumber;
         Dto = baseLevelDTO;
         Blowfish.ConfigBlowfishBoss(data);
+        LevelTime = JsonUtility.FromJson<BossLevelDTO>(data).Time;
+        MinWhacksAtSameTime = 0;
+        MaxWhacksAtSameTime = 0;
 
         GameEvents.GameControllerWasInitialized();
+        StartGame();
     }
 }

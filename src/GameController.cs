@@ -215,6 +215,7 @@ public class GameController : Singleton<GameController> {
 				EnemyConfig ec = Singleton<EnemyController>.Instance.GetEnemyConfig(arrVal[0]);
 				prefabs.Add(new MidelioPrefab { BundleName = ec.AssetBundle, PrefabName = ec.Name });
 				enemiesConfig.Add(ec);
+				SAssetBundles.LoadPrefab(ec.AssetBundle, ec.Name).GetComponent<Enemy>().SetupGame(baseDTO);
 			}
 			Pool.MidelioPrefabs = prefabs;
 			

@@ -159,6 +159,11 @@ public class Hammer_Damage : MonoBehaviour
 	}
 
 
+	void Update()
+	{
+		_activeSkillCdn -= Time.deltaTime;
+	}
+
 	public void UseSkill()
 	{
 		if (_activeSkillCdn <= 0)

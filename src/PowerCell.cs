@@ -13,11 +13,13 @@ public class PowerCell : Enemy
     public override void OnEnable()
     {
         base.OnEnable();
+        Bunnyzord.OnStartPowerCell += StartPowerCell;
     }
 
     public override void OnDisable()
     {
         base.OnDisable();
+        Bunnyzord.OnStartPowerCell -= StartPowerCell;
     }
 
     protected override void Start()
@@ -29,9 +31,9 @@ public class PowerCell : Enemy
 
     void StartPowerCell(int hp)
     {
-        ConfigEnemy(null);
         Config.Health = hp;
         Config.HealthMultiplier = 1;
+        ConfigEnemy(null);
     }
 
     public override bool Smash(float damage, bool hitByPlayer)

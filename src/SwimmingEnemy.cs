@@ -218,7 +218,7 @@ public class SwimmingEnemy : SpawnerEnemy
     protected override void ConfigChild(List<Enemy> childs, GameObject child, int i)
     {
         var childEnemy = child.GetComponent<SwimmingEnemy>();
-        childEnemy.ConfigEnemy(_dto, _progression, _phaseIndex + 1);
+        childEnemy.ConfigEnemy(_dto, _progression, Mathf.Min(_phaseIndex + 1, _progression.Phases.Length - 1));
     }
 
 }

@@ -234,6 +234,7 @@ namespace UnityEngine
             lock (s_Posts) s_Posts.Clear();
             s_Tickers.Clear();
             s_Background.Clear();
+            FrameHooks.Reset();
             FrameCount = 0;
             Time.ResetClock();
             Random.InitState(0);

@@ -30,6 +30,12 @@ namespace UnityEngine
             s_Live.Add(c);
         }
 
+        /// <summary>A reset engine has no tickers: the next live collider or camera starts the work again.</summary>
+        internal static void Reset()
+        {
+            s_Live.Clear();
+        }
+
         private static bool Tick(int generation)
         {
             s_Live.RemoveAll(x => x.Destroyed);

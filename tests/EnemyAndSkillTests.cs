@@ -1,0 +1,399 @@
+// The enemy kinds, the bosses and the hammer's skills in "03 Game": a player past the tutorials
+// plays the title's level that names each kind or boss, and smashes, holds or swipes them as the
+// screen shows them; the assertions read what the game computed (health, score, game over).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Midelio;
+using Spine.Unity;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Tests
+{
+    public class EnemyAndSkillTests : GameTest
+    {
+        private static GameController Level => Object.FindObjectOfType<GameController>();
+
+        private static GameOver_UI GameOver => Object.FindObjectOfType<GameOver_UI>();
+
+        private static string Score => GameUI.Instance.PointsScore.text;
+
+        /// <summary>A returning player plays the level of the first world with this number.</summary>
+        private static void Play(int number)
+        {
+            StartAsReturningPlayer();
+            Singleton<MidelioTutorial>.Instance.SkipTutorial("MapFTUE");
+            Settle();
+            SPlayfab.PlayLevel(Singleton<CLevels>.Instance.Levels.Single(l => l.WorldId == 1 && l.LevelNumber == number));
+            EngineLoop.RunUntil(() => SceneName == "03 Game" && Level != null, 600);
+        }
+
+        private static bool Wait(Func<bool> until, float seconds = 20f) => EngineLoop.RunUntil(until, (int)(seconds * 60)) || until();
+
+        /// <summary>Runs until enemies of the type stand out of their holes and match; the first that does.</summary>
+        private static T Standing<T>(Func<T, bool> also = null) where T : Enemy
+        {
+            T found = null;
+            Wait(() => (found = Level._enemiesOnScreen.OfType<T>().FirstOrDefault(e => e.State == Enemy.EnemyState.STAYING
+                && e.gameObject.activeInHierarchy && (also == null || also(e)))) != null);
+            Assert.NotNull(found);
+            return found;
+        }
+
+        private static Vector2 At(Component target) => Host.PlayerTaps.ScreenPoint(target.gameObject);
+
+        /// <summary>A finger's tap (down one frame, up the next) where the object shows on the screen.</summary>
+        private static void Smash(Component target)
+        {
+            var at = At(target);
+            Input.SetTouches(new Touch { position = at, phase = TouchPhase.Began });
+            EngineLoop.Step();
+            Input.SetTouches(new Touch { position = at, phase = TouchPhase.Ended });
+            EngineLoop.Step();
+            Input.SetTouches();
+        }
+
+        /// <summary>Fingers held down on the objects for the seconds, then lifted.</summary>
+        private static void Hold(float seconds, params Component[] targets)
+        {
+            Input.SetTouches(targets.Select((t, i) => new Touch { fingerId = i, position = At(t), phase = TouchPhase.Began }).ToArray());
+            EngineLoop.Run((int)(seconds * 60));
+            Input.SetTouches(targets.Select((t, i) => new Touch { fingerId = i, position = At(t), phase = TouchPhase.Ended }).ToArray());
+            EngineLoop.Step();
+            Input.SetTouches();
+        }
+
+        /// <summary>A finger drawn over the points on the screen.</summary>
+        private static void Swipe(IEnumerable<Vector2> points)
+        {
+            var phase = TouchPhase.Began;
+            foreach (var point in points)
+            {
+                Input.SetTouches(new Touch { position = point, phase = phase });
+                EngineLoop.Step();
+                phase = TouchPhase.Moved;
+            }
+            Input.SetTouches();
+            EngineLoop.Step();
+        }
+
+        private static bool Gone(Enemy enemy) => !Level._enemiesOnScreen.Contains(enemy) || !enemy.gameObject.activeInHierarchy;
+
+        private static string Animation(Component enemy) => enemy.GetComponentInChildren<SkeletonAnimation>().state.GetCurrent(0)?.Animation.Name;
+
+        [Fact]
+        public void ABombBlowsUpOnTheEnemiesAroundItAndAnArrowShootsTheOneInItsLine()
+        {
+            Play(101);
+            SoldierEnemy neighbour = null;
+            var bomb = Standing<BombEnemy>(b => (neighbour = Level._enemiesOnScreen.OfType<SoldierEnemy>().FirstOrDefault(s => s.State == Enemy.EnemyState.STAYING
+                && Vector3.Distance(s.transform.position, b.BombCenter.position) < 2f)) != null);
+            Smash(bomb);
+            EngineLoop.Run(30);
+            Assert.True(neighbour.GetCurrentHealth() <= 0);
+            Wait(() => Gone(bomb) && Gone(neighbour), 2f);
+            Assert.True(int.Parse(Score.Split('/')[0]) >= 20);
+
+            Play(109);
+            SoldierEnemy target = null;
+            var arrow = Standing<ArrowEnemy>(a => (target = Level._enemiesOnScreen.OfType<SoldierEnemy>().FirstOrDefault(s => s.State == Enemy.EnemyState.STAYING
+                && InLine(a, s))) != null);
+            Smash(arrow);
+            EngineLoop.Run(20);
+            Assert.True(arrow.Killed);
+            Assert.Equal(1f, target.GetCurrentHealth());
+        }
+
+        private static bool InLine(ArrowEnemy arrow, Enemy other)
+        {
+            var d = other.transform.position - arrow.ArrowCenter.position;
+            switch (arrow.Arrow.sprite.name)
+            {
+                case "arrow_right": return d.x > 0 && Mathf.Abs(d.y) < 0.3f;
+                case "arrow_left": return d.x < 0 && Mathf.Abs(d.y) < 0.3f;
+                case "arrow_up": return d.y > 0 && Mathf.Abs(d.x) < 0.3f;
+                default: return d.y < 0 && Mathf.Abs(d.x) < 0.3f;
+            }
+        }
+
+        [Fact]
+        public void AShakeEnemyIsShieldedUntilThePhoneIsShaken()
+        {
+            Play(102);
+            var shake = Standing<ShakeEnemy>();
+            Smash(shake);
+            Assert.Equal(1f, shake.GetCurrentHealth());
+            Input.gyro.userAcceleration = new Vector3(0f, 3f, 0f);
+            EngineLoop.Run(20);
+            Input.gyro.userAcceleration = Vector3.zero;
+            Assert.False(shake.Shake_Defense.enabled);
+            Smash(shake);
+            Assert.Equal(0f, shake.GetCurrentHealth());
+        }
+
+        [Fact]
+        public void AHoldEnemyIsKilledOnlyByHoldingItAndCallsSoldiersIfLeftAlone()
+        {
+            Play(103);
+            var hold = Standing<HoldEnemy>();
+            Smash(hold);
+            Assert.Equal(2f, hold.GetCurrentHealth());
+            Hold(2.5f, hold);
+            Assert.True(hold.GetCurrentHealth() <= 0);
+            Wait(() => Gone(hold), 2f);
+            Assert.Equal("20/100", Score);
+
+            var next = Standing<HoldEnemy>(h => h.GetCurrentHealth() == 2f);
+            Wait(() => Level._enemiesOnScreen.OfType<SoldierEnemy>().Count() == 2, 3f);
+            Assert.Equal(2f, next.GetCurrentHealth());
+        }
+
+        [Fact]
+        public void EnemiesThatHoldTogetherDieOnlyWhenAllAreHeldAtOnce()
+        {
+            Play(104);
+            var master = Standing<HoldMultipleEnemy>(h => h.Sibling != null);
+            var sibling = Standing<HoldMultipleEnemy>(h => h.Sibling == null);
+            Hold(1f, master);
+            Smash(sibling);
+            Assert.False(Gone(master) || Gone(sibling));
+            Hold(0.5f, master, sibling);
+            Wait(() => Gone(master) && Gone(sibling), 2f);
+            Assert.Equal("30/100", Score);
+        }
+
+        [Fact]
+        public void ASpawnerSplitsIntoTwoChildrenThatFreeItsHoleOnceBothAreSmashed()
+        {
+            Play(105);
+            var spawner = Standing<SpawnerEnemy>();
+            Smash(spawner);
+            ChildEnemy[] children = null;
+            Wait(() => (children = Level._enemiesOnScreen.OfType<ChildEnemy>().Where(c => c.State == Enemy.EnemyState.STAYING).ToArray()).Length == 2, 3f);
+            Assert.Equal(2, children.Length);
+            foreach (var child in children) Smash(child);
+            Wait(() => children.All(Gone), 2f);
+            Assert.Equal("20/100", Score);
+        }
+
+        [Fact]
+        public void ASmashedWormInksTheScreenUntilAFingerRubsItClean()
+        {
+            Play(106);
+            var rubbed = 0;
+            Action clean = () => rubbed++;
+            GameEvents.OnCameraMaskCleanWithFinger += clean;
+            try
+            {
+                var mask = Object.FindObjectOfType<MaskCamera>();
+                Assert.NotNull(mask);
+                Smash(Standing<EraseEnemy>());
+                EngineLoop.Run(30);
+                Assert.True(mask.MaskRenderer.enabled);
+                var soldier = Standing<SoldierEnemy>();
+                Smash(soldier);
+                Assert.Equal(2f, soldier.GetCurrentHealth());
+
+                Swipe(new[] { new Vector3(-2.7f, -2.7f), new Vector3(0.9f, -2.7f), new Vector3(0.9f, 0.9f) }
+                    .Select(p => (Vector2)Camera.main.WorldToScreenPoint(p)).SelectMany(p => new[] { p, p }));
+                Assert.Equal(1, rubbed);
+                Assert.False(mask.MaskRenderer.enabled);
+                soldier = Standing<SoldierEnemy>();
+                Smash(soldier);
+                Assert.Equal(1f, soldier.GetCurrentHealth());
+            }
+            finally
+            {
+                GameEvents.OnCameraMaskCleanWithFinger -= clean;
+            }
+        }
+
+        [Fact]
+        public void HiddingEnemiesTakeNoHarmBehindTheirShieldAndTheHealingOneHealsWhenHitThere()
+        {
+            Play(107);
+            var hidding = Standing<HiddingEnemy>(h => !(h is HiddingEnemy_Heal) && h.Defense_Sprite.enabled);
+            Smash(hidding);
+            Assert.Equal(1f, hidding.GetCurrentHealth());
+            Wait(() => !hidding.Defense_Sprite.enabled, 2f);
+            Smash(hidding);
+            Assert.Equal(0f, hidding.GetCurrentHealth());
+
+            var healing = Standing<HiddingEnemy_Heal>(h => h.Defense_Sprite.enabled);
+            Smash(healing);
+            Assert.Equal(3f, healing.GetCurrentHealth());
+            Wait(() => !healing.Defense_Sprite.enabled, 2f);
+            Smash(healing);
+            Assert.Equal(2f, healing.GetCurrentHealth());
+        }
+
+        [Fact]
+        public void LinkedEnemiesCanBeSmashedOnlyOnceAFingerBreaksTheirLink()
+        {
+            Play(108);
+            var master = Standing<LinkEnemy>(l => l.IsMaster);
+            LinkCollider[] link = null;
+            Wait(() => (link = Object.FindObjectsOfType<LinkCollider>().Where(l => l.gameObject.activeInHierarchy).OrderBy(l => l.LinkOrder).ToArray()).Length > 0, 2f);
+            Smash(master);
+            Assert.Equal(1f, master.GetCurrentHealth());
+            Swipe(link.Select(At));
+            Smash(master);
+            Assert.Equal(0f, master.GetCurrentHealth());
+        }
+
+        [Fact]
+        public void OrderedEnemiesBlockEveryHitOutOfTheirOrder()
+        {
+            Play(110);
+            var first = Standing<OrderedEnemy>(o => o.OrderNumber == 1);
+            var second = Standing<OrderedEnemy>(o => o.OrderNumber == 2);
+            var third = Standing<OrderedEnemy>(o => o.OrderNumber == 3);
+            Smash(third);
+            Assert.Equal(("Block", "Taunt"), (Animation(third), Animation(first)));
+            Smash(first);
+            Smash(third);
+            Smash(second);
+            Assert.Equal(1f, third.GetCurrentHealth());
+            Smash(third);
+            Wait(() => Gone(first) && Gone(second) && Gone(third), 2f);
+            Assert.Equal("30/100", Score);
+        }
+
+        [Fact]
+        public void ABoxerCoversLongerWhenHitAndIsKnockedOutOnlyUncovered()
+        {
+            Play(111);
+            var boxer = Standing<EnemyMiniBoxerV2>();
+            Smash(boxer);
+            Assert.Equal((1f, "hit_defense"), (boxer.GetCurrentHealth(), Animation(boxer)));
+            Assert.False(Wait(() => Animation(boxer).EndsWith("uncover"), 1.5f));
+            Assert.True(Wait(() => Animation(boxer) == "uncover", 0.6f));
+            Smash(boxer);
+            Assert.Equal(0f, boxer.GetCurrentHealth());
+        }
+
+        [Fact]
+        public void ANinjaThatGetsAwayHurtsThePlayerOnlyIfItWasNeverHit()
+        {
+            Play(112);
+            var damage = new List<float>();
+            Action<float> hurt = damage.Add;
+            GameEvents.OnTookDamage += hurt;
+            try
+            {
+                var hit = Standing<Ninja>();
+                Smash(hit);
+                Assert.Equal(1f, hit.GetNinjaHP());
+                Wait(() => Gone(hit), 5f);
+                Assert.Empty(damage);
+                var missed = Standing<Ninja>(n => n.GetNinjaHP() == 2f);
+                Wait(() => Gone(missed), 5f);
+                Assert.Equal(new[] { 1f }, damage);
+            }
+            finally
+            {
+                GameEvents.OnTookDamage -= hurt;
+            }
+        }
+
+        private static void ReplayAfterTheLoss(float seconds)
+        {
+            Assert.True(Wait(() => GameOver != null, seconds));
+            Assert.True(GameOver.LostPanel.activeSelf);
+            GameOver.ButtonReplay();
+            EngineLoop.RunUntil(() => GameOver == null && Level != null, 600);
+        }
+
+        private static void Won()
+        {
+            Wait(() => GameOver != null || Object.FindObjectOfType<LevelUpPanel>() != null, 10f);
+            Object.FindObjectOfType<LevelUpPanel>()?.Continue();
+            EngineLoop.Step();
+            Assert.True(GameOver.WonPanel.activeSelf);
+        }
+
+        [Fact]
+        public void TheBlowfishEatsTheSheepUnlessItIsSmashedSmallThroughBothStages()
+        {
+            Play(113);
+            ReplayAfterTheLoss(70f);
+
+            var blowfish = Object.FindObjectOfType<BlowfishBoss>();
+            Wait(() => blowfish.Sheeps.Count > 0, 1f);
+            for (var hits = 0; hits < 5; hits++)
+            {
+                Smash(blowfish);
+                EngineLoop.Run(15);
+            }
+            Won();
+        }
+
+        [Fact]
+        public void TentacoolSplitsIntoTwoWhenBeatenAndHurtsThePlayerEachTimeItDives()
+        {
+            Play(114);
+            ReplayAfterTheLoss(40f);
+
+            var boss = Object.FindObjectsOfType<SwimmingEnemy>().Single(s => s.IsBoss && s.gameObject.activeInHierarchy);
+            EngineLoop.Run(160);
+            for (var hits = 0; hits < 3; hits++) SmashWhenUp(boss);
+            Wait(() => Level._enemiesOnScreen.Count == 0 && Object.FindObjectsOfType<SwimmingEnemy>().Count(s => !s.IsBoss && s.gameObject.activeInHierarchy) == 2, 2f);
+            foreach (var child in Object.FindObjectsOfType<SwimmingEnemy>().Where(s => !s.IsBoss && s.gameObject.activeInHierarchy).ToArray())
+                SmashWhenUp(child);
+            Won();
+        }
+
+        private static void SmashWhenUp(Enemy enemy)
+        {
+            // Up out of the water, off the pause button at the middle of the screen, once the white flash has gone.
+            Assert.True(Wait(() => enemy.GetComponent<BoxCollider>().enabled && enemy.GetComponentInChildren<SkeletonAnimation>() != null
+                && enemy.transform.position.magnitude > 1f && Object.FindObjectOfType<WhiteOverlay>() == null, 10f));
+            Smash(enemy);
+        }
+
+        [Fact]
+        public void TentacruelIsHurtOnlyWhileStunnedByATentaclesExplodingBlowfish()
+        {
+            Play(115);
+            ReplayAfterTheLoss(40f);
+
+            var boss = Object.FindObjectOfType<Tentacruel>();
+            var tentacle = Standing<Tentacle>();
+            Smash(boss);
+            Assert.Equal(3f, boss.GetCurrentHealth());
+            Smash(tentacle);
+            EngineLoop.Run(10);
+            for (var hits = 0; hits < 3; hits++) Smash(boss);
+            Assert.Equal(0f, boss.GetCurrentHealth());
+            Won();
+        }
+
+        [Fact]
+        public void PetePunchesThePlayerOutUnlessHisGloveIsHitAndFallsToHitsOnTheHead()
+        {
+            Play(116);
+            ReplayAfterTheLoss(40f);
+
+            var pete = Object.FindObjectOfType<PeteWithSteroids>();
+            Wait(() => Animation(pete) == "Idle" && Object.FindObjectOfType<WhiteOverlay>() == null, 3f);
+            for (var hits = 0; hits < 3; hits++) Smash(pete.Head);
+            Won();
+        }
+
+        [Fact]
+        public void BunnyzordShootsThePlayerDownUnlessABombBlowsUpAllItsPowerCells()
+        {
+            Play(117);
+            ReplayAfterTheLoss(40f);
+
+            var cells = Object.FindObjectsOfType<PowerCell>().Where(c => c.gameObject.activeInHierarchy).ToArray();
+            Assert.Equal(9, cells.Length);
+            Wait(() => cells.All(c => c.GetCurrentHealth() == 10f), 4f);
+            Assert.All(cells, c => Assert.Equal(10f, c.GetCurrentHealth()));
+            Smash(Standing<BombEnemy>());
+            Won();
+        }
+    }
+}
