@@ -20,12 +20,22 @@ namespace Tests
 
         private static string Score => GameUI.Instance.PointsScore.text;
 
-        /// <summary>A returning player plays the level of the first world with this number.</summary>
-        private static void Play(int number)
+        /// <summary>A returning player (with the hammer of the catalog, if given, granted and selected) plays the level of the first world with this number.</summary>
+        private static void Play(int number, string hammer = null)
         {
             StartAsReturningPlayer();
             Singleton<MidelioTutorial>.Instance.SkipTutorial("MapFTUE");
             Settle();
+            if (hammer != null)
+            {
+                // A hammer won: on the next start its art loads with the player's hammers, and the player picks it.
+                SPlayfab.GrantHammer(hammer, null, null);
+                Settle();
+                Restart();
+                StartGame();
+                SPlayfab.SelectHammer(Hammer_Instance.GetInstance(PFPlayerData.GetAllItemsOfClass("hammer").First(i => i.ItemId == hammer)));
+                Settle();
+            }
             SPlayfab.PlayLevel(Singleton<CLevels>.Instance.Levels.Single(l => l.WorldId == 1 && l.LevelNumber == number));
             EngineLoop.RunUntil(() => SceneName == "03 Game" && Level != null, 600);
         }
@@ -394,6 +404,99 @@ namespace Tests
             Assert.All(cells, c => Assert.Equal(10f, c.GetCurrentHealth()));
             Smash(Standing<BombEnemy>());
             Won();
+        }
+    
+        private static SkillButton SkillButton => Object.FindObjectOfType<SkillButton>();
+
+        [Fact]
+        public void TheSkillButtonUsesTheHammersActiveSkillAgainOnlyOnceItsCooldownHasRunOut()
+        {
+            Play(101);
+            var heals = new List<float>();
+            Action<float> healed = heals.Add;
+            GameEvents.OnHeal += healed;
+            try
+            {
+                Smash(SkillButton);
+                Assert.Equal(1.2f, Assert.Single(heals), 3);
+                Assert.Equal(0.5f, SkillButton.SkillIconColor.a);
+                Smash(SkillButton);
+                EngineLoop.Run(60 * 19);
+                Smash(SkillButton);
+                Assert.Single(heals);
+                EngineLoop.Run(60);
+                Assert.Equal((0f, Color.white), (SkillButton.CooldownPercentage, SkillButton.SkillIconColor));
+                Smash(SkillButton);
+                Assert.Equal(2, heals.Count);
+            }
+            finally
+            {
+                GameEvents.OnHeal -= healed;
+            }
+        }
+
+        [Fact]
+        public void AnExplosionHitsEveryBadEnemyOnScreenAndTheHammersPassivesStrengthenAndSpeedItUp()
+        {
+            Play(1, "4");
+            Assert.Equal(1.5f, Level.WhackStayMultiplier);
+            Standing<SoldierEnemy>();
+            var sheep = Standing<Sheep>();
+            var soldiers = Level._enemiesOnScreen.OfType<SoldierEnemy>().ToArray();
+            Smash(SkillButton);
+            Assert.All(soldiers, s => Assert.True(s.GetCurrentHealth() <= 0));
+            Assert.Equal(1f, sheep.GetCurrentHealth());
+            Assert.InRange(SkillButton.CooldownPercentage, 0.9f, 1f);
+            EngineLoop.Run((int)(60 * 7.6f));
+            Assert.Equal(0f, SkillButton.CooldownPercentage);
+        }
+
+        [Fact]
+        public void ADamageBuffLetsOneSmashKillASoldierWhileItLasts()
+        {
+            Play(1, "7");
+            Smash(SkillButton);
+            var soldier = Standing<SoldierEnemy>();
+            Smash(soldier);
+            Assert.Equal(0f, soldier.GetCurrentHealth());
+            EngineLoop.Run(60 * 5);
+            soldier = Standing<SoldierEnemy>(s => s.GetCurrentHealth() == 2f);
+            Smash(soldier);
+            Assert.Equal(1f, soldier.GetCurrentHealth());
+        }
+
+        [Fact]
+        public void IgnoringDefensesASmashGoesThroughAShield()
+        {
+            Play(107, "8");
+            Smash(SkillButton);
+            var hidding = Standing<HiddingEnemy>(h => !(h is HiddingEnemy_Heal) && h.Defense_Sprite.enabled);
+            Smash(hidding);
+            Assert.True(hidding.GetCurrentHealth() <= 0);
+        }
+
+        [Fact]
+        public void AFreezeKeepsTheEnemiesOnScreenStillForItsTime()
+        {
+            Play(1, "2");
+            var soldier = Standing<SoldierEnemy>();
+            Smash(SkillButton);
+            EngineLoop.Run(60 * 5);
+            Assert.Equal(Enemy.EnemyState.STAYING, soldier.State);
+            Assert.True(Wait(() => soldier.State != Enemy.EnemyState.STAYING, 2f));
+        }
+
+        [Fact]
+        public void TheClearSkillWipesTheWormsInkOffTheScreen()
+        {
+            Play(106, "5");
+            var mask = Object.FindObjectOfType<MaskCamera>();
+            Smash(Standing<EraseEnemy>());
+            EngineLoop.Run(30);
+            Assert.True(mask.MaskRenderer.enabled);
+            Smash(SkillButton);
+            Assert.False(mask.MaskRenderer.enabled);
+            Assert.Equal(1f, SkillButton.CooldownPercentage, 1);
         }
     }
 }
