@@ -64,9 +64,15 @@ public class Hammer_Instance
         return result;
     }
 
+    private Skill_Model _activeSkill;
+
+    // The hammer's own copy: its passives change it (cooldown, damage) for this hammer only, not the
+    // title's skill that every later level starts from.
     public Skill_Model GetActiveSkill()
     {
-        return BaseHammer.Skill_Active;
+        if (_activeSkill == null && BaseHammer.Skill_Active != null)
+            _activeSkill = JsonUtility.FromJson<Skill_Model>(JsonUtility.ToJson(BaseHammer.Skill_Active));
+        return _activeSkill;
     }
 
     public Skill_Model[] GetPassiveSkills()

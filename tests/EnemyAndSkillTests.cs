@@ -449,6 +449,17 @@ namespace Tests
             Assert.InRange(SkillButton.CooldownPercentage, 0.9f, 1f);
             EngineLoop.Run((int)(60 * 7.6f));
             Assert.Equal(0f, SkillButton.CooldownPercentage);
+
+            // Left from the pause panel and played again: the passives halve the title's cooldown again, no more.
+            Smash(GameObject.Find("PauseButton").transform);
+            EngineLoop.Step();
+            Object.FindObjectOfType<PausePanel>().GoToMain();
+            EngineLoop.RunUntil(() => SceneName == "02 Map", 600);
+            SPlayfab.PlayLevel(Singleton<CLevels>.Instance.Levels.Single(l => l.WorldId == 1 && l.LevelNumber == 1));
+            EngineLoop.RunUntil(() => SceneName == "03 Game" && Level != null && SkillButton.CooldownPercentage == 0f, 900);
+            Smash(SkillButton);
+            EngineLoop.Run(60 * 5);
+            Assert.InRange(SkillButton.CooldownPercentage, 0.1f, 0.5f);
         }
 
         [Fact]
