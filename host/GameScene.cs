@@ -137,6 +137,7 @@ namespace Host
             AssetBundleManager.RegisterAsset("enemies/sheep", "Sheep", Enemy<Sheep>("Sheep"));
             AssetBundleManager.RegisterAsset("enemies/soldier", "Soldier", Enemy<SoldierEnemy>("Soldier", null, "Hit 2", "Idle 2"));
             RegisterBoss();
+            RegisterEvents();
             AssetBundleManager.RegisterAsset("ui/gameplay", "WhiteOverlay", EngineLoop.Prefab("WhiteOverlay", go =>
             {
                 go.AddComponent<RectTransform>();

@@ -50,6 +50,7 @@ namespace Host
             map.Events.Adjacents = new[] { map.Worlds[0].Levels.Last() };
             map.Events.Hexagons = new[] { Cell(eventsGo.transform) };
             map.Events.Overlay = Scenes.New("Overlay", eventsGo.transform);
+            Events(panels, map.Events);
         }
 
         private static CWorldMap World(int id, Transform map, Vector3 position)
@@ -103,17 +104,13 @@ namespace Host
                 Panel(IXTERELPanelNames.ChestOpenUI, Ui<ChestOpen>()),
                 Panel(IXTERELPanelNames.LeaderboardPanel, Ui<LeaderboardController>(l =>
                     l.PlayerLeaderboardPrefab = EngineLoop.Prefab("PlayerLeaderboard", Ui<PlayerLeaderboardUI>()))),
-                Panel(IXTERELPanelNames.EventsUI, go => { Ui<Event_Controller>()(go); Ui<Daily_Controller>()(go); }),
+                Panel(IXTERELPanelNames.EventsUI, EventsPanel),
                 Panel(IXTERELPanelNames.UserNameTaken)
             };
             if (s_RowsRegistered) return panels;
             s_RowsRegistered = true;
-            AssetBundleManager.RegisterAsset("ui/events", "Event", EngineLoop.Prefab("Event", Ui<Event_UI>(e =>
-            {
-                e.Backgrounds = Row(e);
-                e.LeaderboardButton.SetActive(false);
-            })));
-            AssetBundleManager.RegisterAsset("ui/events", "DailyMission", EngineLoop.Prefab("DailyMission", Ui<Daily_UI>(d => d.Backgrounds = Row(d))));
+            AssetBundleManager.RegisterAsset("ui/events", "Event", EngineLoop.Prefab("Event", Ui<Event_UI>(EventRow)));
+            AssetBundleManager.RegisterAsset("ui/events", "DailyMission", EngineLoop.Prefab("DailyMission", Ui<Daily_UI>(MissionRow)));
             return panels;
         }
 

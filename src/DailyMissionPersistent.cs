@@ -12,6 +12,7 @@ public class DailyMissionPersistent : MonoBehaviour
         GameEvents.OnLoadDailyMissions += LoadMissions;
         DailyEvents.OnDailyUpdated += DailyMissionUpdated;
         GameEvents.OnGameEndedWithResult += SaveToPlayfab;
+        GameEvents.OnGameEndedFromPause += GameEndedFromPause;
     }
 
     private void OnDisable()
@@ -19,6 +20,7 @@ public class DailyMissionPersistent : MonoBehaviour
         GameEvents.OnLoadDailyMissions -= LoadMissions;
         DailyEvents.OnDailyUpdated -= DailyMissionUpdated;
         GameEvents.OnGameEndedWithResult -= SaveToPlayfab;
+        GameEvents.OnGameEndedFromPause -= GameEndedFromPause;
     }
 
     private void LoadMissions()
@@ -32,7 +34,7 @@ public class DailyMissionPersistent : MonoBehaviour
 
     private void DailyMissionUpdated(string id, int amount, bool onlyLocal)
     {
-        DailyMission_Model dm = _dailyList.Missions.Where(mission => mission.Id == id).FirstOrDefault();
+        DailyMission_Model dm = SPlayfab.GetDailyMissions().Where(mission => mission.Id == id).FirstOrDefault();
 
         if(!dm.IsComplete)
         {
@@ -43,6 +45,11 @@ public class DailyMissionPersistent : MonoBehaviour
                 dm.Amount = dm.Total;
             }
         }
+    }
+
+    private void GameEndedFromPause()
+    {
+        SaveToPlayfab(false);
     }
 
     private void SaveToPlayfab(bool playerWon)

@@ -52,10 +52,12 @@ public class DetectGameMode : MonoBehaviour
                 var timeLevelData = JsonUtility.FromJson<TimeLevelDTO>(dto.LevelGameMode_Data);
                 var timeGameController = gameObject.AddComponent<TimeGameController>();
                 timeGameController.ConfigTimeGameController(dto, timeLevelData);
+                if (dto is EventDTO eventDto) SPlayfab.UpdateEvent(eventDto.EventId, eventDto.End);
             } else if (dto.LevelGameMode == GameMode.OBJECTIVE || dto.LevelGameMode == GameMode.CLASSIC)
             {
                 var controller = gameObject.AddComponent<ObjectiveGameController>();
                 controller.ConfigObjectiveGameController(dto);
+                if (dto is EventDTO eventDto) SPlayfab.UpdateEvent(eventDto.EventId, eventDto.End);
             }
             else if (dto.LevelGameMode == GameMode.BOSS)
             {

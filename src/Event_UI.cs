@@ -76,5 +76,6 @@ public class Event_UI : MonoBehaviour
 
     private void EventInformationShown(GameObject eventInformationPanel)
     {
+        SPlayfab.PlayLevel(_model);
     }
 }

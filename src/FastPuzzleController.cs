@@ -82,7 +82,7 @@ public class FastPuzzleController : SurvivalGameController
                 EnemyProbability.AddObject(pO);
 
                 EnemyConfig config = Midelio.Singleton<EnemyController>.Instance.GetEnemyConfig(s[0]);
-                string assetBundle = "enemy/" + config.AssetBundle;
+                string assetBundle = config.AssetBundle;
 
                 bfPrefab = new MidelioPrefab()
                 {

@@ -58,21 +58,24 @@ public class LocalNotificationsController : Singleton<LocalNotificationsControll
     _client.RemoveAllDeliveredNotifications();
 
     InitLocalization.OnLocalizationInited += TryLogin;
+    CPlayerProgress.OnPlayerProgressLoaded += PlayerProgressLoaded;
   }
   
   private void OnDestroy()
   {
     InitLocalization.OnLocalizationInited -= TryLogin;
+    CPlayerProgress.OnPlayerProgressLoaded -= PlayerProgressLoaded;
   }
 
   private void TryLogin() {
     _indexLogin = 0;
-    Login();
     _abDownloaded = true;
+    if (_progressLoaded) Login();
   }
 
   private void PlayerProgressLoaded() {
     _progressLoaded = true; 
+    if (_abDownloaded) Login();
   }
 
   private void Login() {

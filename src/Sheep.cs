@@ -105,6 +105,7 @@ public class Sheep : HoldEnemy
 
         mat.shader = SpineShader;
         EnemyEvents.SheepCaptured(this, _lastHitWasPlayer);
+        GameEvents.PositionFreed(SpawnPos);
     }
 
     public override void Freeze(float seconds, bool canFreezeSheep, bool canIgnoreDefense)

@@ -416,7 +416,8 @@ namespace PlayFab.Internal
             var energy = (int?)dto["EnergyCost"] ?? 0;
             if (energy > 0) PlayFabServer.AddCurrency(player, "EN", -energy);
             var progress = Data(player, "progress") as JObject;
-            var world = progress == null ? null : WorldProgress(progress, (int?)dto["WorldId"] ?? 0);
+            // An event's level (an EventDTO, with its EventId) is no map cell.
+            var world = progress == null || dto["EventId"] != null ? null : WorldProgress(progress, (int?)dto["WorldId"] ?? 0);
             if (world != null)
             {
                 var index = (int?)dto["LevelIndex"] ?? 0;

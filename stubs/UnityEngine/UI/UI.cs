@@ -1,5 +1,5 @@
 // Stand-in for Unity's UI module (UnityEngine.UI): Graphic/MaskableGraphic, Image, Selectable,
-// Button, Toggle, Slider, CanvasScaler and the layout groups. They are MonoBehaviours (through
+// Button, Toggle, Slider, CanvasScaler and the layout groups (the vertical one stacks its children). They are MonoBehaviours (through
 // UIBehaviour) holding what the code sets; Button.onClick, Toggle.onValueChanged and
 // Slider.onValueChanged call their listeners (setting isOn/value fires them, as in Unity), which is
 // how the host and the tests click. A Graphic is hit by a pointer when it is shown, a raycast target,
@@ -198,7 +198,19 @@ namespace UnityEngine.UI
     {
     }
 
+    /// <summary>Lays its shown children out each frame from its top down, one under the other, as Unity's layout pass does.</summary>
     public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup
     {
+        private void LateUpdate()
+        {
+            var top = ((RectTransform)transform).rect.yMax;
+            foreach (Transform child in transform)
+            {
+                if (!(child is RectTransform row) || !row.gameObject.activeSelf) continue;
+                var height = row.rect.height;
+                row.localPosition = new Vector3(row.localPosition.x, top - height * (1f - row.pivot.y), row.localPosition.z);
+                top -= height;
+            }
+        }
     }
 }

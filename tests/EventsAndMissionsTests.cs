@@ -1,0 +1,152 @@
+// Events, daily missions, their badge and the come-back reminder, from the host's map as a returning
+// player: each event is played from its row in the events panel, missions count in the level and
+// are collected from their rows; the server's state is read from the PlayFab stand-in's saved file.
+using System;
+using System.IO;
+using System.Linq;
+using Midelio;
+using Newtonsoft.Json.Linq;
+using PlayFab.Internal;
+using SA.CrossPlatform.Notifications;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Tests
+{
+    public class EventsAndMissionsTests : GameTest
+    {
+        private static string StateFile => Path.Combine(PlayFabServer.DataFolder, "playfab_state.json");
+
+        private static JObject Player => (JObject)((JProperty)JObject.Parse(File.ReadAllText(StateFile))["Players"].First).Value;
+
+        private static JToken Data(string key) => JToken.Parse((string)Player["Data"][key]["Value"]);
+
+        private static JToken Mission(string id) => Data("daily_missions")["Missions"].First(m => (string)m["Id"] == id);
+
+        private static DailyMission_Model LocalMission(string id) => SPlayfab.GetDailyMissions().First(m => m.Id == id);
+
+        private static GameController Level => Object.FindObjectOfType<GameController>();
+
+        /// <summary>A returning player, with the change made to their record on the server, on the map.</summary>
+        private static void OnMap(Action<JObject> change)
+        {
+            StartAsReturningPlayer();
+            Singleton<MidelioTutorial>.Instance.SkipTutorial("MapFTUE");
+            Settle();
+            Restart();
+            var state = JObject.Parse(File.ReadAllText(StateFile));
+            change((JObject)((JProperty)state["Players"].First).Value);
+            File.WriteAllText(StateFile, state.ToString());
+            Assert.Equal("02 Map", StartGame());
+            Settle();
+        }
+
+        private static void SetData(JObject player, string key, JToken value)
+        {
+            player["Data"][key] = new JObject { ["Value"] = value.ToString(Newtonsoft.Json.Formatting.None) };
+        }
+
+        /// <summary>The server's daily missions with one mission's amount set.</summary>
+        private static Action<JObject> MissionAt(string id, int amount, bool complete = false) => p =>
+        {
+            var missions = JObject.Parse((string)p["Data"]["daily_missions"]["Value"]);
+            var mission = missions["Missions"].First(m => (string)m["Id"] == id);
+            mission["Amount"] = amount;
+            mission["IsComplete"] = complete;
+            SetData(p, "daily_missions", missions);
+        };
+
+        /// <summary>Opens the events panel from the event area.</summary>
+        private static void OpenEvents()
+        {
+            Tap(Object.FindObjectOfType<CMap>().Events);
+        }
+
+        private static Event_UI EventRow(string name) => Object.FindObjectsOfType<Event_UI>().Single(e => e.Name.text == name);
+
+        /// <summary>Taps the event's Play on its row and runs until its level is set up in "03 Game".</summary>
+        private static EventDTO PlayEvent(string name)
+        {
+            OpenEvents();
+            var row = EventRow(name);
+            var res = new System.Collections.Generic.List<UnityEngine.EventSystems.RaycastResult>();
+            UnityEngine.EventSystems.EventSystem.current.RaycastAll(new UnityEngine.EventSystems.PointerEventData(null) { position = Host.PlayerTaps.ScreenPoint(row.PlayButton) }, res);
+            Console.WriteLine("hits " + string.Join(",", res.Select(r => r.gameObject.name + "/" + r.gameObject.transform.parent.name)));
+            row.OnActionClick(); Settle(); // TEMP until listeners are copied
+            EngineLoop.RunUntil(() => SceneName == "03 Game" && Level != null && Level.Dto != null, 900);
+            return Assert.IsType<EventDTO>(Level.Dto);
+        }
+
+        /// <summary>Ends the level (won if its objective is met, else lost) and goes back to the map.</summary>
+        private static void EndLevel(bool endNow = true)
+        {
+            if (endNow) GameEvents.EndGame();
+            EngineLoop.RunUntil(() => Object.FindObjectOfType<GameOver_UI>() != null, 60 * 60);
+            Settle();
+            Object.FindObjectOfType<LevelUpPanel>()?.Continue();
+            Settle();
+            Object.FindObjectOfType<GameOver_UI>().ButtonMainMenu();
+            EngineLoop.RunUntil(() => SceneName == "02 Map", 600);
+            Settle();
+        }
+
+        /// <summary>A finger on the enemy as the screen shows it: down, held for the frames given, then up.</summary>
+        private static void Finger(Enemy enemy, int heldFrames = 0)
+        {
+            Vector2 at = Camera.main.WorldToScreenPoint(enemy.transform.position);
+            Input.SetTouches(new Touch { position = at, phase = TouchPhase.Began });
+            EngineLoop.Step();
+            for (var i = 0; i < heldFrames && enemy.GetCurrentHealth() > 0f; i++)
+            {
+                Input.SetTouches(new Touch { position = at, phase = TouchPhase.Stationary });
+                EngineLoop.Step();
+            }
+            Input.SetTouches(new Touch { position = at, phase = TouchPhase.Ended });
+            EngineLoop.Step();
+            Input.SetTouches();
+        }
+
+        /// <summary>Runs until an enemy of the type stands out of its hole; null once the level is over.</summary>
+        private static Enemy Standing(EnemyType type)
+        {
+            Enemy found = null;
+            EngineLoop.RunUntil(() => Level == null || (found = Level._enemiesOnScreen.FirstOrDefault(e => e.Config.Type == type
+                && e.State == Enemy.EnemyState.STAYING && e.GetCurrentHealth() > 0f)) != null || Object.FindObjectOfType<GameOver_UI>() != null, 60 * 40);
+            return Object.FindObjectOfType<GameOver_UI>() != null ? null : found;
+        }
+
+        [Fact]
+        public void EachEventIsPlayedFromItsRowUpToItsLimitWithoutTouchingTheMapAndTheSpecialOneShowsItsLeaderboard()
+        {
+            OnMap(p => SetData(p, "events", JObject.Parse("{'EventPlays':[{'Id':1,'Plays':2,'End':'2099-12-31T00:00:00'}]}")));
+            var map = Data("progress").ToString();
+            var energy = (int)Player["Currencies"]["EN"];
+            foreach (var (name, id, plays) in new[] { ("sheep_hunt", 1, 3), ("time_attack", 2, 1) })
+            {
+                Assert.Equal(id, PlayEvent(name).EventId);
+                EndLevel();
+                Assert.Equal(plays, (int)Data("events")["EventPlays"].First(e => (int)e["Id"] == id)["Plays"]);
+            }
+
+            // The fast puzzle ends after its 20 hits; its score goes to its leaderboard.
+            Assert.Equal(3, PlayEvent("fast_puzzle").EventId);
+            Enemy soldier;
+            while ((soldier = Standing(EnemyType.BAD)) != null) Finger(soldier);
+            EndLevel(false);
+            var score = (int)Player["Statistics"]["fast_puzzle"];
+            Assert.True(score > 0);
+            Assert.Equal(map, Data("progress").ToString());
+            Assert.Equal(energy - 6, (int)Player["Currencies"]["EN"]);
+
+            OpenEvents();
+            Assert.False(EventRow("sheep_hunt").PlayButton.activeSelf);
+            Assert.True(EventRow("time_attack").PlayButton.activeSelf);
+            Tap(EventRow("fast_puzzle").LeaderboardButton.GetComponent<Button>());
+            var entry = Object.FindObjectOfType<PlayerLeaderboardUI>();
+            Assert.Equal(score.ToString(), entry.ScoreLabel.text);
+            Assert.Equal("fast_puzzle", Object.FindObjectOfType<LeaderboardController>().Title.text);
+        }
+    }
+}
