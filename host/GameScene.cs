@@ -41,6 +41,7 @@ namespace Host
             };
             Scenes.Image("PauseButton", ui.transform).gameObject.AddComponent<PauseButton>();
             Menu(ui.transform);
+            MenuSelection(ui.transform);
 
             var detect = Scenes.Add<DetectGameMode>("GameMode");
             detect.EnemyController = enemyStatus;
@@ -133,7 +134,7 @@ namespace Host
             {
                 AssetBundleManager.RegisterAsset("scenarios", name, EngineLoop.Prefab(name, Scenario));
             }
-            AssetBundleManager.RegisterAsset("enemies/sheep", "Sheep", Enemy<Sheep>("Sheep"));
+            AssetBundleManager.RegisterAsset("enemies/sheep", "Sheep", Sheep());
             AssetBundleManager.RegisterAsset("enemies/soldier", "Soldier", Enemy<SoldierEnemy>("Soldier", null, "Hit 2", "Idle 2"));
             RegisterBoss();
             RegisterEvents();

@@ -70,11 +70,7 @@ namespace Tests
         private static EventDTO PlayEvent(string name)
         {
             OpenEvents();
-            var row = EventRow(name);
-            var res = new System.Collections.Generic.List<UnityEngine.EventSystems.RaycastResult>();
-            UnityEngine.EventSystems.EventSystem.current.RaycastAll(new UnityEngine.EventSystems.PointerEventData(null) { position = Host.PlayerTaps.ScreenPoint(row.PlayButton) }, res);
-            Console.WriteLine("hits " + string.Join(",", res.Select(r => r.gameObject.name + "/" + r.gameObject.transform.parent.name)));
-            row.OnActionClick(); Settle(); // TEMP until listeners are copied
+            Tap(EventRow(name).PlayButton.GetComponent<Button>());
             EngineLoop.RunUntil(() => SceneName == "03 Game" && Level != null && Level.Dto != null, 900);
             return Assert.IsType<EventDTO>(Level.Dto);
         }
@@ -147,6 +143,148 @@ namespace Tests
             var entry = Object.FindObjectOfType<PlayerLeaderboardUI>();
             Assert.Equal(score.ToString(), entry.ScoreLabel.text);
             Assert.Equal("fast_puzzle", Object.FindObjectOfType<LeaderboardController>().Title.text);
+        }
+
+        /// <summary>
+        /// Holds a finger on each sheep that comes out until it is captured, until the level ends or
+        /// the count is reached; gives the sheep captured, and how many of them freed their hole.
+        /// </summary>
+        private static (int, int) CaptureSheep(int count = int.MaxValue)
+        {
+            int captured = 0, freed = 0;
+            SpawnPosition hole = null;
+            Action<Enemy, bool> onCaptured = (e, byPlayer) => { captured++; hole = e.SpawnPos; };
+            Action<SpawnPosition> onFreed = p => freed += p == hole ? 1 : 0;
+            EnemyEvents.OnSheepCaptured += onCaptured;
+            GameEvents.OnPositionFreed += onFreed;
+            try
+            {
+                Enemy sheep;
+                while (captured < count && (sheep = Standing(EnemyType.GOOD)) != null)
+                {
+                    var before = captured;
+                    Finger(sheep, 120);
+                    EngineLoop.RunUntil(() => captured > before || Object.FindObjectOfType<GameOver_UI>() != null, 120);
+                    EngineLoop.Step();
+                    hole = null;
+                }
+                return (captured, freed);
+            }
+            finally
+            {
+                EnemyEvents.OnSheepCaptured -= onCaptured;
+                GameEvents.OnPositionFreed -= onFreed;
+            }
+        }
+
+        [Fact]
+        public void ASheepHeldUntilCapturedCountsForTheSheepMissionAndFreesItsHole()
+        {
+            OnMap(p => { });
+            PlayEvent("sheep_hunt");
+            var (captured, freed) = CaptureSheep(1);
+            Assert.Equal(1, captured);
+            Assert.Equal(1, freed);
+            Assert.Equal(1, LocalMission("dm_sheep").Amount);
+            Assert.Equal(0, (int)Mission("dm_sheep")["Amount"]);
+
+            // The hunt is won with its third sheep, and the mission's count is saved.
+            Assert.Equal(2, CaptureSheep().Item1);
+            EndLevel(false);
+            Assert.Equal(3, (int)Mission("dm_sheep")["Amount"]);
+        }
+
+        [Fact]
+        public void AMissionCompletedInALostLevelCompletesOnTheNextWin()
+        {
+            OnMap(MissionAt("dm_sheep", 9));
+            PlayEvent("sheep_hunt");
+            Assert.Equal(1, CaptureSheep(1).Item1);
+            Assert.True(LocalMission("dm_sheep").IsComplete);
+            EndLevel();
+            Assert.Equal((9, false), ((int)Mission("dm_sheep")["Amount"], (bool)Mission("dm_sheep")["IsComplete"]));
+
+            PlayEvent("sheep_hunt");
+            Assert.Equal(3, CaptureSheep().Item1);
+            EndLevel(false);
+            Assert.Equal((10, true), ((int)Mission("dm_sheep")["Amount"], (bool)Mission("dm_sheep")["IsComplete"]));
+        }
+
+        [Fact]
+        public void ACompletedMissionIsCollectedOnceFromItsRowWhileTheDailyBadgeShowsUntilThen()
+        {
+            OnMap(MissionAt("dm_hammer_fire", 5, true));
+            var badge = Object.FindObjectOfType<CMap>().Events.GetComponent<NotificationController>().Notification;
+            Assert.False(badge.activeSelf);
+            OpenEvents();
+            Assert.True(badge.activeSelf);
+            var rows = Object.FindObjectsOfType<Daily_UI>();
+            Assert.Equal(new[] { "5/5" }, rows.Where(r => r.BtnCompleted.activeSelf).Select(r => r.Progress));
+            var ha = (int)Player["Currencies"]["HA"];
+
+            Tap(rows.Single(r => r.BtnCompleted.activeSelf).BtnCompleted.GetComponent<Button>());
+            Assert.False(badge.activeSelf);
+            Assert.Equal(ha + 2, (int)Player["Currencies"]["HA"]);
+            Assert.True((bool)Mission("dm_hammer_fire")["IsCollected"]);
+            Assert.NotNull(Object.FindObjectOfType<ChestOpen>());
+
+            // A second collect, and one of a mission not yet done, give nothing.
+            var answered = 0;
+            SPlayfab.CollectReward("dm_hammer_fire", r => answered++, null);
+            SPlayfab.CollectReward("dm_hammer_water", r => answered++, null);
+            Settle();
+            Assert.Equal(0, answered);
+            Assert.Equal(ha + 2, (int)Player["Currencies"]["HA"]);
+            Assert.False((bool)Mission("dm_hammer_water")["IsCollected"]);
+        }
+
+        [Fact]
+        public void MissionProgressOfALevelLeftFromThePauseIsDropped()
+        {
+            OnMap(p => { });
+            PlayEvent("sheep_hunt");
+            Assert.Equal(1, CaptureSheep(1).Item1);
+            Assert.Equal(1, LocalMission("dm_sheep").Amount);
+            Tap(GameObject.Find("PauseButton").transform);
+            Object.FindObjectOfType<PausePanel>().GoToMain();
+            EngineLoop.RunUntil(() => SceneName == "02 Map", 600);
+            Settle();
+            Assert.Equal(0, LocalMission("dm_sheep").Amount);
+
+            PlayEvent("sheep_hunt");
+            Assert.Equal(3, CaptureSheep().Item1);
+            EndLevel(false);
+            Assert.Equal(3, (int)Mission("dm_sheep")["Amount"]);
+        }
+
+        [Fact]
+        public void TheComeBackReminderIsScheduledADayAfterTheServersTime()
+        {
+            StartAsReturningPlayer();
+            Settle();
+            var due = DateTime.Parse(PlayerPrefs.GetString("come_back_time"));
+            Assert.InRange(due, PlayFabServer.Now.AddDays(1).AddMinutes(-5), PlayFabServer.Now.AddDays(1).AddMinutes(5));
+            var reminder = UM_NotificationCenter.Client.Pending.Last(r => r.Identifier == 3);
+            Assert.Equal(24 * 60 * 60, reminder.Trigger.Interval);
+        }
+
+        [Fact]
+        public void TheGameMenusButtonsAnswerATap()
+        {
+            OnMap(p => { });
+            PlayEvent("time_attack");
+            var pressed = new System.Collections.Generic.List<int>();
+            Action<int> onPressed = pressed.Add;
+            UI_Events.OnMenuButtonPressed += onPressed;
+            try
+            {
+                Tap(GameObject.Find("Menu_Hammers").transform);
+            }
+            finally
+            {
+                UI_Events.OnMenuButtonPressed -= onPressed;
+            }
+            Assert.Equal(new[] { 3 }, pressed);
         }
     }
 }
