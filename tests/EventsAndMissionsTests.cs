@@ -142,7 +142,13 @@ namespace Tests
             Tap(EventRow("fast_puzzle").LeaderboardButton.GetComponent<Button>());
             var entry = Object.FindObjectOfType<PlayerLeaderboardUI>();
             Assert.Equal(score.ToString(), entry.ScoreLabel.text);
-            Assert.Equal("fast_puzzle", Object.FindObjectOfType<LeaderboardController>().Title.text);
+            var leaderboard = Object.FindObjectOfType<LeaderboardController>();
+            Assert.Equal("fast_puzzle", leaderboard.Title.text);
+
+            // Its close button goes back to the events panel.
+            Tap(leaderboard.transform.Find("CloseButton").GetComponent<Button>());
+            Assert.False(leaderboard.gameObject.activeInHierarchy);
+            Assert.True(EventRow("fast_puzzle").gameObject.activeInHierarchy);
         }
 
         /// <summary>
