@@ -136,6 +136,7 @@ namespace Host
             user.UserInfo = new LocalUser();
             user.Inventory = user.gameObject.AddComponent<UserInventoryController>();
             user.Inventory.Data = new Inventory { Items = new List<BF_UserItem>(), Equipment = new List<BF_UserItem>() };
+            Store(r);
 
             var notifications = Scenes.Add<LocalNotificationsController>("LocalNotificationsController", r);
             notifications.LocalNotifications = new[]

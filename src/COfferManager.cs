@@ -40,6 +40,10 @@ public static class COfferManager {
   }
 
   public static void RefreshOfferStatus(MOffer offer) {
+    // An offer bought or run out is taken off the list, and its badges and banners are told.
+    if (!offer.IsOfferValid() && _availableOffers.Remove(offer) && OnOfferRemoved != null) {
+      OnOfferRemoved(offer.Id);
+    }
   }
   
   public static List<MOffer> GetOffers() {

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using Midelio;
 using UnityEngine;
 
 public class COfferPopup : MonoBehaviour {
@@ -8,8 +9,8 @@ public class COfferPopup : MonoBehaviour {
   // Start is called before the first frame update
   void Start() {
     MOffer offer = COfferManager.GetOffers().Where(o => o.ShowMode.ShowPopup != null && o.ShowMode.ShowPopup.Contains(AreaId)).FirstOrDefault();
-    if (offer != null) {
-      COfferManager.ShowOfferPopup(offer, $"offer_popup_controller_{AreaId}", true);
+    if (offer != null && COfferManager.ShowOfferPopup(offer, $"offer_popup_controller_{AreaId}", true)) {
+      BFEventsGameFlow.ShowPanelAndKeepPrevious(IXTERELPanelNames.PopUp, go => go.GetComponent<VOfferPopup>().ConfigureOfferPopup(offer));
     }
   }
 }

@@ -311,6 +311,7 @@ public class CPlayerProgress : Singleton<CPlayerProgress>
 		if (Singleton<MidelioTutorial>.Instance.IsCompleted("FTUE"))
 		SPlayfab.LevelStarted(dto, new System.Action<PFBaseResponse>(delegate (PFBaseResponse result)
 		{
+			PFPlayerData.AddLocalCurrency("EN", dto.EnergyCost * -1);
 			bool isAttacked = false;
 			var worldProgress = Progress.WorldProgresses.Where(x => x.WorldId == dto.WorldId).FirstOrDefault();
 			for (int i = 0; i < worldProgress.AttackedLevels.Length; i++)

@@ -25,7 +25,9 @@ public class VOfferBadge : VOffer {
     #region CALLBACKS
 
     public void OnClick() {
-        COfferManager.ShowOfferPopup(_offer, "offer_badge", false);
+        if (COfferManager.ShowOfferPopup(_offer, "offer_badge", false)) {
+            BFEventsGameFlow.ShowPanelAndKeepPrevious(IXTERELPanelNames.PopUp, go => go.GetComponent<VOfferPopup>().ConfigureOfferPopup(_offer));
+        }
     }
 
     #endregion

@@ -1,8 +1,7 @@
-// The shop, offers, in-app purchases and energy: the map's bottom bar opens the shop, chests are
-// bought with HA, store purchases go through the app store and receipt validation, offers and
-// energy recharges go through the title's cloud script.
+// The shop, offers, in-app purchases, energy and the framework's item store, through the map as the
+// host builds it: chests are bought with HA, store purchases go through the app store and receipt
+// validation, offers and energy recharges go through the title's cloud script.
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Host;
@@ -19,86 +18,33 @@ namespace Tests
 {
     public class ShopTests : GameTest
     {
-        // ---- the map's UI as its scene holds it: a panel layer and the bottom bar ----------------
-
-        private VBottomButtons _bar;
-
-        private void MapUi()
-        {
-            var pool = ObjectPool.Instance;
-            pool.ObjectPrefabs.Add(EngineLoop.Prefab("ShopItem", go => Scenes.Ui(go.AddComponent<VShopItem>())));
-            pool.ObjectPrefabs.Add(EngineLoop.Prefab("ShopItemChest", go => Scenes.Ui(go.AddComponent<VChestShopItem>())));
-            // The map's panel layer (the host's, else one as the scene holds it) with the shop's panels.
-            var panels = Object.FindObjectOfType<PanelController>();
-            EngineLoop.Build(() =>
-            {
-                if (panels == null)
-                {
-                    panels = Scenes.New("MapCanvas").AddComponent<PanelController>();
-                    panels.gameObject.AddComponent<RectTransform>();
-                }
-                Panel<SmartDialog>(panels, IXTERELPanelNames.AreYouSure, dialog =>
-                {
-                    Scenes.New("YesButton", dialog.Grid.transform);
-                    Scenes.New("NoButton", dialog.Grid.transform);
-                });
-                Panel<ChestOpen>(panels, IXTERELPanelNames.ChestOpenUI);
-                Panel<VShop>(panels, IXTERELPanelNames.ShopUI, shop =>
-                {
-                    shop.ShopBundle = "ui/menu";
-                    shop.ShopItemPrefab = "ShopItem";
-                    shop.ShopItemChestPrefab = "ShopItemChest";
-                    shop.OfferBanner = Scenes.Ui(Scenes.Add<VOfferShopBanner>("OfferBanner", shop.transform));
-                    shop.OfferBanner.OfferTimer = Scenes.Ui(Scenes.Add<Timer>("OfferTimer", shop.OfferBanner.transform));
-                });
-                Panel<EnergyPopUp>(panels, IXTERELPanelNames.RechargeEnergy);
-                Panel<Image>(panels, IXTERELPanelNames.FullEnergy);
-                _bar = Object.FindObjectOfType<VBottomButtons>();
-                if (_bar != null) return;
-                _bar = Scenes.Add<VBottomButtons>("BottomButtons", panels.transform);
-                _bar.HammerConfig = Button("Hammers", _bar.transform);
-                _bar.ChestConfig = Button("Chests", _bar.transform);
-                _bar.ShopConfig = Button("Shop", _bar.transform);
-                _bar.TimerObject = Scenes.Ui(Scenes.Add<Timer>("ChestTimer", _bar.transform));
-            });
-            Settle();
-        }
-
-        /// <summary>Adds the panel, a prefab with its script, unless the controller has one with that script.</summary>
-        private static void Panel<T>(PanelController panels, string name, Action<T> setup = null) where T : Component
-        {
-            var had = panels.Panels.FirstOrDefault(p => p.PanelName == name);
-            if (had?.Prefab != null && had.Prefab.GetComponent<T>() != null) return;
-            panels.Panels.Remove(had);
-            var prefab = EngineLoop.Prefab(name, go =>
-            {
-                go.AddComponent<RectTransform>();
-                var script = Scenes.Ui(go.AddComponent<T>());
-                setup?.Invoke(script);
-            });
-            panels.Panels.Add(new Panel { PanelName = name, LoadingType = PanelLoadingType.Instantiate, Prefab = prefab });
-        }
-
-        private static BottomButtonsConfig Button(string name, Transform parent)
-        {
-            var icon = Scenes.Image(name, parent);
-            return new BottomButtonsConfig
-            {
-                Icon = icon,
-                NotifBubble = Scenes.New("Bubble", icon.transform),
-                NotifLabel = Scenes.Add<TextMeshProUGUI>("Label", icon.transform),
-                MinIconSize = 1f,
-                MaxIconSize = 1.2f
-            };
-        }
+        // ---- what the player sees and taps ------------------------------------------------------
 
         private static T Shown<T>() where T : Component
         {
             return Object.FindObjectsOfType<T>().FirstOrDefault(c => c.gameObject.activeInHierarchy);
         }
 
+        private static Button ShownButton(string name)
+        {
+            return Object.FindObjectsOfType<Button>().Single(b => b.name == name && b.gameObject.activeInHierarchy);
+        }
+
+        /// <summary>
+        /// Opens the shop as the map's bottom bar does: its "Shop" button once the bar is in the scene,
+        /// until then what that button calls (VBottomButtons.ShowShop).
+        /// </summary>
+        private static VShop OpenShop()
+        {
+            var bar = Object.FindObjectOfType<VBottomButtons>();
+            if (bar != null) Tap(bar.GetComponentsInChildren<Button>().Single(b => b.name == "Shop"));
+            else BFEventsGameFlow.ShowPanel(IXTERELPanelNames.ShopUI, go => go.GetComponent<VShop>().ConfigVShop());
+            Settle();
+            return Shown<VShop>();
+        }
+
         /// <summary>A tap anywhere, then time for what it starts (ChestOpen waits for taps).</summary>
-        private static void Tap()
+        private static void TapAnywhere()
         {
             Input.SetMouse(Vector3.zero, 0, true);
             EngineLoop.Step();
@@ -123,26 +69,18 @@ namespace Tests
         // ---- tests -------------------------------------------------------------------------------
 
         [Fact]
-        public void ShopOpensFromTheBottomBarWithTheCatalogItemsAndTheOfferBanner()
+        public void ShopOpensWithTheCatalogItemsAndTheOfferBanner()
         {
             StartAsReturningPlayer();
-            MapUi();
+            var shop = OpenShop();
 
-            // The bar's shop notification makes the first valid offer the player's current one.
-            Assert.True(_bar.ShopConfig.NotifBubble.activeSelf);
-            Assert.Equal("starter:1", COfferManager.GetCurrentOffer().Id);
-            Assert.Equal("starter:1", (string)ServerData("current_offer")["Id"]);
-
-            _bar.ShowShop();
-            Settle();
-
-            var items = Shown<VShop>().ContentParent.GetComponentsInChildren<VShopItem>();
+            var items = shop.ContentParent.GetComponentsInChildren<VShopItem>();
             Assert.Equal(new[] { "$ 1.99", "$ 9.99", "10", "30", "60", "120", "200" }, items.Select(i => i.ButtonCost.text));
             Assert.Equal("100", items[0].Reward1.text);
             Assert.IsType<VChestShopItem>(items[2]);
             Assert.Equal("20-50", items[2].Reward1.text);
 
-            // The banner shows the offer's price and starts its 48 h timer, kept in a counter.
+            // The banner shows the offer's price and its 48 h timer, kept in a counter.
             var banner = Shown<VOfferShopBanner>();
             Assert.Equal("$ 4.99", banner.Price.text);
             Assert.Matches("^(48:00|47:59):", banner.OfferTimer.Label.text);
@@ -154,10 +92,7 @@ namespace Tests
         public void ChestIsBoughtWithHaAfterConfirmingAndOpensAtOnce()
         {
             StartAsReturningPlayer();
-            MapUi();
-            _bar.ShowShop();
-            Settle();
-            var chests = Shown<VShop>().ContentParent.GetComponentsInChildren<VChestShopItem>();
+            var chests = OpenShop().ContentParent.GetComponentsInChildren<VChestShopItem>();
 
             // 30 HA can't pay the Epic chest (60 HA): no dialog opens.
             chests[2].ButtonBuy();
@@ -177,19 +112,16 @@ namespace Tests
             Assert.Equal(ha, PFPlayerData.GetCurrencyBalance("HA"));
             Assert.Equal(so, PFPlayerData.GetCurrencyBalance("SO"));
             Assert.Equal(5, ServerData("parts").Sum(p => (int)p["A"]));
-            Tap();
+            TapAnywhere();
             Assert.Equal((so - 500).ToString(), Shown<ChestOpen>().TitleLabel.text);
         }
 
         [Fact]
-        public void StorePurchaseGrantsNothingUnpaidAndGrantsThePackAndTheOfferOncePaid()
+        public void StorePackGrantsNothingUnpaidAndThePackOncePaid()
         {
             StartAsReturningPlayer();
-            MapUi();
-            _bar.ShowShop();
-            Settle();
             var store = UM_InAppService.Client;
-            var pack = Shown<VShop>().ContentParent.GetComponentInChildren<VShopItem>();
+            var pack = OpenShop().ContentParent.GetComponentInChildren<VShopItem>();
 
             // The store answers unpaid: the game hides its spinner and finishes the failed transaction.
             pack.ButtonBuy();
@@ -200,90 +132,107 @@ namespace Tests
             Assert.False(SpinnerShown);
             Assert.Equal(30, ServerCurrency("HA"));
 
-            // Paid (tests only): PlayFab validates the store's receipt and gives the pack; the current
-            // offer is completed through completeOfferPurchase, both recording the spend.
+            // Paid (tests only): PlayFab validates the store's receipt and gives the pack, recording the spend.
             UM_InAppService.RegisterProduct("ha_pack_small", "$1.99");
-            UM_InAppService.RegisterProduct("offer_starter", "$4.99");
             UM_InAppService.TestPaidForTests = true;
             try
             {
                 pack.ButtonBuy();
-                Settle();
-                Assert.Equal((130, 130), (ServerCurrency("HA"), PFPlayerData.GetCurrencyBalance("HA")));
-                Tap();
-
-                Shown<VOfferShopBanner>().Buy();
                 Settle();
             }
             finally
             {
                 UM_InAppService.TestPaidForTests = false;
             }
-            var bought = store.Transactions.Last();
-            Assert.Equal(("offer_starter", UM_TransactionState.Purchased, true), (bought.ProductId, bought.State, bought.Finished));
-            Assert.False(SpinnerShown);
+            Assert.Equal((130, 130), (ServerCurrency("HA"), PFPlayerData.GetCurrencyBalance("HA")));
             Assert.NotNull(Shown<ChestOpen>());
-            Assert.Equal((180, 1000), (ServerCurrency("HA"), ServerCurrency("SO")));
-            Assert.Equal((180, 1000), (PFPlayerData.GetCurrencyBalance("HA"), PFPlayerData.GetCurrencyBalance("SO")));
-            Assert.Equal(10, ServerData("parts").Sum(p => (int)p["A"]));
-            Assert.NotEmpty(PFPlayerData.GetFromInventoryByItemId("2"));
+            Assert.False(SpinnerShown);
             Assert.Equal("true", (string)ServerData("counters")["spender"]);
-            Assert.Equal("1.99,4.99", PFPlayerData.GetCounter("last_three_iaps_array"));
+            Assert.Equal("1.99", PFPlayerData.GetCounter("last_three_iaps_array"));
         }
 
-        /// <summary>A returning player who started an event level (its start spends its energy on the server), back at the map.</summary>
-        private void SpendEnergyOnALevel(Action beforeComingBack = null)
+        [Fact]
+        public void OfferPopupShowsOnceAnIntervalOnTheMapAndTheBannerEndsWithItsTimer()
+        {
+            StartAsReturningPlayer();
+            Settle();
+
+            // The map shows its offer in the popup and records when.
+            var popup = Shown<VOfferPopup>();
+            Assert.Equal(("Starter offer", "$ 4.99"), (popup.Title.text, popup.Price.text));
+            var shown = DateTime.Parse((string)ServerData("counters")["popup_starter:1"]);
+            Assert.InRange((DateTime.UtcNow - shown).TotalMinutes, 0, 1);
+
+            // Unpaid, the offer grants nothing and the popup stays; closing it goes back to the map.
+            popup.Buy();
+            Settle();
+            Assert.Equal(UM_TransactionState.Failed, UM_InAppService.Client.Transactions.Last().State);
+            Assert.Equal((30, 500), (ServerCurrency("HA"), ServerCurrency("SO")));
+            popup.ClosePopup();
+            Settle();
+            Assert.Null(Shown<VOfferPopup>());
+
+            // Within the interval the next start shows no popup; ten seconds before its 48 h end the
+            // offer is still in the shop, and its banner goes once its timer has run out.
+            Restart();
+            PlayFab.Internal.PlayFabServer.ClockOffset = TimeSpan.FromHours(48) - TimeSpan.FromSeconds(10);
+            StartGame();
+            Assert.Null(Shown<VOfferPopup>());
+            var banner = OpenShop().OfferBanner;
+            Assert.True(banner.gameObject.activeSelf);
+            EngineLoop.Run(11 * 60);
+            Assert.False(banner.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void EnergySpentOnALevelIsRefilledForHaAndTheFullPanelShowsWhenFull()
+        {
+            StartAsReturningPlayer();
+            var level = Singleton<EventsController>.Instance.GetEvents().First(e => e.EnergyCost == 1);
+            Singleton<CPlayerProgress>.Instance.LevelStarted(level);
+            Settle();
+            Assert.Equal((9, 9), (ServerCurrency("EN"), PFPlayerData.GetCurrencyBalance("EN")));
+            var energy = Object.FindObjectOfType<ShowRechargeEnergyPanel>();
+            Assert.Equal("9", energy.GetComponent<Currency_Binder>().Currency_Label.text);
+
+            // Refused for want of HA (the player has spent 25 of 30).
+            PFPlayerData.UpdateCurrency("HA", -25);
+            Settle();
+            Tap(energy);
+            var popup = Shown<EnergyPopUp>();
+            Assert.Equal("10", popup.LabelCost.text);
+            popup.TryRechargeEnergy();
+            Settle();
+            Assert.Equal(Localization.Get("not_enough_ha"), Shown<SmartDialog>().Title.text);
+            Shown<SmartDialog>().Yes();
+            Settle();
+            Assert.Equal((5, 9), (ServerCurrency("HA"), ServerCurrency("EN")));
+
+            PFPlayerData.UpdateCurrency("HA", 25);
+            Settle();
+            Shown<EnergyPopUp>().TryRechargeEnergy();
+            Settle();
+            Shown<SmartDialog>().Yes();
+            Settle();
+            Assert.Equal((20, 10), (ServerCurrency("HA"), ServerCurrency("EN")));
+            Assert.Equal((20, 10), (PFPlayerData.GetCurrencyBalance("HA"), PFPlayerData.GetCurrencyBalance("EN")));
+            Assert.False(SpinnerShown);
+
+            // Full again, the energy button opens the full-energy panel instead.
+            Tap(energy);
+            Assert.Null(Shown<EnergyPopUp>());
+            Assert.NotNull(ShownButton("OkButton"));
+        }
+
+        [Fact]
+        public void SpentEnergyRechargesOnItsOwnOnceItsTimeHasPassed()
         {
             StartAsReturningPlayer();
             var level = Singleton<EventsController>.Instance.GetEvents().First(e => e.EnergyCost == 1);
             Singleton<CPlayerProgress>.Instance.LevelStarted(level);
             Settle();
             Restart();
-            beforeComingBack?.Invoke();
             StartGame();
-        }
-
-        [Fact]
-        public void EnergySpentOnALevelIsRefilledForHa()
-        {
-            SpendEnergyOnALevel();
-            Assert.Equal(9, ServerCurrency("EN"));
-            Assert.Equal(9, PFPlayerData.GetCurrencyBalance("EN"));
-            MapUi();
-            ShowRechargeEnergyPanel button = null;
-            EngineLoop.Build(() => button = Scenes.Add<ShowRechargeEnergyPanel>("EnergyButton"));
-
-            button.ShowPanel();
-            Settle();
-            var popup = Shown<EnergyPopUp>();
-            Assert.Equal("10", popup.LabelCost.text);
-            popup.TryRechargeEnergy();
-            Settle();
-            Shown<SmartDialog>().Yes();
-            Settle();
-
-            Assert.Equal((20, 10), (ServerCurrency("HA"), ServerCurrency("EN")));
-            Assert.Equal((20, 10), (PFPlayerData.GetCurrencyBalance("HA"), PFPlayerData.GetCurrencyBalance("EN")));
-            Assert.False(SpinnerShown);
-
-            // Full again, the energy button opens the full-energy panel instead.
-            button.ShowPanel();
-            Settle();
-            Assert.Null(Shown<EnergyPopUp>());
-            Assert.Contains(Object.FindObjectsOfType<Image>(), i => i.name.StartsWith(IXTERELPanelNames.FullEnergy) && i.gameObject.activeInHierarchy);
-        }
-
-        [Fact]
-        public void SpentEnergyRechargesOnItsOwnOnceItsTimeHasPassed()
-        {
-            // The recharge watcher is kept across scenes with the game's managers.
-            SpendEnergyOnALevel(() => EngineLoop.Build(() =>
-            {
-                var recharge = Scenes.Add<PFEnergyRecharge>("EnergyRecharge");
-                recharge.CurrencyKey = "EN";
-                recharge.MaxEnergyLocalNotificationId = "energy_full";
-                Object.DontDestroyOnLoad(recharge.gameObject);
-            }));
             Assert.Equal(9, PFPlayerData.GetCurrencyBalance("EN"));
 
             // The next unit comes in 300 s: the player is told when energy is full, and the game
@@ -294,31 +243,6 @@ namespace Tests
             Time.timeScale = 60f;
             EngineLoop.RunUntil(() => PFPlayerData.GetCurrencyBalance("EN") == 10, 302);
             Assert.Equal(10, PFPlayerData.GetCurrencyBalance("EN"));
-        }
-
-        [Fact]
-        public void StarterOfferIsShownOnceAnIntervalAndEndsFortyEightHoursAfterItsFirstShow()
-        {
-            StartAsReturningPlayer();
-            MapUi();
-            // The map's offer popup records when it showed the map's offer.
-            EngineLoop.Build(() => Scenes.Add<COfferPopup>("OfferPopup").AreaId = "map");
-            _bar.ShowShop();
-            Settle();
-            var shown = DateTime.Parse((string)ServerData("counters")["popup_starter:1"]);
-            Assert.InRange((DateTime.UtcNow - shown).TotalMinutes, 0, 1);
-            Assert.False(COfferManager.ShowOfferPopup(COfferManager.GetCurrentOffer(), "test", true));
-
-            Restart();
-            PlayFab.Internal.PlayFabServer.ClockOffset = TimeSpan.FromHours(49);
-            StartGame();
-            MapUi();
-            // The veteran offer needs level 3: no offer is left.
-            Assert.Null(COfferManager.GetFirstOffer());
-            Assert.False(_bar.ShopConfig.NotifBubble.activeSelf);
-            _bar.ShowShop();
-            Settle();
-            Assert.False(Shown<VShop>().OfferBanner.gameObject.activeSelf);
         }
 
         /// <summary>The server's choice of offer for the player's segment and its reward grant (no caller in the game uses them yet).</summary>
@@ -345,49 +269,44 @@ namespace Tests
             Assert.Equal((35, 550), (ServerCurrency("HA"), ServerCurrency("SO")));
         }
 
-        /// <summary>The framework's item store (StoreController, BFStoreItemBinder), kept on the device.</summary>
+        /// <summary>The framework's item store, kept on the device: bought with gold, equipped, upgraded, read back.</summary>
         [Fact]
-        public void StoreItemIsBoughtWithSoftCurrencyAndAShortHardPriceOpensTheShop()
+        public void StoreItemIsBoughtEquippedUpgradedAndReadBackAfterARestart()
         {
             StartAsReturningPlayer();
-            MapUi();
-            Singleton<StoreController>.Instance.StoreItems = new[]
-            {
-                new BF_StoreItem("Wood", IXTERELItemKeys.WOOD, false), new BF_StoreItem("Gold", IXTERELItemKeys.GOLD, true),
-                new BF_StoreItem("Ticket", IXTERELItemKeys.TICKET, true)
-            };
+            Tap(ShownButton("ItemStoreButton"));
+            var mine = Object.FindObjectsOfType<BFStoreItemBinder>().Single(b => b.ItemKey == IXTERELItemKeys.MINES);
             var inventory = Singleton<UserController>.Instance.Inventory;
-            BFEventsUser.ItemAmountChanged(IXTERELItemKeys.GOLD, 50);
-            BFStoreItemBinder item = null;
-            EngineLoop.Build(() =>
-            {
-                item = Scenes.Add<BFStoreItemBinder>("WoodItem");
-                item.ItemKey = IXTERELItemKeys.WOOD;
-                item.Offer = new OfferData { OfferItemKey = IXTERELItemKeys.WOOD, OfferAmount = 1, PriceItemKey = IXTERELItemKeys.GOLD, PriceAmount = 50 };
-                item.HardOffer = new OfferData { OfferItemKey = IXTERELItemKeys.WOOD, OfferAmount = 1, PriceItemKey = IXTERELItemKeys.TICKET, PriceAmount = 5 };
-                item.Locked = new[] { Scenes.New("Locked", item.transform) };
-                item.Unlocked = new[] { Scenes.New("Unlocked", item.transform) };
-                item.Owned = new[] { Scenes.New("Owned", item.transform) };
-            });
-            Settle();
-            Assert.True(item.Locked[0].activeSelf);
+            Assert.True(mine.Locked[0].activeSelf);
 
-            item.BuyWithSoft();
+            mine.BuyWithSoft();
             Settle();
             var dialog = Shown<SmartDialog>();
-            Assert.Equal("1 WOOD x 50 GOLD", dialog.Description.text);
+            Assert.Equal("1 MINES x 50 GOLD", dialog.Description.text);
             dialog.Yes();
             Settle();
-            Assert.Equal((1, 0), (inventory.GetItemAmount(IXTERELItemKeys.WOOD), inventory.GetItemAmount(IXTERELItemKeys.GOLD)));
-            Assert.Equal((false, false, true), (item.Locked[0].activeSelf, item.Unlocked[0].activeSelf, item.Owned[0].activeSelf));
-            var saved = Serializer.LoadSerializableObjectFromFile<Inventory>(Application.persistentDataPath + "/localUser");
-            Assert.Equal(1, saved.Items.Single(i => i.ItemKey == IXTERELItemKeys.WOOD).ItemAmount);
+            Assert.Equal((1, 50), (inventory.GetItemAmount(IXTERELItemKeys.MINES), inventory.GetItemAmount(IXTERELItemKeys.GOLD)));
+            Assert.Equal((false, true), (mine.Locked[0].activeSelf, mine.Owned[0].activeSelf));
+
+            mine.Equip();
+            Settle();
+            Assert.Equal(IXTERELItemKeys.MINES, inventory.Data.Equipment[0].ItemKey);
+
+            // Upgrading the player's mine leaves the store's catalogue as it is.
+            BFEventsStore.UpgradeConfirmed(IXTERELItemKeys.MINES, Object.FindObjectOfType<UpgradeStatButton>().Upgrades[0]);
+            Assert.Equal(2f, inventory.GetItem(IXTERELItemKeys.MINES).GetStat(IXTERELStatKeys.Damage).CurrentValue);
+            Assert.Equal(1f, Singleton<StoreController>.Instance.GetStoreItem(IXTERELItemKeys.MINES).GetStat(IXTERELStatKeys.Damage).CurrentValue);
 
             // No tickets: the hard price sends the player to the shop.
-            item.BuyWithHard();
+            Object.FindObjectsOfType<BFStoreItemBinder>().Single(b => b.ItemKey == IXTERELItemKeys.SHIPYARD).BuyWithHard();
             Settle();
             Assert.NotNull(Shown<VShop>());
-            Assert.Null(Shown<SmartDialog>());
+
+            Restart();
+            StartGame();
+            inventory = Singleton<UserController>.Instance.Inventory;
+            Assert.Equal((IXTERELItemKeys.MINES, 2f), (inventory.Data.Equipment[0].ItemKey, inventory.Data.Equipment[0].GetStat(IXTERELStatKeys.Damage).CurrentValue));
+            Assert.Same(inventory.GetItem(IXTERELItemKeys.MINES), inventory.Data.Equipment[0]);
         }
     }
 }

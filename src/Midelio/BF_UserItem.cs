@@ -18,7 +18,8 @@ namespace Midelio
             this.ItemKey = itemKey;
             this.Description = description;
             this.GroupKey = group;
-            this.ItemStats = stats;
+            // A copy of each stat, so upgrading the user's item leaves the store's catalogue as it is.
+            this.ItemStats = stats?.ConvertAll(s => new BF_Stat { StatKey = s.StatKey, Name = s.Name, UpgradeLevel = s.UpgradeLevel, MinValue = s.MinValue, MaxValue = s.MaxValue, CurrentValue = s.CurrentValue, HigherIsBetter = s.HigherIsBetter });
             this.ItemAmount = amount;
         }
     }

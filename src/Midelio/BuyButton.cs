@@ -10,7 +10,7 @@ namespace Midelio
 {
     public class BuyButton : MonoBehaviour
     {
-        private OfferData Offer;
+        public OfferData Offer;
 
         private void OnClick()
         {
