@@ -30,7 +30,7 @@ namespace Host
             })));
             panels.Panels.Add(Panel(IXTERELPanelNames.RechargeEnergy, Ui<EnergyPopUp>(popup =>
             {
-                ShopTappable(popup.LabelCost, popup.TryRechargeEnergy);
+                ShopTappable(ShopAt(popup.LabelCost, new Vector2(0f, -300f)), popup.TryRechargeEnergy);
                 ShopButton("CloseButton", popup.transform, new Vector2(450f, 850f), popup.HidePanel);
             })));
             panels.Panels.Add(Panel(IXTERELPanelNames.FullEnergy, go =>
@@ -41,7 +41,7 @@ namespace Host
             panels.Panels.Add(Panel(IXTERELPanelNames.PopUp, Ui<VOfferPopup>(popup =>
             {
                 popup.OfferTimer = ShopTimer(popup.transform);
-                ShopTappable(popup.Price, popup.Buy);
+                ShopTappable(ShopAt(popup.Price, new Vector2(0f, -300f)), popup.Buy);
                 ShopButton("CloseButton", popup.transform, new Vector2(450f, 850f), popup.ClosePopup);
             })));
             panels.Panels.Add(Panel(IXTERELPanelNames.Custom, ItemStore));
@@ -79,7 +79,7 @@ namespace Host
         /// <summary>
         /// The framework's item store: for each item of StoreController's that goes into an equipment
         /// slot, its binder with soft and hard buys, unlock and equip; the stat upgrade of the mine; the
-        /// owned items (InventoryBinder) and the equipment slots (EquipmentBinder); a direct buy of a ticket.
+        /// owned items (InventoryBinder) and the equipment slots (EquipmentBinder); a direct buy (BuyButton).
         /// </summary>
         private static void ItemStore(GameObject panel)
         {
@@ -125,7 +125,8 @@ namespace Host
                 equipment.ItemGroupBinders.Add(image.gameObject.AddComponent<BF_ItemGruopBinder>());
             }
 
-            // The direct buy confirms on its own dialog (the SmartDialog on its object).
+            // A direct buy of a ticket: it shows the confirmation panel and sets its offer on the
+            // SmartDialog of its own object.
             var buy = ShopImage("BuyTicket", t, new Vector2(-400f, -600f)).gameObject.AddComponent<BuyButton>();
             Scenes.Ui(buy.gameObject.AddComponent<SmartDialog>());
             buy.Offer = new OfferData { OfferItemKey = IXTERELItemKeys.TICKET, OfferAmount = 1, PriceItemKey = IXTERELItemKeys.GOLD, PriceAmount = 10 };
@@ -150,7 +151,7 @@ namespace Host
             ((RectTransform)go.AddComponent<RectTransform>()).anchoredPosition = at;
             var banner = Scenes.Ui(go.AddComponent<VOfferShopBanner>());
             banner.OfferTimer = ShopTimer(go.transform);
-            ShopTappable(banner.Price, banner.Buy);
+            ShopTappable(ShopAt(banner.Price, new Vector2(300f, 0f)), banner.Buy);
             banner.InfoIcons = new Transform[3];
             for (var i = 0; i < 3; i++)
             {
@@ -180,12 +181,17 @@ namespace Host
             return binder;
         }
 
+        /// <summary>Puts the UI object at a place of its own in its parent, where it can be tapped.</summary>
+        private static T ShopAt<T>(T ui, Vector2 at) where T : Component
+        {
+            ((RectTransform)ui.transform).anchoredPosition = at;
+            return ui;
+        }
+
         /// <summary>A UI image at a place on the screen (a tap on it reaches its object's scripts).</summary>
         private static Image ShopImage(string name, Transform parent, Vector2 at)
         {
-            var image = Scenes.Image(name, parent);
-            ((RectTransform)image.transform).anchoredPosition = at;
-            return image;
+            return ShopAt(Scenes.Image(name, parent), at);
         }
 
         /// <summary>A button of its own at a place on the screen, calling onClick.</summary>

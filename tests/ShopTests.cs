@@ -31,6 +31,24 @@ namespace Tests
         }
 
         /// <summary>
+        /// A click on the button of a row of a list: the stand-in lays no rows out, so they lie on top
+        /// of each other and a finger can't pick one; its button's listeners are called instead.
+        /// </summary>
+        private static void Click(Component row)
+        {
+            row.GetComponent<Button>().onClick.Invoke();
+            Settle();
+        }
+
+        /// <summary>The map's confirmation panel, when shown.</summary>
+        private static SmartDialog Dialog()
+        {
+            return Object.FindObjectsOfType<SmartDialog>().FirstOrDefault(d => d.gameObject.activeInHierarchy && d.name.StartsWith(IXTERELPanelNames.AreYouSure));
+        }
+
+        private static void Yes() => Tap(Dialog().Grid.GetComponentsInChildren<Button>().First(b => b.name == "Yes"));
+
+        /// <summary>
         /// Opens the shop as the map's bottom bar does: its "Shop" button once the bar is in the scene,
         /// until then what that button calls (VBottomButtons.ShowShop).
         /// </summary>
@@ -95,13 +113,11 @@ namespace Tests
             var chests = OpenShop().ContentParent.GetComponentsInChildren<VChestShopItem>();
 
             // 30 HA can't pay the Epic chest (60 HA): no dialog opens.
-            chests[2].ButtonBuy();
-            Settle();
-            Assert.Null(Shown<SmartDialog>());
+            Click(chests[2].ButtonCost);
+            Assert.Null(Dialog());
 
-            chests[0].ButtonBuy();
-            Settle();
-            Shown<SmartDialog>().Yes();
+            Click(chests[0].ButtonCost);
+            Yes();
             EngineLoop.RunUntil(() => Shown<ChestOpen>() != null, 300);
 
             // The Normal chest (10 HA) is paid and opened on the server: 0-1 HA and 20-50 SO.
@@ -124,7 +140,7 @@ namespace Tests
             var pack = OpenShop().ContentParent.GetComponentInChildren<VShopItem>();
 
             // The store answers unpaid: the game hides its spinner and finishes the failed transaction.
-            pack.ButtonBuy();
+            pack.ButtonCost.GetComponent<Button>().onClick.Invoke();
             Assert.True(SpinnerShown);
             Settle();
             var failed = store.Transactions.Last();
@@ -137,8 +153,7 @@ namespace Tests
             UM_InAppService.TestPaidForTests = true;
             try
             {
-                pack.ButtonBuy();
-                Settle();
+                Click(pack.ButtonCost);
             }
             finally
             {
@@ -164,12 +179,10 @@ namespace Tests
             Assert.InRange((DateTime.UtcNow - shown).TotalMinutes, 0, 1);
 
             // Unpaid, the offer grants nothing and the popup stays; closing it goes back to the map.
-            popup.Buy();
-            Settle();
+            Tap(popup.Price);
             Assert.Equal(UM_TransactionState.Failed, UM_InAppService.Client.Transactions.Last().State);
             Assert.Equal((30, 500), (ServerCurrency("HA"), ServerCurrency("SO")));
-            popup.ClosePopup();
-            Settle();
+            Tap(popup.GetComponentsInChildren<Button>().Single(b => b.name == "CloseButton"));
             Assert.Null(Shown<VOfferPopup>());
 
             // Within the interval the next start shows no popup; ten seconds before its 48 h end the
@@ -201,19 +214,15 @@ namespace Tests
             Tap(energy);
             var popup = Shown<EnergyPopUp>();
             Assert.Equal("10", popup.LabelCost.text);
-            popup.TryRechargeEnergy();
-            Settle();
-            Assert.Equal(Localization.Get("not_enough_ha"), Shown<SmartDialog>().Title.text);
-            Shown<SmartDialog>().Yes();
-            Settle();
+            Tap(popup.LabelCost);
+            Assert.Equal(Localization.Get("not_enough_ha"), Dialog().Title.text);
+            Yes();
             Assert.Equal((5, 9), (ServerCurrency("HA"), ServerCurrency("EN")));
 
             PFPlayerData.UpdateCurrency("HA", 25);
             Settle();
-            Shown<EnergyPopUp>().TryRechargeEnergy();
-            Settle();
-            Shown<SmartDialog>().Yes();
-            Settle();
+            Tap(Shown<EnergyPopUp>().LabelCost);
+            Yes();
             Assert.Equal((20, 10), (ServerCurrency("HA"), ServerCurrency("EN")));
             Assert.Equal((20, 10), (PFPlayerData.GetCurrencyBalance("HA"), PFPlayerData.GetCurrencyBalance("EN")));
             Assert.False(SpinnerShown);
@@ -275,31 +284,36 @@ namespace Tests
         {
             StartAsReturningPlayer();
             Tap(ShownButton("ItemStoreButton"));
-            var mine = Object.FindObjectsOfType<BFStoreItemBinder>().Single(b => b.ItemKey == IXTERELItemKeys.MINES);
+            var store = Shown<BFStoreItemBinder>().transform.parent;
+            Transform Part(string path) => store.Find(path);
             var inventory = Singleton<UserController>.Instance.Inventory;
-            Assert.True(mine.Locked[0].activeSelf);
+            Assert.True(Part("MINES/Unlock").gameObject.activeSelf);
 
-            mine.BuyWithSoft();
-            Settle();
-            var dialog = Shown<SmartDialog>();
-            Assert.Equal("1 MINES x 50 GOLD", dialog.Description.text);
-            dialog.Yes();
-            Settle();
+            Tap(Part("MINES/BuySoft"));
+            Assert.Equal("1 MINES x 50 GOLD", Dialog().Description.text);
+            Yes();
             Assert.Equal((1, 50), (inventory.GetItemAmount(IXTERELItemKeys.MINES), inventory.GetItemAmount(IXTERELItemKeys.GOLD)));
-            Assert.Equal((false, true), (mine.Locked[0].activeSelf, mine.Owned[0].activeSelf));
+            Assert.Equal((false, true), (Part("MINES/Unlock").gameObject.activeSelf, Part("MINES/Equip").gameObject.activeSelf));
 
-            mine.Equip();
-            Settle();
+            // The mine's tile in the owned items is picked, then the first slot: it fits there.
+            Click(Part("Inventory/Grid").GetComponentsInChildren<BF_UserItemBinder>().Single(i => i.ItemKey == IXTERELItemKeys.MINES));
+            Tap(Part("Equipment/Slot0"));
             Assert.Equal(IXTERELItemKeys.MINES, inventory.Data.Equipment[0].ItemKey);
 
-            // Upgrading the player's mine leaves the store's catalogue as it is.
-            BFEventsStore.UpgradeConfirmed(IXTERELItemKeys.MINES, Object.FindObjectOfType<UpgradeStatButton>().Upgrades[0]);
-            Assert.Equal(2f, inventory.GetItem(IXTERELItemKeys.MINES).GetStat(IXTERELStatKeys.Damage).CurrentValue);
+            // Upgrading the player's mine for 20 gold leaves the store's catalogue as it is.
+            Tap(Part("UpgradeDamage"));
+            Yes();
+            Assert.Equal((2f, 30), (inventory.GetItem(IXTERELItemKeys.MINES).GetStat(IXTERELStatKeys.Damage).CurrentValue, inventory.GetItemAmount(IXTERELItemKeys.GOLD)));
             Assert.Equal(1f, Singleton<StoreController>.Instance.GetStoreItem(IXTERELItemKeys.MINES).GetStat(IXTERELStatKeys.Damage).CurrentValue);
 
-            // No tickets: the hard price sends the player to the shop.
-            Object.FindObjectsOfType<BFStoreItemBinder>().Single(b => b.ItemKey == IXTERELItemKeys.SHIPYARD).BuyWithHard();
-            Settle();
+            // The direct buy asks with its offer on its own object's dialog, which the confirmation
+            // panel hides (BuyButton as written): the player says no.
+            Tap(Part("BuyTicket"));
+            Assert.Equal("1 TICKET x 10 GOLD", Part("BuyTicket").GetComponent<SmartDialog>().Description.text);
+            Tap(Dialog().Grid.GetComponentsInChildren<Button>().First(b => b.name == "No"));
+
+            // No tickets: the shipyard's hard price sends the player to the shop.
+            Tap(Part("SHIPYARD/BuyHard"));
             Assert.NotNull(Shown<VShop>());
 
             Restart();
@@ -307,6 +321,7 @@ namespace Tests
             inventory = Singleton<UserController>.Instance.Inventory;
             Assert.Equal((IXTERELItemKeys.MINES, 2f), (inventory.Data.Equipment[0].ItemKey, inventory.Data.Equipment[0].GetStat(IXTERELStatKeys.Damage).CurrentValue));
             Assert.Same(inventory.GetItem(IXTERELItemKeys.MINES), inventory.Data.Equipment[0]);
+            Assert.Equal(30, inventory.GetItemAmount(IXTERELItemKeys.GOLD));
         }
     }
 }
