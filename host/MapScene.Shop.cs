@@ -55,7 +55,8 @@ namespace Host
             ShopButton("ItemStoreButton", bar.transform, new Vector2(400f, 700f), () => BFEventsGameFlow.ShowPanel(IXTERELPanelNames.Custom));
 
             Scenes.Add<COfferPopup>("OfferPopup", panels.transform).AreaId = "map";
-            var badges = Scenes.Add<COfferBadge>("OfferBadges", panels.transform);
+            var badges = Scenes.New("OfferBadges", panels.transform).AddComponent<COfferBadge>();
+            ShopAt(badges.gameObject.AddComponent<RectTransform>(), new Vector2(400f, 500f));
             badges.AreaId = "map";
             badges.BadgeLayout = badges.transform;
             var featured = Scenes.Add<COfferFeatured>("FeaturedOffer", panels.transform);

@@ -185,6 +185,11 @@ namespace Tests
             Tap(popup.GetComponentsInChildren<Button>().Single(b => b.name == "CloseButton"));
             Assert.Null(Shown<VOfferPopup>());
 
+            // The map's badge (the veteran offer's) opens the popup with its offer at any time.
+            Tap(Shown<VOfferBadge>().BadgeIcon);
+            Assert.Equal(("Veteran offer", "$ 9.99"), (Shown<VOfferPopup>().Title.text, Shown<VOfferPopup>().Price.text));
+            Tap(Shown<VOfferPopup>().GetComponentsInChildren<Button>().Single(b => b.name == "CloseButton"));
+
             // Within the interval the next start shows no popup; ten seconds before its 48 h end the
             // offer is still in the shop, and its banner goes once its timer has run out.
             Restart();
