@@ -49,6 +49,7 @@ namespace Host
             Scenes.Add<ObjectPool>("Pool");
             Scenes.Ui(Scenes.Add<InGameHelp>("InGameHelp"));
             Hammer();
+            ShakeAndHelp();
 
             // The first tutorial: when the level is won, its stages open one after the other over the
             // game over, each a second after the last (a "click" trigger: nothing here is clicked).

@@ -29,6 +29,7 @@ namespace Host
 
             Scenes.Camera();
             Scenes.Add<InitLocalization>("InitLocalization");
+            ForceUpdate();
 
             var loaderGo = Scenes.New("DependencyLoader");
             var loader = loaderGo.AddComponent<DependencyLoader>();
@@ -173,6 +174,7 @@ namespace Host
             var noConnection = canvas.AddComponent<CNoConnection>();
             noConnection.Panel = Scenes.Image("NoConnectionPanel", c, false).gameObject;
             noConnection.Panel.AddComponent<PanelAnimator>();
+            SystemParts(r, noConnection);
         }
 
         private static BFTutorialController Tutorial(string id, int panelId, params string[] steps)

@@ -76,10 +76,26 @@ public class Dropdown : MonoBehaviour
 
     public virtual void Config(Dictionary<string, string> data, string startingValue)
     {
+        Data = data;
+        _selectedKey = startingValue;
+        _grid = _scrollViewPanel.GetComponentInChildren<LayoutGroup>(true).transform;
+
+        foreach (var pair in Data)
+        {
+            var item = Instantiate(ItemPrefab, _grid);
+            item.GetComponent<DropdownItem>().Config(DropdownKey, pair.Key, pair.Value);
+        }
+
+        ResizePanel();
+        CloseDropDown();
     }
 
     void ResizePanel()
     {
+        // The panel grows with its items up to MaxHeight; past that the items scroll.
+        var itemHeight = ItemPrefab.GetComponent<RectTransform>().sizeDelta.y;
+        var panel = (RectTransform)_scrollViewPanel;
+        panel.sizeDelta = new Vector2(panel.sizeDelta.x, Mathf.Min(MaxHeight, itemHeight * Data.Count));
     }
 
     public virtual void Add(string key, string o)
@@ -117,10 +133,16 @@ public class Dropdown : MonoBehaviour
 
     public virtual void OpenDropdown()
     {
+        _isOpen = true;
+        _scrollViewPanel.gameObject.SetActive(true);
+        ArrowSpriteRenderer.sprite = ArrowUp;
     }
 
     public virtual void CloseDropDown()
     {
+        _isOpen = false;
+        _scrollViewPanel.gameObject.SetActive(false);
+        ArrowSpriteRenderer.sprite = ArrowDown;
     }
 
     public virtual void ToggleDropDown()

@@ -80,6 +80,7 @@ public class GorillaTest : Enemy {
             _lightningIndex++;
         }
         _currentChargingTime += Time.deltaTime;
+        _currentStateTime += Time.deltaTime;
 
         if (_currentStateTime > 10) {
             StartChargingWeapon();

@@ -13,6 +13,7 @@ public class HelpTrigger : MonoBehaviour
 
     void Start()
     {
+        _UIcamera = Camera.main;
     }
 
     void OnPress(bool pressed)

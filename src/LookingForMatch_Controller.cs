@@ -14,6 +14,7 @@ public class LookingForMatch_Controller : MonoBehaviour
     private void OnDisable()
     {
         _state = 0;
+        CancelInvoke("MatchFound");
     }
 
     void MatchFound()

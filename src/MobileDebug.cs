@@ -123,7 +123,7 @@ public class MobileDebug : MonoBehaviour
         {
             _fps = _frameCount / _dt;
             _frameCount = 0;
-            _dt -= 1.0f / _updateRate;
+            _dt = 0f;
         }
 
         if (Input.touchCount == 5)

@@ -31,6 +31,6 @@ public class RateUsMessage : MonoBehaviour {
 
     void SendFeedback(string msg)
     {
-        BFEventsGameFlow.Back();
+        GetComponent<FeedbackPanel>().SendFeedback(msg);
     }
 }

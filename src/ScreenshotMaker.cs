@@ -15,7 +15,7 @@ public class ScreenshotMaker : MonoBehaviour
     void Start() {
         if (string.IsNullOrEmpty(Path)) {
             // An empty Path falls back to the persistent data folder.
-            Path = Application.persistentDataPath + "\\";
+            Path = Application.persistentDataPath + "/";
         }
     }
 

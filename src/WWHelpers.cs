@@ -13,7 +13,7 @@ public static class WWHelpers
         if (amount < 1000) {
             return keyValue + amount.ToString();
         }
-        else if (amount >= 1000 && amount <= 1000000) {
+        else if (amount >= 1000 && amount < 1000000) {
             return keyValue + (float)(amount / 1000f) + "k";
         }
         else {

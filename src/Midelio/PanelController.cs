@@ -229,7 +229,10 @@ namespace Midelio {
         void OverlayColorAnimationIn(float animTime)
         {
 
-            _overlayColor.DOColor(new Color(0, 0, 0, OverlayAlpha), animTime);
+            if (UseOverlay && _overlay != null)
+            {
+                _overlayColor.DOColor(new Color(0, 0, 0, OverlayAlpha), animTime);
+            }
 
         }
 

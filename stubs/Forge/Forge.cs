@@ -1,9 +1,16 @@
-// Stand-in for Forge Networking (BeardedManStudios.Network): a local stand-in. No connection ever
-// leaves this machine: Connect opens no socket and reports, on a following frame, that the server did
-// not answer (connectTimeout). Without a connection this peer is the server and owns its objects.
+// Stand-in for Forge Networking (BeardedManStudios.Network): a client's Connect sends one UDP
+// datagram to the server address given and waits for the server's answer: connected when a datagram
+// comes back from that address, connectTimeout when none does within ConnectTimeout (real time),
+// error for an address that can't be read. Only this machine is ever a target: an address that is
+// not a loopback one (127.x.x.x, ::1, "localhost") gets an error and nothing is sent; names are not
+// looked up. Without a connection this peer is the server and owns its objects.
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.Net;
+using System.Net.Sockets;
 using UnityEngine;
+using Debug = UnityEngine.Debug;
 
 namespace BeardedManStudios.Network
 {
@@ -35,20 +42,75 @@ namespace BeardedManStudios.Network
             Connected = isServer;
         }
 
-        /// <summary>A client's attempt: no packet is sent, so the server never answers.</summary>
+        /// <summary>How long a client waits for the server's answer.</summary>
+        public static readonly TimeSpan ConnectTimeout = TimeSpan.FromSeconds(2);
+
+        private static readonly byte[] s_ConnectRequest = System.Text.Encoding.ASCII.GetBytes("FORGE_CONNECT");
+        private Socket m_Socket;
+
+        /// <summary>A client's attempt: one datagram to the server, then each frame a look for its answer.</summary>
         internal void StartConnecting()
         {
-            EngineLoop.Post(() =>
+            IPEndPoint server;
+            try
             {
-                if (Connected) return;
-                Debug.Log($"Forge stand-in: no connection to {Host}:{Port} is made on this machine");
+                server = new IPEndPoint(LoopbackAddress(Host), Port);
+                m_Socket = new Socket(server.AddressFamily, SocketType.Dgram, ProtocolType.Udp);
+                m_Socket.Bind(new IPEndPoint(server.AddressFamily == AddressFamily.InterNetworkV6 ? IPAddress.IPv6Loopback : IPAddress.Loopback, 0));
+                m_Socket.SendTo(s_ConnectRequest, server);
+            }
+            catch (Exception e) when (e is FormatException || e is SocketException || e is ArgumentException)
+            {
+                Disconnect();
+                // The handlers are attached after Connect returns: they hear of it on the next frame.
+                EngineLoop.Post(() => error?.Invoke(e));
+                return;
+            }
+
+            var socket = m_Socket;
+            var clock = Stopwatch.StartNew();
+            var buffer = new byte[1024];
+            EngineLoop.AddTicker(() =>
+            {
+                if (m_Socket != socket) return false;
+                while (socket.Poll(1000, SelectMode.SelectRead))
+                {
+                    EndPoint from = new IPEndPoint(server.AddressFamily == AddressFamily.InterNetworkV6 ? IPAddress.IPv6Any : IPAddress.Any, 0);
+                    try
+                    {
+                        socket.ReceiveFrom(buffer, ref from);
+                    }
+                    catch (SocketException)
+                    {
+                        continue;
+                    }
+                    if (!from.Equals(server)) continue;
+                    Connected = true;
+                    connected?.Invoke();
+                    return false;
+                }
+                if (clock.Elapsed < ConnectTimeout) return true;
+                Debug.Log($"Forge stand-in: no answer from {Host}:{Port} in {ConnectTimeout.TotalSeconds} s");
+                Disconnect();
                 connectTimeout?.Invoke();
+                return false;
             });
+        }
+
+        /// <summary>The address of host if it is this machine's; any other is refused.</summary>
+        private static IPAddress LoopbackAddress(string host)
+        {
+            if (string.Equals(host, "localhost", StringComparison.OrdinalIgnoreCase)) return IPAddress.Loopback;
+            if (!IPAddress.TryParse(host, out var address)) throw new FormatException($"\"{host}\" is not an IP address");
+            if (!IPAddress.IsLoopback(address)) throw new ArgumentException($"{host} is not this machine: only loopback addresses are reached from here");
+            return address;
         }
 
         internal void Disconnect()
         {
             Connected = false;
+            m_Socket?.Close();
+            m_Socket = null;
         }
     }
 

@@ -73,8 +73,12 @@ namespace UnityEngine
         {
         }
 
+        /// <summary>Each form sent, as "address name=value&amp;…" (it goes nowhere: there is no network).</summary>
+        public static readonly List<string> SentForms = new List<string>();
+
         public WWW(string url, WWWForm form)
         {
+            if (form != null) SentForms.Add(url + " " + string.Join("&", form.Fields.ConvertAll(f => f.Key + "=" + f.Value)));
             var path = url.StartsWith("file://") ? url.Substring(7) : url;
             if (url.Contains("://") && !url.StartsWith("file://")) error = "Cannot connect to destination host";
             else if (!File.Exists(path)) error = "Cannot open file " + path;
