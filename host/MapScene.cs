@@ -31,6 +31,7 @@ namespace Host
             Scenes.Add<FinishedLoading>("FinishedLoading");
             var panels = Panels();
             Shop(panels);
+            Settings(panels);
 
             var mapGo = Scenes.New("Map");
             var map = mapGo.AddComponent<CMap>();
