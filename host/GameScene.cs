@@ -41,6 +41,7 @@ namespace Host
             };
             Scenes.Image("PauseButton", ui.transform).gameObject.AddComponent<PauseButton>();
             Menu(ui.transform);
+            MenuSelection(ui.transform);
 
             var detect = Scenes.Add<DetectGameMode>("GameMode");
             detect.EnemyController = enemyStatus;
@@ -50,6 +51,7 @@ namespace Host
             Hammer();
             HoldEffect();
             SkillButton(ui.transform);
+            ShakeAndHelp();
 
             // The first tutorial: when the level is won, its stages open one after the other over the
             // game over, each a second after the last (a "click" trigger: nothing here is clicked).
@@ -135,11 +137,12 @@ namespace Host
             {
                 AssetBundleManager.RegisterAsset("scenarios", name, EngineLoop.Prefab(name, Scenario));
             }
-            AssetBundleManager.RegisterAsset("enemies/sheep", "Sheep", Enemy<Sheep>("Sheep"));
+            AssetBundleManager.RegisterAsset("enemies/sheep", "Sheep", Sheep());
             AssetBundleManager.RegisterAsset("enemies/soldier", "Soldier", Enemy<SoldierEnemy>("Soldier", null, "Hit 2", "Idle 2"));
             RegisterBoss();
             RegisterEnemies();
             RegisterSkills();
+            RegisterEvents();
             AssetBundleManager.RegisterAsset("ui/gameplay", "WhiteOverlay", EngineLoop.Prefab("WhiteOverlay", go =>
             {
                 go.AddComponent<RectTransform>();

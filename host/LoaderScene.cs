@@ -31,6 +31,7 @@ namespace Host
             Scenes.Camera();
             Scenes.Add<EventSystem>("EventSystem");
             Scenes.Add<InitLocalization>("InitLocalization");
+            ForceUpdate();
 
             var loaderGo = Scenes.New("DependencyLoader");
             var loader = loaderGo.AddComponent<DependencyLoader>();
@@ -138,6 +139,7 @@ namespace Host
             user.UserInfo = new LocalUser();
             user.Inventory = user.gameObject.AddComponent<UserInventoryController>();
             user.Inventory.Data = new Inventory { Items = new List<BF_UserItem>(), Equipment = new List<BF_UserItem>() };
+            Store(r);
 
             var notifications = Scenes.Add<LocalNotificationsController>("LocalNotificationsController", r);
             notifications.LocalNotifications = new[]
@@ -175,6 +177,7 @@ namespace Host
             var noConnection = canvas.AddComponent<CNoConnection>();
             noConnection.Panel = Scenes.Image("NoConnectionPanel", c, false).gameObject;
             noConnection.Panel.AddComponent<PanelAnimator>();
+            SystemParts(r, noConnection);
         }
 
         private static BFTutorialController Tutorial(string id, int panelId, params string[] steps)

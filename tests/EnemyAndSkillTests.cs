@@ -498,6 +498,27 @@ namespace Tests
         }
 
         [Fact]
+        public void WhileTheFrostbiteBuffLastsEachHitFreezesTheEnemyHit()
+        {
+            Play(1, "9");
+            Smash(SkillButton);
+            var soldier = Standing<SoldierEnemy>();
+            Smash(soldier);
+            Assert.Equal(1f, soldier.GetCurrentHealth());
+            EngineLoop.Run((int)(60 * 3.5f));
+            Assert.Equal(Enemy.EnemyState.STAYING, soldier.State);
+        }
+
+        [Fact]
+        public void TheShepherdsSkillCapturesTheSheepOnScreen()
+        {
+            Play(1, "6");
+            var sheep = Standing<Sheep>();
+            Smash(SkillButton);
+            Assert.Equal("Rescue", Animation(sheep));
+        }
+
+        [Fact]
         public void TheClearSkillWipesTheWormsInkOffTheScreen()
         {
             Play(106, "5");
