@@ -8,11 +8,11 @@ namespace Host
 {
     public static partial class GameScene
     {
-        /// <summary>The active skill's button at the bottom right of the game UI (a tap uses the skill).</summary>
+        /// <summary>The active skill's button in the bottom right corner of the game UI, below the field's holes (a tap uses the skill).</summary>
         private static void SkillButton(Transform ui)
         {
             var image = Scenes.Image("SkillButton", ui);
-            image.rectTransform.anchoredPosition = new Vector2(400f, -700f);
+            image.rectTransform.anchoredPosition = new Vector2(450f, -820f);
             image.gameObject.AddComponent<SkillButton>();
         }
 
