@@ -39,6 +39,7 @@ namespace Host
                 Panel(IXTERELPanelNames.LevelUpUI, EngineLoop.Prefab("LevelUpUI", LevelUp)),
                 Panel(IXTERELPanelNames.PauseUI, EngineLoop.Prefab("PauseUI", Pause))
             };
+            ChestPanels(panels);
             Scenes.Image("PauseButton", ui.transform).gameObject.AddComponent<PauseButton>();
             Menu(ui.transform);
 
@@ -299,7 +300,7 @@ namespace Host
         {
             go.AddComponent<RectTransform>();
             go.AddComponent<PanelAnimator>();
-            Scenes.Ui(go.AddComponent<GameOver_UI>());
+            GameOverChests(Scenes.Ui(go.AddComponent<GameOver_UI>()));
         }
 
         /// <summary>The player's new level with its chest, shown before the game over.</summary>
@@ -307,7 +308,7 @@ namespace Host
         {
             go.AddComponent<RectTransform>();
             go.AddComponent<PanelAnimator>();
-            Scenes.Ui(go.AddComponent<LevelUpPanel>());
+            LevelUpChests(Scenes.Ui(go.AddComponent<LevelUpPanel>()));
         }
 
         /// <summary>The pause panel: resume, or leave to the map.</summary>

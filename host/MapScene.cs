@@ -30,6 +30,7 @@ namespace Host
             Scenes.Add<EventSystem>("EventSystem");
             Scenes.Add<FinishedLoading>("FinishedLoading");
             var panels = Panels();
+            ChestsAndHammers(panels);
 
             var mapGo = Scenes.New("Map");
             var map = mapGo.AddComponent<CMap>();

@@ -209,7 +209,7 @@ public class ChestFoundPopup : MonoBehaviour
 
     void TrySpeedUpAndGrant()
     {
-        if (PFPlayerData.GetCurrencyBalance("HA") >= _speedUpCost)
+        if (PFPlayerData.GetCurrencyBalance("HA") >= SPlayfab.GetChestSpeedupCost(_openingChest))
         {
             BFEventsGameFlow.ShowPanelAndHidePrevious(IXTERELPanelNames.AreYouSure, x =>
             {

@@ -66,6 +66,14 @@ public class ChooseHammer : MonoBehaviour
 
     void InstanciateHammerCard(ItemInstance hammer)
     {
+        var cardUI = Instantiate(HammerCard, HammersGrid).GetComponent<HammerCardUI>();
+        var instance = Hammer_Instance.GetInstance(hammer);
+        cardUI.ConfigHammerCardUI(instance, HammerSelected);
+        if (_selectedHammer != null && _selectedHammer.InstanceId == instance.InstanceId)
+        {
+            _selectedHammerCard = cardUI;
+            cardUI.SelectHammer();
+        }
     }
 
     void HammerSelected(HammerCardUI cardUI, Hammer_Instance hammer)

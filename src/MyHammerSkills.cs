@@ -12,6 +12,22 @@ public class MyHammerSkills : MonoBehaviour
     private List<Image> _skillIcons;
     private Hammer_Instance _hammer;
 
+    private void OnEnable()
+    {
+        SPlayfab.OnSelectedHammerChanged += HammerChanged;
+        HammerChanged();
+    }
+
+    private void OnDisable()
+    {
+        SPlayfab.OnSelectedHammerChanged -= HammerChanged;
+    }
+
+    void HammerChanged()
+    {
+        ConfigMyHammerSkills(SPlayfab.GetCurrentHammer());
+    }
+
     public void ConfigMyHammerSkills(Hammer_Instance hammer)
     {
         if (_skillIcons == null)

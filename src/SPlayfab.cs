@@ -218,6 +218,7 @@ public class SPlayfab : MonoBehaviour
             for (int i = 0; i < reward.H.Count; i++)
             {
                 PFPlayerData.AddItemToPlayerInventory(reward.H[i], false);
+                AssetBundles.AssetBundleManager.LoadAssetBundle("hammers/" + reward.H[i].ItemId, false, "generic_ab");
                 var itemFromCatalog = PFGameData.GetItemFromCatalog("Hammers", reward.H[i].ItemId);
                 var hammer = Hammer_Instance.GetInstance(reward.H[i]);
                 GameEvents.HammerAdded(int.Parse(hammer.ItemId), hammer.BaseHammer.Name);
@@ -674,6 +675,7 @@ public class SPlayfab : MonoBehaviour
             var reward = JsonConvert.DeserializeObject<MRewardResult>(baseResponse.Data);
             AddRewardLocal(reward);
             onSuccess.Invoke(reward);
+            GameEvents.ChestBought(chest, cost, reward);
         }, onFail);
     }
 

@@ -63,9 +63,10 @@ public class VChestsUI : MonoBehaviour
 
             var chestUI = obj.GetComponent<ChestSlotUI>();
 
-            if (chests.Count > i)
+            var slotChest = chests.Find(c => Chest_Instance.GetInstance(c).Order == i);
+            if (slotChest != null)
             {
-                var chest = Chest_Instance.GetInstance(chests[i]);
+                var chest = Chest_Instance.GetInstance(slotChest);
                 chestUI.ConfigChestSlotUI(chest, isOpening);
             }
             else

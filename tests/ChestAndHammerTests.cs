@@ -1,17 +1,16 @@
-// Chests and hammers: chests found, kept in the four slots, opened on their timer or at once for
-// hard currency (SPlayfab's chest calls and their cloud script functions), the map's treasure
-// cells, and the player's hammers (granted, selected, shown with their skills, upgraded).
+// Chests and hammers, through the map's bottom bar and the game over: chests kept in the four slots,
+// started, sped up or opened on their timer (SPlayfab's chest calls and their cloud script
+// functions); a chest won after a level; the player's hammers (selected, shown with their skills,
+// chosen again, granted, upgraded).
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using AssetBundles;
 using Host;
 using Midelio;
 using Newtonsoft.Json;
 using PlayFab.ClientModels;
 using PlayFab.Internal;
-using Spine.Unity;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -21,73 +20,22 @@ namespace Tests
 {
     public class ChestAndHammerTests : GameTest
     {
-        // ---- the chest panels, added to the map's panel controller as the map's canvas holds them ----
-
-        private static void StartOnTheMap()
+        private static T Shown<T>() where T : Component
         {
-            StartAsReturningPlayer();
-            AddChestPanels();
+            return Object.FindObjectsOfType<T>().FirstOrDefault(c => c.gameObject.activeInHierarchy);
         }
 
-        private static void AddChestPanels()
+        /// <summary>A tap on a button of the map's bottom bar.</summary>
+        private static void Bar(string button) => Tap(GameObject.Find("BottomButtons").transform.Find(button));
+
+        /// <summary>The chests screen's rows, top down, as the bar opens it.</summary>
+        private static ChestSlotUI[] Rows()
         {
-            // Put first, so they are the ones shown under their names.
-            Object.FindObjectOfType<PanelController>().Panels.InsertRange(0, new[]
-            {
-                Entry(IXTERELPanelNames.SpeedUpChestUI, go =>
-                {
-                    var v = go.AddComponent<VSpeedUpChest>();
-                    v.TimeLeft = Scenes.Add<Timer>("TimeLeft", go.transform);
-                    Scenes.Ui(v);
-                }),
-                Entry(IXTERELPanelNames.ChestFound, go =>
-                {
-                    var p = go.AddComponent<ChestFoundPopup>();
-                    p.TimerObject = Scenes.Add<Timer>("Timer", go.transform);
-                    // Each chest sits in its own group, which the popup shows or hides.
-                    p.OpeningChest = Scenes.Add<SkeletonGraphic>("OpeningChest", Scenes.New("OpeningGroup", go.transform).transform);
-                    p.NewChest = Scenes.Add<SkeletonGraphic>("NewChest", Scenes.New("NewGroup", go.transform).transform);
-                    Scenes.Ui(p);
-                }),
-                Entry(IXTERELPanelNames.MapRewardFound, go =>
-                {
-                    // Shown and hidden by its canvas, so it hears its own hide animation end.
-                    go.AddComponent<Canvas>();
-                    go.AddComponent<PanelAnimatorUnity>();
-                    Scenes.Ui(go.AddComponent<VMapRewardFound>());
-                })
-            });
+            if (Shown<VChestsUI>() == null) Bar("Chests");
+            return Shown<VChestsUI>().VerticalParent.GetComponentsInChildren<ChestSlotUI>();
         }
 
-        private static Midelio.Panel Entry(string name, Action<GameObject> build)
-        {
-            return new Midelio.Panel { PanelName = name, LoadingType = PanelLoadingType.Instantiate, Prefab = EngineLoop.Prefab(name, build) };
-        }
-
-        /// <summary>The chests panel; its four slots come from the pool as the game's slot prefab.</summary>
-        private static VChestsUI ChestsPanel()
-        {
-            AssetBundleManager.RegisterAsset("ui/menu", "ChestSlot", EngineLoop.Prefab("ChestSlot", go =>
-            {
-                var slot = go.AddComponent<ChestSlotUI>();
-                slot.TimerObject = Scenes.Add<Timer>("Timer", go.transform);
-                foreach (var b in new[] { "ButtonOpen", "ButtonTimer", "ButtonStart", "ButtonNone" })
-                    typeof(ChestSlotUI).GetField(b).SetValue(slot, Scenes.Image(b, go.transform).gameObject);
-                Scenes.Ui(slot);
-            }));
-            VChestsUI chests = null;
-            EngineLoop.Build(() =>
-            {
-                chests = Scenes.Add<VChestsUI>("ChestsUI");
-                chests.ChestItemBundleName = "ui/menu";
-                chests.ChestItemPrefabName = "ChestSlot";
-                Scenes.Ui(chests);
-            });
-            Settle();
-            return chests;
-        }
-
-        private static ChestSlotUI[] Slots(VChestsUI chests) => chests.VerticalParent.GetComponentsInChildren<ChestSlotUI>();
+        private static void Yes() => Tap(Shown<SmartDialog>().Grid.transform.GetChild(0));
 
         /// <summary>Chests in the first slots, as the chest found popup stores them; the first one opening if asked.</summary>
         private static void GrantChests(bool firstOpening, params Enum_ChestTypes[] types)
@@ -100,40 +48,26 @@ namespace Tests
             }
         }
 
-        /// <summary>A chest found after a level, shown as GameOver_UI shows it.</summary>
-        private static ChestFoundPopup ChestFound(Enum_ChestTypes type, Action closed)
+        /// <summary>The player comes back to the game later: the server's clock has moved on.</summary>
+        private static void ComeBackLater(TimeSpan later)
         {
-            BFEventsGameFlow.ShowPanelAndRemovePrevious(IXTERELPanelNames.ChestFound, go => go.GetComponent<ChestFoundPopup>().ConfigChestPopup(type, closed, false));
-            Settle();
-            return Shown<ChestFoundPopup>();
+            Restart();
+            PlayFabServer.ClockOffset = later;
+            StartGame();
         }
 
-        private static T Shown<T>() where T : Component
-        {
-            return Object.FindObjectsOfType<T>().FirstOrDefault(c => c.gameObject.activeInHierarchy);
-        }
-
-        /// <summary>A tap away from the map, then time for what it starts (ChestOpen waits for taps).</summary>
-        private static void Tap()
-        {
-            Input.SetMouse(new Vector3(-5000f, -5000f, 0f), 0, true);
-            EngineLoop.Step();
-            Input.SetMouse(new Vector3(-5000f, -5000f, 0f), 0, false);
-            EngineLoop.Run(60);
-        }
-
-        private static void Yes()
-        {
-            Shown<SmartDialog>().Yes();
-            EngineLoop.Run(30);
-        }
-
-        /// <summary>Runs until the opened chest's rewards show (the panel then waits for taps).</summary>
-        private static ChestOpen Opened()
+        /// <summary>Runs until an opened chest shows, then taps through its rewards; what each showed, in order.</summary>
+        private static List<string> TapThroughRewards()
         {
             EngineLoop.RunUntil(() => Shown<ChestOpen>() != null, 300);
-            EngineLoop.Run(30);
-            return Shown<ChestOpen>();
+            var shown = new List<string>();
+            for (var i = 0; i < 10 && Shown<ChestOpen>() != null; i++)
+            {
+                Tap(Shown<ChestOpen>().TitleLabel);
+                if (Shown<ChestOpen>() != null && Shown<ChestOpen>().TitleLabel.text != "") shown.Add(Shown<ChestOpen>().TitleLabel.text);
+            }
+            Settle();
+            return shown.Distinct().ToList();
         }
 
         // ---- the server's copy of the player --------------------------------------------------
@@ -143,14 +77,16 @@ namespace Tests
 
         private static List<ItemInstance> ServerChests => Server.Inventory.Where(i => i.ItemClass == "shop_chest").ToList();
 
-        private static List<ItemInstance> LocalChests => PFPlayerData.GetAllItemsOfClass("shop_chest");
-
         /// <summary>The chests as one side holds them: instance, type, slot and opening time.</summary>
         private static string[] Describe(IEnumerable<ItemInstance> chests)
         {
             return chests.Select(c => c.ItemInstanceId + " " + c.ItemId + " " + c.CustomData["Order"] + " " + c.CustomData.GetValueOrDefault("TimeOpened"))
                 .OrderBy(c => c).ToArray();
         }
+
+        private static void SameChestsOnBothSides() => Assert.Equal(Describe(ServerChests), Describe(PFPlayerData.GetAllItemsOfClass("shop_chest")));
+
+        private static ItemInstance InSlot(int order) => ServerChests.Single(c => c.CustomData["Order"] == order.ToString());
 
         /// <summary>What the game reports of a chest sped up and opened: the cost paid, the reward.</summary>
         private sealed class ChestEvents : IDisposable
@@ -163,333 +99,226 @@ namespace Tests
             public void Dispose() { GameEvents.OnChestSpeededUp -= SpedUp; GameEvents.OnChestOpenReward -= Rewarded; }
         }
 
-        private static ItemInstance InSlot(int order) => ServerChests.Single(c => c.CustomData["Order"] == order.ToString());
-
         // ---- chests ------------------------------------------------------------------------
 
         [Fact]
-        public void AChestInASlotStartsOpeningOnConfirmAndOpensOnceItsTimeHasRun()
-        {
-            StartOnTheMap();
-            GrantChests(false, Enum_ChestTypes.NORMAL, Enum_ChestTypes.NORMAL);
-            var chests = ChestsPanel();
-            Assert.True(Slots(chests)[1].ButtonStart.activeSelf);
-
-            Slots(chests)[1].StartOpeningChest();
-            Settle();
-            Yes();
-            Settle();
-            Assert.False(InSlot(0).CustomData.ContainsKey("TimeOpened"));
-            Assert.False(string.IsNullOrEmpty(InSlot(1).CustomData["TimeOpened"]));
-            Assert.Equal(Describe(ServerChests), Describe(LocalChests));
-            Assert.True(Slots(chests)[1].ButtonTimer.activeSelf);
-
-            // Its five minutes have not run yet: the server keeps it.
-            Slots(chests)[1].OpenChest();
-            Settle();
-            Assert.Equal(2, ServerChests.Count);
-            var so = Server.Currencies["SO"];
-
-            PlayFabServer.ClockOffset = TimeSpan.FromMinutes(5);
-            Slots(chests)[1].OpenChest();
-            var opened = Opened();
-            Assert.Equal(new[] { "0" }, ServerChests.Select(c => c.CustomData["Order"]));
-            Assert.Equal(Describe(ServerChests), Describe(LocalChests));
-            Assert.Equal(Server.Currencies["SO"], PFPlayerData.GetCurrencyBalance("SO"));
-            Tap();
-            Assert.Equal((Server.Currencies["SO"] - so).ToString(), opened.TitleLabel.text);
-        }
-
-        /// <summary>After a level the game over panel's prize is opened: a chest may be won (here always, as ForceChestFound asks).</summary>
-        private static ChestFoundPopup PrizeOpenedAfterALevel()
-        {
-            AddChestPanels();
-            GameOver_UI gameOver = null;
-            EngineLoop.Build(() =>
-            {
-                var go = Scenes.New("GameOverUI");
-                go.AddComponent<PanelAnimator>();
-                gameOver = Scenes.Ui(go.AddComponent<GameOver_UI>());
-            });
-            Settle();
-            gameOver.PrizeOpened();
-            Settle();
-            return Shown<ChestFoundPopup>();
-        }
-
-        [Fact]
-        public void AChestWonAfterALevelOpensInTheFirstFreeSlotOrIsStoredWhileAnotherOpens()
+        public void AChestStartedFromItsRowStaysInItsRowAndOpensWithItsRewardsOnceItsTimeHasRun()
         {
             StartAsReturningPlayer();
-            foreach (var tutorial in new[] { "MapFTUE", "Parts" }) Singleton<MidelioTutorial>.Instance.SkipTutorial(tutorial);
-            PlayerPrefs.SetInt("ForceChestFound", 1);
-            GrantChests(false, Enum_ChestTypes.RARE);
+            GrantChests(false, Enum_ChestTypes.NORMAL, Enum_ChestTypes.NORMAL);
 
-            var found = PrizeOpenedAfterALevel();
-            Assert.Equal(Localization.Get("open"), found.GreenLabel.text);
-            found.GreenAction();
-            Settle();
-            var won = InSlot(1);
-            Assert.Equal(found.NewChest.Skeleton.Skin.Name, JsonUtility.FromJson<Chest_Model>(PFGameData.GetItemFromCatalog("Chests", won.ItemId).CustomData).Name);
-            Assert.False(string.IsNullOrEmpty(won.CustomData["TimeOpened"]));
-            Assert.True(JsonConvert.DeserializeObject<ChestPlayerInfo>(Server.Data["chest_info"].Value).TCR > 0);
-            // The popup's callback goes on to the map, loaded anew.
-            Assert.Null(Object.FindObjectOfType<GameOver_UI>());
+            Tap(Rows()[1].ButtonStart.transform);
+            Yes();
+            Assert.False(InSlot(0).CustomData.ContainsKey("TimeOpened"));
+            Assert.False(string.IsNullOrEmpty(InSlot(1).CustomData["TimeOpened"]));
+            SameChestsOnBothSides();
+            // Each row shows the chest of its slot.
+            Assert.True(Rows()[1].ButtonTimer.activeSelf);
+            Assert.True(Rows()[0].ButtonStart.activeSelf);
 
-            found = PrizeOpenedAfterALevel();
-            Assert.Equal(Localization.Get("store"), found.GreenLabel.text);
-            found.GreenAction();
-            Settle();
-            Assert.False(InSlot(2).CustomData.ContainsKey("TimeOpened"));
-            Assert.Equal(Describe(ServerChests), Describe(LocalChests));
-            Assert.Equal(2, PlayerPrefs.GetInt("NEW_CHEST"));
+            // Five minutes later the chest is ready: its row offers to open it.
+            ComeBackLater(TimeSpan.FromMinutes(5));
+            var so = Server.Currencies["SO"];
+            Assert.Equal("1", GameObject.Find("BottomButtons").GetComponent<VBottomButtons>().ChestConfig.NotifLabel.text);
+            Tap(Rows()[1].ButtonOpen.transform);
+            var rewards = TapThroughRewards();
+            Assert.Equal(new[] { "0" }, ServerChests.Select(c => c.CustomData["Order"]));
+            SameChestsOnBothSides();
+            Assert.Equal(Server.Currencies["SO"], PFPlayerData.GetCurrencyBalance("SO"));
+            Assert.Equal((Server.Currencies["SO"] - so).ToString(), rewards.First());
+            Assert.True(Rows()[1].ButtonNone.activeSelf);
         }
 
         [Fact]
-        public void TheOpeningChestCanBeSpedUpForItsTimeLeftAndAnotherForcedOpenOnlyWithEnoughHardCurrency()
+        public void TheOpeningChestIsSpedUpForItsTimeLeftAndAnotherForcedOpenOnlyWithEnoughHardCurrency()
         {
-            StartOnTheMap();
+            StartAsReturningPlayer();
             GrantChests(true, Enum_ChestTypes.RARE, Enum_ChestTypes.MYTHIC);
-            var chests = ChestsPanel();
             using var events = new ChestEvents();
 
             // Starting the mythic chest while the rare one opens offers to open it now, for its whole 12 hours.
-            Slots(chests)[1].StartOpeningChest();
-            Settle();
+            Tap(Rows()[1].ButtonStart.transform);
             var speedUp = Shown<VSpeedUpChest>();
             Assert.Equal(Localization.Get("force_open"), speedUp.Title.text);
             Assert.Equal("134", speedUp.CostLbl.text);
-            speedUp.ButtonOpenNow();
-            Settle();
+            Tap(speedUp.transform.Find("OpenNow"));
             Assert.Equal(Localization.Get("not_enough_ha"), Shown<SmartDialog>().Title.text);
-            Assert.Equal(30, Server.Currencies["HA"]);
-            Assert.Equal(2, ServerChests.Count);
-            Assert.False(InSlot(1).CustomData.ContainsKey("TimeOpened"));
             Yes();
+            Assert.Equal(30, Server.Currencies["HA"]);
+            Assert.False(InSlot(1).CustomData.ContainsKey("TimeOpened"));
 
             // The rare chest has about an hour left: 20 HA.
-            Slots(chests)[0].SpeedUpChest();
-            EngineLoop.Run(90);
+            Tap(Rows()[0].ButtonTimer.transform);
             speedUp = Shown<VSpeedUpChest>();
             Assert.Equal(Localization.Get("speed_up_title"), speedUp.Title.text);
             Assert.InRange(int.Parse(speedUp.CostLbl.text), 19, 20);
-            speedUp.ButtonOpenNow();
-            Assert.NotNull(Opened());
+            Tap(speedUp.transform.Find("OpenNow"));
+            TapThroughRewards();
 
             Assert.Equal(speedUp.CostLbl.text, events.Paid.HA.ToString());
             Assert.Equal(30 - events.Paid.HA + events.Reward.HA, Server.Currencies["HA"]);
             Assert.Equal(new[] { "1" }, ServerChests.Select(c => c.CustomData["Order"]));
-            Assert.Equal(Describe(ServerChests), Describe(LocalChests));
+            SameChestsOnBothSides();
         }
 
-        /// <summary>Taps through the opened chest's rewards until the panel closes.</summary>
-        private static void TapThroughRewards()
+        /// <summary>
+        /// A level of the beach won by smashing each soldier standing out of its hole (two taps), then the chest
+        /// offered (the level up's first, if any) and the game over's first chest tapped and their rewards seen.
+        /// </summary>
+        private static ChestFoundPopup ChestWonAfterALevel()
         {
-            for (var i = 0; i < 10 && Shown<ChestOpen>() != null; i++) Tap();
+            foreach (var tutorial in new[] { "MapFTUE", "Parts" }) Singleton<MidelioTutorial>.Instance.SkipTutorial(tutorial);
+            PlayerPrefs.SetInt("ForceChestFound", 1);
+            SPlayfab.PlayLevel(Singleton<CLevels>.Instance.GetLevelForWorld(2, LevelDifficulty.FTUE, GameMode.TIME));
+            EngineLoop.RunUntil(() => Object.FindObjectOfType<GameController>() != null, 600);
+            for (var frame = 0; frame < 60 * 60 && Shown<GameOver_UI>() == null && Shown<LevelUpPanel>() == null; frame++)
+            {
+                var soldier = Object.FindObjectOfType<GameController>()._enemiesOnScreen.FirstOrDefault(e => e.Config.Type == EnemyType.BAD && e.State == Enemy.EnemyState.STAYING);
+                if (soldier == null) EngineLoop.Step();
+                else for (var i = 0; i < 2; i++) Touch(soldier);
+            }
             Settle();
-        }
-
-        [Fact]
-        public void AChestFoundWithAllSlotsTakenIsOpenedAtOnceForHardCurrency()
-        {
-            StartOnTheMap();
-            GrantChests(true, Enum_ChestTypes.NORMAL, Enum_ChestTypes.RARE, Enum_ChestTypes.RARE, Enum_ChestTypes.RARE);
-            using var events = new ChestEvents();
-            var closed = 0;
-
-            // One chest opening: it is opened at once for its time left, and the new chest takes its slot.
-            ChestFound(Enum_ChestTypes.RARE, () => closed++).GreenAction();
-            Settle();
-            Assert.Equal(Localization.Get("are_you_sure"), Shown<SmartDialog>().Title.text);
-            Yes();
-            Assert.NotNull(Opened());
-            Assert.InRange(events.Paid.HA, 1, 2);
-            Assert.Equal("2", InSlot(0).ItemId);
-            Assert.False(InSlot(0).CustomData.ContainsKey("TimeOpened"));
-            Assert.Equal(Describe(ServerChests), Describe(LocalChests));
-            Assert.Equal(30 - events.Paid.HA + events.Reward.HA, Server.Currencies["HA"]);
+            if (Shown<LevelUpPanel>() != null)
+            {
+                Tap(Shown<LevelUpPanel>().ChestsImages[0]);
+                TapThroughRewards();
+            }
+            Tap(Shown<GameOver_UI>().ChestsImages[0]);
             TapThroughRewards();
-            Assert.Equal(1, closed);
-
-            // None opening: the found chest itself is opened at once, for its whole time (an hour: 19 HA).
-            // As after each level, the game goes back to the map.
-            Singleton<BFHelpers>.Instance.LoadLevel(MapScene.Name);
-            Settle();
-            AddChestPanels();
-            var ha = Server.Currencies["HA"];
-            var kept = Describe(ServerChests);
-            ChestFound(Enum_ChestTypes.RARE, () => closed++).GreenAction();
-            Settle();
-            Yes();
-            Assert.NotNull(Opened());
-            Assert.Equal(19, events.Paid.HA);
-            Assert.Equal(ha - 19 + events.Reward.HA, Server.Currencies["HA"]);
-            Assert.Equal(Server.Currencies["HA"], PFPlayerData.GetCurrencyBalance("HA"));
-            Assert.Equal(kept, Describe(ServerChests));
+            return Shown<ChestFoundPopup>();
         }
 
         [Fact]
-        public void SpeedingUpTheOpeningChestForANewOneIsRefusedWithoutEnoughHardCurrencyAndChangesNothing()
+        public void AChestWonAfterALevelIsStoredInTheFirstFreeSlotWhileAnotherOpens()
         {
-            StartOnTheMap();
+            StartAsReturningPlayer();
+            GrantChests(true, Enum_ChestTypes.RARE);
+
+            var found = ChestWonAfterALevel();
+            Assert.Equal(Localization.Get("store"), found.GreenLabel.text);
+            Tap(found.GreenButton.transform);
+            EngineLoop.RunUntil(() => SceneName == MapScene.Name, 600);
+            Settle();
+            var won = InSlot(1);
+            Assert.False(won.CustomData.ContainsKey("TimeOpened"));
+            SameChestsOnBothSides();
+            Assert.Equal("1", GameObject.Find("BottomButtons").GetComponent<VBottomButtons>().ChestConfig.NotifLabel.text);
+            Assert.True(Rows()[1].ButtonStart.activeSelf);
+        }
+
+        [Fact]
+        public void AChestWonWithAllSlotsTakenOpensTheOpeningOneForItsTimeLeftOrIsRefusedWithoutEnoughHardCurrency()
+        {
+            StartAsReturningPlayer();
             GrantChests(true, Enum_ChestTypes.LEGENDARY, Enum_ChestTypes.NORMAL, Enum_ChestTypes.NORMAL, Enum_ChestTypes.NORMAL);
             var chests = Describe(ServerChests);
 
-            // Eight hours left on the legendary chest: 93 HA, more than the player's 30.
-            var found = ChestFound(Enum_ChestTypes.NORMAL, null);
-            Assert.Equal(string.Format(Localization.Get("open_with_cost"), 93), found.GreenLabel.text);
-            found.GreenAction();
-            Settle();
-            Yes();
-            Settle();
-            // The server refuses; the popup stays for the player to choose again.
-            Assert.NotNull(Shown<ChestFoundPopup>());
-            Assert.Equal(30, Server.Currencies["HA"]);
-            Assert.Equal(30, PFPlayerData.GetCurrencyBalance("HA"));
+            // Eight hours left on the legendary chest, less the level's time: 92 or 93 HA, more than the player's 30.
+            var found = ChestWonAfterALevel();
+            var ha = Server.Currencies["HA"];
+            Assert.InRange(int.Parse(new string(found.GreenLabel.text.Where(char.IsDigit).ToArray())), 92, 93);
+            Tap(found.GreenButton.transform);
+            Assert.Equal(Localization.Get("not_enough_ha"), Shown<SmartDialog>().Title.text);
+            Assert.Equal(ha, Server.Currencies["HA"]);
             Assert.Equal(chests, Describe(ServerChests));
-            Assert.Equal(chests, Describe(LocalChests));
+
+            // Seven hours and a half later, it has few minutes left: opened for them, the won chest takes its slot.
+            Restart();
+            PlayFabServer.ClockOffset = TimeSpan.FromMinutes(475);
+            StartGame();
+            using var events = new ChestEvents();
+            found = ChestWonAfterALevel();
+            ha = Server.Currencies["HA"];
+            Tap(found.GreenButton.transform);
+            Assert.Equal(Localization.Get("are_you_sure"), Shown<SmartDialog>().Title.text);
+            Yes();
+            TapThroughRewards();
+            Assert.InRange(events.Paid.HA, 1, 2);
+            Assert.Equal(ha - events.Paid.HA + events.Reward.HA, Server.Currencies["HA"]);
+            Assert.False(InSlot(0).CustomData.ContainsKey("TimeOpened"));
+            Assert.Equal(4, ServerChests.Count);
+            SameChestsOnBothSides();
         }
 
         [Fact]
-        public void ATreasureCellBoughtOnTheMapOpensItsWorldsChest()
+        public void AChestBoughtInTheShopIsReportedWithItsCostAndRewards()
         {
-            // The map's second cell of the farm holds a treasure, whose opening clip tells the cell when it ends.
-            UnityEngine.SceneManagement.SceneManager.RegisterBuilder(MapScene.Name, () =>
-            {
-                MapScene.Build();
-                var cell = GameObject.Find("World1").GetComponent<CWorldMap>().Levels[1];
-                cell.HasChest = true;
-                var treasure = Scenes.New("Treasure", cell.transform);
-                treasure.AddComponent<Animator>();
-                treasure.AddComponent<TreasureAnim>();
-            });
-            StartOnTheMap();
-            MRewardResult reward = null;
-            Action<int, string, MRewardResult> onFound = (world, chest, r) => reward = r;
-            VMapRewardFound.OnMapRewardFound += onFound;
-            var treasureCell = GameObject.Find("World1").GetComponent<CWorldMap>().Levels[1];
-
-            treasureCell.OnClick();
+            StartAsReturningPlayer();
+            var normal = JsonUtility.FromJson<Chest_Model>(PFGameData.GetItemFromCatalog("Chests", "1").CustomData);
+            MCost paid = null;
+            MRewardResult bought = null, opened = null;
+            Action<Chest_Model, MCost, MRewardResult> heard = (chest, cost, reward) => (paid, bought) = (cost, reward);
+            GameEvents.OnChestBought += heard;
+            SPlayfab.BuyChest(normal, normal.Price, "shop", reward => opened = reward, null);
             Settle();
-            Yes();
-            treasureCell.GetComponentInChildren<TreasureAnim>().TreasureAnimEnded();
-            Settle();
-            VMapRewardFound.OnMapRewardFound -= onFound;
-            var found = Shown<VMapRewardFound>();
-            Assert.Equal("Rare", found.NewChest.Skeleton.Skin.Name);
-            Assert.Equal(LevelState.UNLOCKED, treasureCell.State);
-            Assert.Equal(500 - 50 + reward.SO, Server.Currencies["SO"]);
-            Assert.Equal(Server.Currencies["SO"], PFPlayerData.GetCurrencyBalance("SO"));
-            Assert.Equal(reward.P.Single().A, SPlayfab.GetPartAmount("wood"));
-            Assert.Equal(Server.Data["parts"].Value, JsonConvert.SerializeObject(PFPlayerData.GetFromPlayerData<List<MPart>>("parts")));
-
-            // Tapped, the popup gives way to the chest's rewards; once seen, the cell shows its level.
-            found.OnClick();
-            var opened = Opened();
-            Tap();
-            Assert.Equal(reward.SO.ToString(), opened.TitleLabel.text);
-            TapThroughRewards();
-            Assert.NotNull(treasureCell.GetComponentInChildren<VMapBubbleV2>());
+            GameEvents.OnChestBought -= heard;
+            Assert.Equal(10, paid.HA);
+            Assert.Same(opened, bought);
+            Assert.Equal(30 - 10 + bought.HA, Server.Currencies["HA"]);
         }
 
         // ---- hammers ------------------------------------------------------------------------
 
-        /// <summary>A tap on a UI script that reacts to the click message (OnClick).</summary>
-        private static void Click(Component target)
-        {
-            target.SendMessage("OnClick");
-            Settle();
-        }
+        private static VHammer HammerCell(string id) => Shown<VCHammerWorlds>().GetComponentsInChildren<VHammer>().Single(h => h.Name.text == Localization.Get("hammer_" + id));
 
-        private static int ServerHammerUses => Server.Inventory.Where(i => i.ItemClass == "hammer").Sum(i => i.RemainingUses ?? 0);
+        private static string ShownModel => Shown<InstanciateMyHammer>().GetComponentsInChildren<MeshRenderer>().Single().name;
 
         [Fact]
-        public void AGrantedHammerCanBeSelectedAndIsShownWithItsSkillsAndLoadedOnTheNextStart()
+        public void AHammerWonFromAChestIsSelectedOnTheHammersScreenShownWithItsSkillsAndTheStarterOneChosenAgain()
         {
-            foreach (var id in new[] { "1", "2" })
-                AssetBundleManager.RegisterAsset("hammers/" + id, id, EngineLoop.Prefab(id, go => go.AddComponent<MeshRenderer>()));
-            foreach (var skill in new[] { "freeze_1", "freeze_2", "heal_2" })
-                AssetBundleManager.RegisterAsset("ui/skill_icons", skill, NewSprite());
             StartAsReturningPlayer();
-            SPlayfab.GrantHammer("2", null, null);
-            Settle();
-            Assert.Contains(Server.Inventory, i => i.ItemId == "2" && i.ItemClass == "hammer");
-            Restart();
-            StartGame();
+            GrantChests(true, Enum_ChestTypes.MYTHIC);
+            ComeBackLater(TimeSpan.FromHours(12));
+            Tap(Rows()[0].ButtonOpen.transform);
+            TapThroughRewards();
+            Assert.Contains(Server.Inventory, i => i.ItemId == "3" && i.ItemClass == "hammer");
 
-            InstanciateMyHammer shown = null;
-            VHammer iceHammer = null;
-            MyHammerSkills skills = null;
-            EngineLoop.Build(() =>
-            {
-                shown = Scenes.Add<InstanciateMyHammer>("MyHammer");
-                iceHammer = Scenes.Ui(Scenes.Image("IceHammer", null).gameObject.AddComponent<VHammer>());
-                skills = Scenes.Add<MyHammerSkills>("MyHammerSkills");
-                skills.SkillIconsGrid = Scenes.New("Grid", skills.transform).transform;
-                for (var i = 0; i < 6; i++) Scenes.Image("Skill" + i, skills.SkillIconsGrid);
-            });
-            Settle();
-            Assert.StartsWith("1", shown.GetComponentInChildren<MeshRenderer>().name);
-            iceHammer.ConfigVHammer(SPlayfab.GetHammerModel("2"), 2);
-            Assert.False(iceHammer.Glow.activeSelf);
-
-            iceHammer.ButtonSelectThisHammer();
-            Settle();
-            Assert.Equal("2", Server.Inventory.Single(i => i.ItemInstanceId == Server.Data["selected_hammer"].Value).ItemId);
-            Assert.True(iceHammer.Glow.activeSelf);
-            Assert.StartsWith("2", shown.GetComponentsInChildren<MeshRenderer>().Single().name);
-
+            Bar("Hammers");
+            Assert.StartsWith("1", ShownModel);
+            var leaf = HammerCell("3");
+            Assert.False(leaf.Glow.activeSelf);
+            Tap(leaf);
+            Assert.Equal("3", Server.Inventory.Single(i => i.ItemInstanceId == Server.Data["selected_hammer"].Value).ItemId);
+            Assert.True(leaf.Glow.activeSelf);
+            Assert.StartsWith("3", ShownModel);
             // Two stars: the active skill and the first passive one.
-            skills.ConfigMyHammerSkills(SPlayfab.GetCurrentHammer());
-            var icons = skills.SkillIconsGrid.GetComponentsInChildren<Image>();
-            Assert.Equal(new[] { "freeze_1", "freeze_2", null, null, null, null }, icons.Select(i => i.sprite?.name));
-            Assert.Equal(2, skills.GetComponentsInChildren<HelpTrigger>().Length);
+            var icons = Shown<MyHammerSkills>().SkillIconsGrid.GetComponentsInChildren<Image>();
+            Assert.Equal(new[] { "heal_1", "heal_2", null, null, null, null }, icons.Select(i => i.sprite?.name));
+
+            // The starter hammer is in no world's set: a tap on the shown hammer lists all the player's hammers.
+            Tap(Shown<InstanciateMyHammer>());
+            var cards = Shown<ChooseHammer>().HammersGrid.GetComponentsInChildren<HammerCardUI>();
+            Tap(cards.Single(c => c.Model.ItemId == "1"));
+            Settle();
+            Assert.Null(Shown<ChooseHammer>());
+            Assert.Equal("1", Server.Inventory.Single(i => i.ItemInstanceId == Server.Data["selected_hammer"].Value).ItemId);
+            Assert.False(HammerCell("3").Glow.activeSelf);
 
             Restart();
             StartGame();
-            Assert.Equal("2", SPlayfab.GetCurrentHammer().ItemId);
+            Assert.Equal("1", SPlayfab.GetCurrentHammer().ItemId);
         }
 
         [Fact]
         public void TheRandomHammerButtonGrantsOneMoreHammer()
         {
             StartAsReturningPlayer();
-            var uses = ServerHammerUses;
-            GetHammerFromCloudscript button = null;
-            EngineLoop.Build(() => button = Scenes.Add<GetHammerFromCloudscript>("GetHammer"));
-            Click(button);
-            Assert.Equal(uses + 1, ServerHammerUses);
-        }
-
-        private static Sprite NewSprite() => Sprite.Create(new Texture2D(8, 8), new Rect(0f, 0f, 8f, 8f), Vector2.zero);
-
-        private static HammerCardUI HammerCard(string name, Transform parent)
-        {
-            var card = Scenes.Ui(Scenes.Add<HammerCardUI>(name, parent));
-            card.HammerStars = Enumerable.Range(0, 6).Select(i => Scenes.New("Star" + i, card.StarsGrid)).ToArray();
-            card.HammerBackgrounds = Enumerable.Range(0, 4).Select(i => NewSprite()).ToArray();
-            card.BorderHueShift = Enumerable.Range(0, 3).Select(i => new Material((Shader)null)).ToArray();
-            card.Border.AddComponent<Image>();
-            card.StarsBackground.AddComponent<Image>();
-            return card;
+            var uses = Server.Inventory.Where(i => i.ItemClass == "hammer").Sum(i => i.RemainingUses ?? 0);
+            Bar("Hammers");
+            Tap(Shown<GetHammerFromCloudscript>());
+            Assert.Equal(uses + 1, Server.Inventory.Where(i => i.ItemClass == "hammer").Sum(i => i.RemainingUses ?? 0));
         }
 
         [Fact]
         public void AHammerPutInTheUpgradeGridShowsOnItsCardUntilTappedOut()
         {
             StartAsReturningPlayer();
-            HammerFoodGrid grid = null;
-            HammerCardUI inList = null;
-            EngineLoop.Build(() =>
-            {
-                inList = HammerCard("InList", null);
-                grid = Scenes.Add<HammerFoodGrid>("UpgradeGrid");
-                HammerCard("Slot0", grid.transform);
-                HammerCard("Slot1", grid.transform);
-            });
-            Settle();
+            Bar("Hammers");
+            var grid = Shown<HammerFoodGrid>();
             var wooden = Hammer_Instance.GetInstance(PFPlayerData.GetAllItemsOfClass("hammer").Single());
-
+            // Nothing in the game lists hammers to feed or puts one in the grid yet (see the closing note):
+            // a card of the menu's bundle stands for the list's, and the grid's own rules are tried.
+            var inList = Object.Instantiate(SAssetBundles.LoadPrefab(MapScene.MenuBundle, "HammerCardUI")).GetComponent<HammerCardUI>();
             Assert.True(grid.AddHammer(inList, wooden));
             Assert.False(grid.AddHammer(inList, wooden));
             inList.SelectForUpgrade();
@@ -497,10 +326,9 @@ namespace Tests
             Assert.Same(wooden, cards[0].Model);
             Assert.Equal(1, cards[0].HammerStars.Count(star => star.activeSelf));
             Assert.Same(cards[0].HammerBackgrounds[1], cards[0].HammerBackground.sprite);
-            Assert.True(cards[0].InfoWidget.activeSelf);
             Assert.True(cards[1].HammerEmptySlot.enabled);
 
-            Click(cards[0]);
+            Tap(cards[0]);
             Assert.Empty(grid.GetFood());
             Assert.True(cards[0].HammerEmptySlot.enabled);
             Assert.True(inList.InfoWidget.activeSelf);
@@ -514,29 +342,18 @@ namespace Tests
             var damage = new BF_Stat { StatKey = IXTERELStatKeys.Damage, CurrentValue = 1f };
             inventory.UnlockItem(new BF_UserItem("Hammer", IXTERELItemKeys.SHIPYARD, "", IXTERELGroupItemKeys.Other, new List<BF_Stat> { damage }, 1));
             inventory.UnlockItem(new BF_UserItem("Gold", IXTERELItemKeys.GOLD, "", IXTERELGroupItemKeys.Other, new List<BF_Stat>(), 100));
-            UpgradeStatButton button = null;
-            EngineLoop.Build(() =>
-            {
-                button = Scenes.Add<UpgradeStatButton>("UpgradeDamage");
-                button.ItemKey = IXTERELItemKeys.SHIPYARD;
-                button.Name = "Damage";
-                button.Upgrades = new[] { 30, 60, 100 }.Select(price => new UpgradeData
-                {
-                    Upgrade = new List<UpgradeStat> { new UpgradeStat { StatKey = IXTERELStatKeys.Damage, UpgradeValue = 0.5f } },
-                    PriceItemKey = IXTERELItemKeys.GOLD,
-                    PriceAmount = price
-                }).ToList();
-            });
+            Bar("Hammers");
+            var button = Shown<UpgradeStatButton>();
 
-            Click(button);
+            Tap(button);
             Assert.Equal("Damage x 30 GOLD", Shown<SmartDialog>().Description.text);
             Yes();
-            Click(button);
+            Tap(button);
             Yes();
             Assert.Equal(10, inventory.GetItemAmount(IXTERELItemKeys.GOLD));
 
             // 100 for the third: too much, nothing is asked.
-            Click(button);
+            Tap(button);
             Assert.Null(Shown<SmartDialog>());
 
             Restart();

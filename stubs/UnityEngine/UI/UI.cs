@@ -1,5 +1,5 @@
 // Stand-in for Unity's UI module (UnityEngine.UI): Graphic/MaskableGraphic, Image, Selectable,
-// Button, Toggle, Slider, CanvasScaler and the layout groups. They are MonoBehaviours (through
+// Button, Toggle, Slider, CanvasScaler and the layout groups (which stack their children). They are MonoBehaviours (through
 // UIBehaviour) holding what the code sets; Button.onClick, Toggle.onValueChanged and
 // Slider.onValueChanged call their listeners (setting isOn/value fires them, as in Unity), which is
 // how the host and the tests click. A Graphic is hit by a pointer when it is shown, a raycast target,
@@ -190,15 +190,37 @@ namespace UnityEngine.UI
     {
     }
 
+    /// <summary>Lays its active children out in a row (left to right) or a column (top down), each at its own height or width, as Unity rebuilds layouts each frame.</summary>
     public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
     {
+        public float spacing { get; set; }
+
+        internal abstract bool Vertical { get; }
+
+        private void LateUpdate()
+        {
+            if (!(transform is RectTransform own)) return;
+            var area = own.rect;
+            var at = 0f;
+            foreach (Transform child in transform)
+            {
+                if (!child.gameObject.activeSelf || !(child is RectTransform rect)) continue;
+                var size = rect.rect.size;
+                rect.localPosition = Vertical
+                    ? new Vector3(area.center.x, area.yMax - at - size.y * (1f - rect.pivot.y), rect.localPosition.z)
+                    : new Vector3(area.xMin + at + size.x * rect.pivot.x, area.center.y, rect.localPosition.z);
+                at += (Vertical ? size.y : size.x) + spacing;
+            }
+        }
     }
 
     public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup
     {
+        internal override bool Vertical => false;
     }
 
     public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup
     {
+        internal override bool Vertical => true;
     }
 }
