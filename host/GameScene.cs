@@ -42,6 +42,7 @@ namespace Host
             ChestPanels(panels);
             Scenes.Image("PauseButton", ui.transform).gameObject.AddComponent<PauseButton>();
             Menu(ui.transform);
+            MenuSelection(ui.transform);
 
             var detect = Scenes.Add<DetectGameMode>("GameMode");
             detect.EnemyController = enemyStatus;
@@ -49,6 +50,7 @@ namespace Host
             Scenes.Add<ObjectPool>("Pool");
             Scenes.Ui(Scenes.Add<InGameHelp>("InGameHelp"));
             Hammer();
+            ShakeAndHelp();
 
             // The first tutorial: when the level is won, its stages open one after the other over the
             // game over, each a second after the last (a "click" trigger: nothing here is clicked).
@@ -134,9 +136,10 @@ namespace Host
             {
                 AssetBundleManager.RegisterAsset("scenarios", name, EngineLoop.Prefab(name, Scenario));
             }
-            AssetBundleManager.RegisterAsset("enemies/sheep", "Sheep", Enemy<Sheep>("Sheep"));
+            AssetBundleManager.RegisterAsset("enemies/sheep", "Sheep", Sheep());
             AssetBundleManager.RegisterAsset("enemies/soldier", "Soldier", Enemy<SoldierEnemy>("Soldier", null, "Hit 2", "Idle 2"));
             RegisterBoss();
+            RegisterEvents();
             AssetBundleManager.RegisterAsset("ui/gameplay", "WhiteOverlay", EngineLoop.Prefab("WhiteOverlay", go =>
             {
                 go.AddComponent<RectTransform>();

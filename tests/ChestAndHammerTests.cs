@@ -107,26 +107,27 @@ namespace Tests
             StartAsReturningPlayer();
             GrantChests(false, Enum_ChestTypes.NORMAL, Enum_ChestTypes.NORMAL);
 
-            Tap(Rows()[1].ButtonStart.transform);
+            Tap(Rows()[0].ButtonStart.transform);
             Yes();
-            Assert.False(InSlot(0).CustomData.ContainsKey("TimeOpened"));
-            Assert.False(string.IsNullOrEmpty(InSlot(1).CustomData["TimeOpened"]));
+            Assert.False(string.IsNullOrEmpty(InSlot(0).CustomData["TimeOpened"]));
+            Assert.False(InSlot(1).CustomData.ContainsKey("TimeOpened"));
             SameChestsOnBothSides();
             // Each row shows the chest of its slot.
-            Assert.True(Rows()[1].ButtonTimer.activeSelf);
-            Assert.True(Rows()[0].ButtonStart.activeSelf);
+            Assert.True(Rows()[0].ButtonTimer.activeSelf);
+            Assert.True(Rows()[1].ButtonStart.activeSelf);
 
             // Five minutes later the chest is ready: its row offers to open it.
             ComeBackLater(TimeSpan.FromMinutes(5));
             var so = Server.Currencies["SO"];
             Assert.Equal("1", GameObject.Find("BottomButtons").GetComponent<VBottomButtons>().ChestConfig.NotifLabel.text);
-            Tap(Rows()[1].ButtonOpen.transform);
+            Tap(Rows()[0].ButtonOpen.transform);
             var rewards = TapThroughRewards();
-            Assert.Equal(new[] { "0" }, ServerChests.Select(c => c.CustomData["Order"]));
+            Assert.Equal(new[] { "1" }, ServerChests.Select(c => c.CustomData["Order"]));
             SameChestsOnBothSides();
             Assert.Equal(Server.Currencies["SO"], PFPlayerData.GetCurrencyBalance("SO"));
             Assert.Equal((Server.Currencies["SO"] - so).ToString(), rewards.First());
-            Assert.True(Rows()[1].ButtonNone.activeSelf);
+            Assert.True(Rows()[0].ButtonNone.activeSelf);
+            Assert.True(Rows()[1].ButtonStart.activeSelf);
         }
 
         [Fact]

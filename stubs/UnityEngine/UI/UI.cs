@@ -193,8 +193,6 @@ namespace UnityEngine.UI
     /// <summary>Lays its active children out in a row (left to right) or a column (top down), each at its own height or width, as Unity rebuilds layouts each frame.</summary>
     public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
     {
-        public float spacing { get; set; }
-
         internal abstract bool Vertical { get; }
 
         private void LateUpdate()
@@ -207,9 +205,9 @@ namespace UnityEngine.UI
                 if (!child.gameObject.activeSelf || !(child is RectTransform rect)) continue;
                 var size = rect.rect.size;
                 rect.localPosition = Vertical
-                    ? new Vector3(area.center.x, area.yMax - at - size.y * (1f - rect.pivot.y), rect.localPosition.z)
-                    : new Vector3(area.xMin + at + size.x * rect.pivot.x, area.center.y, rect.localPosition.z);
-                at += (Vertical ? size.y : size.x) + spacing;
+                    ? new Vector3(rect.localPosition.x, area.yMax - at - size.y * (1f - rect.pivot.y), rect.localPosition.z)
+                    : new Vector3(area.xMin + at + size.x * rect.pivot.x, rect.localPosition.y, rect.localPosition.z);
+                at += Vertical ? size.y : size.x;
             }
         }
     }
