@@ -30,6 +30,7 @@ namespace Host
             Scenes.Add<EventSystem>("EventSystem");
             Scenes.Add<FinishedLoading>("FinishedLoading");
             var panels = Panels();
+            ChestsAndHammers(panels);
             Shop(panels);
             Settings(panels);
 

@@ -1,5 +1,5 @@
 // Stand-in for Unity's UI module (UnityEngine.UI): Graphic/MaskableGraphic, Image, Selectable,
-// Button, Toggle, Slider, CanvasScaler and the layout groups (the vertical one stacks its children). They are MonoBehaviours (through
+// Button, Toggle, Slider, CanvasScaler and the layout groups (which stack their children). They are MonoBehaviours (through
 // UIBehaviour) holding what the code sets; Button.onClick, Toggle.onValueChanged and
 // Slider.onValueChanged call their listeners (setting isOn/value fires them, as in Unity), which is
 // how the host and the tests click. A Graphic is hit by a pointer when it is shown, a raycast target,
@@ -190,27 +190,35 @@ namespace UnityEngine.UI
     {
     }
 
+    /// <summary>Lays its active children out in a row (left to right) or a column (top down), each at its own height or width, as Unity rebuilds layouts each frame.</summary>
     public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
     {
+        internal abstract bool Vertical { get; }
+
+        private void LateUpdate()
+        {
+            if (!(transform is RectTransform own)) return;
+            var area = own.rect;
+            var at = 0f;
+            foreach (Transform child in transform)
+            {
+                if (!child.gameObject.activeSelf || !(child is RectTransform rect)) continue;
+                var size = rect.rect.size;
+                rect.localPosition = Vertical
+                    ? new Vector3(rect.localPosition.x, area.yMax - at - size.y * (1f - rect.pivot.y), rect.localPosition.z)
+                    : new Vector3(area.xMin + at + size.x * rect.pivot.x, rect.localPosition.y, rect.localPosition.z);
+                at += Vertical ? size.y : size.x;
+            }
+        }
     }
 
     public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup
     {
+        internal override bool Vertical => false;
     }
 
-    /// <summary>Lays its shown children out each frame from its top down, one under the other, as Unity's layout pass does.</summary>
     public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup
     {
-        private void LateUpdate()
-        {
-            var top = ((RectTransform)transform).rect.yMax;
-            foreach (Transform child in transform)
-            {
-                if (!(child is RectTransform row) || !row.gameObject.activeSelf) continue;
-                var height = row.rect.height;
-                row.localPosition = new Vector3(row.localPosition.x, top - height * (1f - row.pivot.y), row.localPosition.z);
-                top -= height;
-            }
-        }
+        internal override bool Vertical => true;
     }
 }
