@@ -23,7 +23,7 @@ namespace Host
             AssetBundleManager.RegisterAsset(bundle, prefab.name, prefab);
         }
 
-        /// <summary>An enemy's parts on an object: as Enemy&lt;T&gt; but on any object, e.g. a child of a boss level.</summary>
+        /// <summary>An enemy's parts on an object: on any object (Enemy&lt;T&gt; makes a prefab of it), e.g. a child of a boss level.</summary>
         private static T EnemyOn<T>(GameObject go, string name, params string[] moreAnimations) where T : Enemy
         {
             go.AddComponent<BoxCollider>();

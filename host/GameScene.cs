@@ -182,13 +182,7 @@ namespace Host
         {
             return EngineLoop.Prefab(name, go =>
             {
-                go.AddComponent<BoxCollider>();
-                go.AddComponent<AutoScale>();
-                var skeleton = Scenes.Add<SkeletonAnimation>("Skeleton", go.transform);
-                skeleton.gameObject.AddComponent<MeshRenderer>();
-                skeleton.skeletonDataAsset = Skeleton(new[] { "Appears", "Idle", "Hit", "Die", "Disappear" }.Concat(moreAnimations));
-                var enemy = go.AddComponent<T>();
-                enemy.NameInPlayfab = name;
+                var enemy = EnemyOn<T>(go, name, moreAnimations);
                 set?.Invoke(enemy);
             });
         }

@@ -15,14 +15,12 @@ namespace Host
 {
     public static partial class MapScene
     {
-        public const string ShopMenuBundle = "ui/menu";
-
         /// <summary>Adds the shop's, energy's, offers' and item store's panels, and the map objects that open them.</summary>
         private static void Shop(PanelController panels)
         {
             panels.Panels.Add(Panel(IXTERELPanelNames.ShopUI, Ui<VShop>(shop =>
             {
-                shop.ShopBundle = ShopMenuBundle;
+                shop.ShopBundle = MenuBundle;
                 shop.ShopItemPrefab = "ShopItem";
                 shop.ShopItemChestPrefab = "ShopItemChest";
                 shop.OfferBanner = ShopOfferBanner("OfferBanner", shop.transform, new Vector2(0f, 700f));
@@ -66,9 +64,9 @@ namespace Host
 
             if (s_ShopRowsRegistered) return;
             s_ShopRowsRegistered = true;
-            AssetBundleManager.RegisterAsset(ShopMenuBundle, "ShopItem", EngineLoop.Prefab("ShopItem", Ui<VShopItem>(row => ShopTappable(row.ButtonCost, row.ButtonBuy))));
-            AssetBundleManager.RegisterAsset(ShopMenuBundle, "ShopItemChest", EngineLoop.Prefab("ShopItemChest", Ui<VChestShopItem>(row => ShopTappable(row.ButtonCost, row.ButtonBuy))));
-            AssetBundleManager.RegisterAsset(ShopMenuBundle, "OfferBadge", EngineLoop.Prefab("OfferBadge", Ui<VOfferBadge>(badge =>
+            AssetBundleManager.RegisterAsset(MenuBundle, "ShopItem", EngineLoop.Prefab("ShopItem", Ui<VShopItem>(row => ShopTappable(row.ButtonCost, row.ButtonBuy))));
+            AssetBundleManager.RegisterAsset(MenuBundle, "ShopItemChest", EngineLoop.Prefab("ShopItemChest", Ui<VChestShopItem>(row => ShopTappable(row.ButtonCost, row.ButtonBuy))));
+            AssetBundleManager.RegisterAsset(MenuBundle, "OfferBadge", EngineLoop.Prefab("OfferBadge", Ui<VOfferBadge>(badge =>
             {
                 badge.OfferTimer = ShopTimer(badge.transform);
                 ShopTappable(badge.BadgeIcon, badge.OnClick);

@@ -17,12 +17,6 @@ namespace Tests
 {
     public class EventsAndMissionsTests : GameTest
     {
-        private static string StateFile => Path.Combine(PlayFabServer.DataFolder, "playfab_state.json");
-
-        private static JObject Player => (JObject)((JProperty)JObject.Parse(File.ReadAllText(StateFile))["Players"].First).Value;
-
-        private static JToken Data(string key) => JToken.Parse((string)Player["Data"][key]["Value"]);
-
         private static JToken Mission(string id) => Data("daily_missions")["Missions"].First(m => (string)m["Id"] == id);
 
         private static DailyMission_Model LocalMission(string id) => SPlayfab.GetDailyMissions().First(m => m.Id == id);

@@ -8,6 +8,7 @@ using System.Linq;
 using System.Reflection;
 using AssetBundles;
 using Midelio;
+using Newtonsoft.Json.Linq;
 using PlayFab.Internal;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -65,6 +66,15 @@ namespace Tests
             if (value is Array array) return array.Clone();
             return value is ICollection ? Activator.CreateInstance(value.GetType(), value) : value;
         }
+
+        /// <summary>The PlayFab stand-in's saved state of the players.</summary>
+        protected static string StateFile => Path.Combine(PlayFabServer.DataFolder, "playfab_state.json");
+
+        /// <summary>The player's record on the server.</summary>
+        protected static JObject Player => (JObject)((JProperty)JObject.Parse(File.ReadAllText(StateFile))["Players"].First).Value;
+
+        /// <summary>A key of the player's data on the server, parsed.</summary>
+        protected static JToken Data(string key) => JToken.Parse((string)Player["Data"][key]["Value"]);
 
         protected static string SceneName => SceneManager.GetActiveScene().name;
 

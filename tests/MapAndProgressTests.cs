@@ -18,13 +18,6 @@ namespace Tests
     {
         // ---- helpers ------------------------------------------------------------------------------
 
-        private static string StateFile => Path.Combine(PlayFabServer.DataFolder, "playfab_state.json");
-
-        /// <summary>The player's record on the server.</summary>
-        private static JObject Player => (JObject)((JProperty)JObject.Parse(File.ReadAllText(StateFile))["Players"].First).Value;
-
-        private static JToken Data(string key) => JToken.Parse((string)Player["Data"][key]["Value"]);
-
         private static int Currency(string code) => (int)Player["Currencies"][code];
 
         private static JObject World(int id) => (JObject)Data("progress")["WorldProgresses"].First(w => (int)w["WorldId"] == id);
