@@ -45,6 +45,7 @@ namespace Host
 
             var detect = Scenes.Add<DetectGameMode>("GameMode");
             detect.EnemyController = enemyStatus;
+            Modes(panels, enemyStatus);
 
             Scenes.Add<ObjectPool>("Pool");
             Scenes.Ui(Scenes.Add<InGameHelp>("InGameHelp"));
@@ -137,6 +138,7 @@ namespace Host
             AssetBundleManager.RegisterAsset("enemies/sheep", "Sheep", Enemy<Sheep>("Sheep"));
             AssetBundleManager.RegisterAsset("enemies/soldier", "Soldier", Enemy<SoldierEnemy>("Soldier", null, "Hit 2", "Idle 2"));
             RegisterBoss();
+            RegisterModes();
             AssetBundleManager.RegisterAsset("ui/gameplay", "WhiteOverlay", EngineLoop.Prefab("WhiteOverlay", go =>
             {
                 go.AddComponent<RectTransform>();

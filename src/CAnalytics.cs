@@ -418,6 +418,7 @@ public class CAnalytics : MonoBehaviour {
 
     void GameEndedFromPause()
     {
+        if (_levelDto == null) return;
         MWorld world = Singleton<CWorlds>.Instance.GetWorld(_levelDto.WorldId);
         GAProgressionStatus state = GAProgressionStatus.Fail;
         GameAnalytics.NewProgressionEvent(state, world.Name, _levelDto.Difficulty.ToString(), _levelDto.LevelGameMode.ToString(), Singleton<CPlayerProgress>.Instance.GetTotalLevelsPlayed());

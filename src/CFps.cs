@@ -39,6 +39,7 @@ public class CFps : MonoBehaviour
 
     private void GameEnded()
     {
+        if (_dto == null) return;
         var dur = Time.time - _startTime;
         var fps = _frames   / dur;
         GameEvents.AvgFps(_dto, fps);

@@ -21,7 +21,7 @@ public class ChoosePrizeController : ObjectiveGameController
 
                 var type = Singleton<EnemyController>.Instance.GetEnemyConfig(split[0]);
 
-                string bundle = string.Format("enemy/{0}", type.AssetBundle);
+                string bundle = type.AssetBundle;
 
                 MidelioPrefab prefab = new MidelioPrefab { BundleName = bundle, PrefabName = type.Name };
 
@@ -83,6 +83,8 @@ public class ChoosePrizeController : ObjectiveGameController
         {
             _openChest++;
             chest.OpenChest();
+            var chestItem = PFGameData.GetItemFromCatalog("Chests", Dto.ChestRewardId.ToString());
+            SPlayfab.OpenChest(JsonUtility.FromJson<Chest_Model>(chestItem.CustomData), null, "choose_prize", OnRewardWasGiven, OnRewardFailed);
 
             OpenRewardChest();
         }
@@ -109,25 +111,7 @@ public class ChoosePrizeController : ObjectiveGameController
 
     protected override void DetermineResult()
     {
+        UI_Events.OnPrizeOpened -= EndGame;
         DetermineResult(_objectiveController.IsObjectiveComplete() == 1);
-    }
-
-    protected override void DetermineResult(bool won)
-    {
-        if (won)
-        {
-            GameEvents.EndGame(true);
-            Midelio.BFEventsUserLevel.XpWon(Dto.PlayerXp);
-        }
-        else
-        {
-            GameEvents.EndGame(false);
-            Midelio.BFEventsUserLevel.XpWon(Dto.PlayerXp / 4);
-        }
-
-        if (Singleton<PFUserLevelController>.Instance.LeveledUp())
-        {
-            BFEventsGameFlow.ShowPanel(IXTERELPanelNames.LevelUpUI);
-        }
     }
 }

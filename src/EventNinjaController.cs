@@ -117,9 +117,9 @@ public class EventNinjaController : SurvivalGameController
         _eventScore += points;
     }
 
-    protected override void EndGame()
+    protected override void DetermineResult()
     {
         SPlayfab.UpdateLeaderboard(_leaderboardId, _eventScore);
-        base.EndGame();
+        base.DetermineResult();
     }
 }

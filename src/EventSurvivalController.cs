@@ -25,7 +25,7 @@ public class EventSurvivalController : SurvivalGameController
 
                 var type = Singleton<EnemyController>.Instance.GetEnemyConfig(split[0]);
 
-                string bundle = string.Format("enemy/{0}", type.AssetBundle);
+                string bundle = type.AssetBundle;
 
                 MidelioPrefab prefab = new MidelioPrefab { BundleName = bundle, PrefabName = type.Name };
 

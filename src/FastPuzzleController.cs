@@ -54,8 +54,13 @@ public class FastPuzzleController : SurvivalGameController
     {
         _ended = true;
         EnemyEvents.DisableHammer();
-        SPlayfab.UpdateLeaderboard(_leaderboardId,_eventScore);
         base.EndGame();
+    }
+
+    protected override void DetermineResult()
+    {
+        SPlayfab.UpdateLeaderboard(_leaderboardId,_eventScore);
+        base.DetermineResult();
     }
 
     protected virtual void PointsScored(int player, int points)
@@ -82,7 +87,7 @@ public class FastPuzzleController : SurvivalGameController
                 EnemyProbability.AddObject(pO);
 
                 EnemyConfig config = Midelio.Singleton<EnemyController>.Instance.GetEnemyConfig(s[0]);
-                string assetBundle = "enemy/" + config.AssetBundle;
+                string assetBundle = config.AssetBundle;
 
                 bfPrefab = new MidelioPrefab()
                 {

@@ -83,10 +83,9 @@ public class GameOver_UI : MonoBehaviour
             }
             _chestReward = JsonWrapper.DeserializeObject<MRewardResult>(response.Data);
 
-            GameEvents.GameWonReward(chestName, _chestReward);
-
             if(addReward)
             {
+                GameEvents.GameWonReward(chestName, _chestReward);
                 SPlayfab.AddRewardLocal(_chestReward);
             }
         }

@@ -256,7 +256,7 @@ public class GameUI : Singleton<GameUI>
 
     public void UpdateScoreLabel()
     {
-        if(!_bossMode)
+        if(!_bossMode && _killObjective == null)
         {
             PointsScore.text = string.Format("{0}/{1}", _playerScore, _pointObjective);
 
@@ -281,6 +281,8 @@ public class GameUI : Singleton<GameUI>
     {
         PlayerObjective = string.Format("{0}/{1}", _playerObjectiveAmount, _playerObjective);
         PlayerObjective_Progress = _playerObjectiveAmount / _playerObjective;
+        PointsScore.text = PlayerObjective;
+        PlayerScore_Progress.fillAmount = PlayerObjective_Progress;
     }
     #endregion
 

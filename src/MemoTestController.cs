@@ -28,7 +28,7 @@ public class MemoTestController : ChoosePrizeController
                 string[] s = baseDTO.Enemies[i].Split(':');
                 
                 EnemyConfig config = Midelio.Singleton<EnemyController>.Instance.GetEnemyConfig(s[0]);
-                string assetBundle = "enemy/" + config.AssetBundle;
+                string assetBundle = config.AssetBundle;
 
                 MidelioPrefab bfPrefab = new MidelioPrefab()
                 {
@@ -160,32 +160,6 @@ public class MemoTestController : ChoosePrizeController
         chest2.CloseChest(chest1.Key == chest2.Key);
         
         _openChest = 0;
-    }
-    
-    protected override void DetermineResult()
-    {
-        DetermineResult(_objectiveController.IsObjectiveComplete() == 1);
-    }
-    
-    protected override void DetermineResult(bool won)
-    {
-        if (won)
-        {
-            GameEvents.EndGame(true);
-            
-            Midelio.BFEventsUserLevel.XpWon(Dto.PlayerXp);
-        }
-        else
-        {
-            GameEvents.EndGame(false);
-            
-            Midelio.BFEventsUserLevel.XpWon(Dto.PlayerXp/4);
-        }
-
-        if (Midelio.PFUserLevelController.Instance.LeveledUp())
-        {
-            Midelio.BFEventsGameFlow.ShowPanel(Midelio.IXTERELPanelNames.LevelUpUI);
-        }
     }
 }
 

@@ -3,19 +3,23 @@ using UnityEngine;
 
 public class TimeSurvivalGameController : SurvivalGameController
 {
-    private int _levelTime;
-
     public void ConfigTimeSurvivalGameController(BaseLevelDTO baseDTO, TimeLevelDTO timeDTO)
     {
         SetupGame(baseDTO);
         StartCount();
-        _levelTime = timeDTO.Time;
+        LevelTime = timeDTO.Time;
     }
 
     public override void StartGame()
     {
         base.StartGame();
-        Invoke("GameEndedEvent", _levelTime);
+        Invoke("GameEndedEvent", LevelTime);
+    }
+
+    protected override void DetermineResult()
+    {
+        CancelInvoke();
+        base.DetermineResult();
     }
 
     private void GameEndedEvent()

@@ -257,6 +257,7 @@ namespace Tests
             LevelUpPanel levelUp = null;
             EngineLoop.RunUntil(() => (levelUp = Object.FindObjectOfType<LevelUpPanel>()) != null, 600);
             Assert.Equal(0f, GameUI.Instance.LifeLeft.fillAmount);
+            Assert.Equal(0f, Object.FindObjectOfType<EnemyStatus_Controller>().Progress.fillAmount);
             Assert.Equal(("2", "0"), ((string)ServerData("counters")["lvl"], (string)ServerData("counters")["xp"]));
             levelUp.Continue();
             EngineLoop.Step();

@@ -360,7 +360,8 @@ namespace Tests
 
             Tap(Map.Events);
             var events = Object.FindObjectsOfType<Event_UI>().ToDictionary(e => e.Name.text);
-            Assert.Equal(new[] { "fast_puzzle", "sheep_hunt", "time_attack" }, events.Keys.OrderBy(k => k));
+            Assert.Equal(new[] { "choose_prize", "fast_puzzle", "memotest", "ninja", "sheep_hunt", "soldier_hunt", "survival", "time_attack", "time_survival", "versus", "week_survival" },
+                events.Keys.OrderBy(k => k, StringComparer.Ordinal));
             // The sheep hunt was played as often as it may be; only the special event has a leaderboard.
             Assert.False(events["sheep_hunt"].PlayButton.activeSelf);
             Assert.True(events["time_attack"].PlayButton.activeSelf);
