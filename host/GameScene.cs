@@ -39,7 +39,9 @@ namespace Host
                 Panel(IXTERELPanelNames.LevelUpUI, EngineLoop.Prefab("LevelUpUI", LevelUp)),
                 Panel(IXTERELPanelNames.PauseUI, EngineLoop.Prefab("PauseUI", Pause))
             };
-            Scenes.Image("PauseButton", ui.transform).gameObject.AddComponent<PauseButton>();
+            var pauseButton = Scenes.Image("PauseButton", ui.transform);
+            pauseButton.rectTransform.anchoredPosition = new Vector2(440f, 860f);
+            pauseButton.gameObject.AddComponent<PauseButton>();
             Menu(ui.transform);
 
             var detect = Scenes.Add<DetectGameMode>("GameMode");
@@ -318,6 +320,9 @@ namespace Host
             go.AddComponent<RectTransform>();
             var panel = Scenes.Ui(go.AddComponent<PausePanel>());
             panel.PanelAnim = go.AddComponent<PanelAnimator>();
+            panel.MainMenuButton.GetComponent<RectTransform>().anchoredPosition = new Vector2(0f, -300f);
+            panel.MainMenuButton.AddComponent<Image>();
+            panel.MainMenuButton.AddComponent<Button>().onClick.AddListener(panel.GoToMain);
         }
 
         private static Sprite Sprite(string name)

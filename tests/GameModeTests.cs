@@ -50,24 +50,13 @@ namespace Tests
             return ev;
         }
 
-        /// <summary>A finger's tap where the object shows on screen: down on one frame, up on the next.</summary>
-        private static void Hit(Component target)
-        {
-            Vector2 at = Camera.main.WorldToScreenPoint(target.transform.position);
-            Input.SetTouches(new Touch { position = at, phase = TouchPhase.Began });
-            EngineLoop.Step();
-            Input.SetTouches(new Touch { position = at, phase = TouchPhase.Ended });
-            EngineLoop.Step();
-            Input.SetTouches();
-        }
-
         /// <summary>Smashes each bad enemy that stands out of its hole until the level ends (or stop says so).</summary>
         private static void SmashUntilTheEnd(Func<bool> stop = null)
         {
             for (var frame = 0; GameOver == null && !(stop?.Invoke() ?? false) && frame < 60 * 60; frame++)
             {
                 var enemy = Level._enemiesOnScreen.FirstOrDefault(e => e.Config.Type != EnemyType.GOOD && e.State == Enemy.EnemyState.STAYING && e.IsAlive());
-                if (enemy != null) Hit(enemy);
+                if (enemy != null) Touch(enemy);
                 else EngineLoop.Step();
             }
             Settle();
@@ -90,8 +79,22 @@ namespace Tests
         private static void Idle() => EngineLoop.RunUntil(() => GameOver != null, 60 * 90);
 
         [Fact]
-        public void AKillObjectiveEventIsWonBySmashingItsSoldiersAndLeftFromPauseDuringTheCount()
+        public void AKillObjectiveEventLeftFromPauseDuringTheCountIsLostThenWonBySmashingItsSoldiers()
         {
+            // Left from the pause panel while the start count runs: back on the map, the level played and lost.
+            var ev = PlayEvent("soldier_hunt");
+            EngineLoop.RunUntil(() => UnityEngine.Object.FindObjectOfType<StartCounter>() != null, 60);
+            Touch(GameObject.Find("PauseButton").transform);
+            EngineLoop.RunUntil(() => Time.timeScale == 0f, 120);
+            var pause = UnityEngine.Object.FindObjectOfType<PausePanel>();
+            EngineLoop.RunUntil(() => pause.transform.localScale == Vector3.one, 120);
+            Touch(pause.MainMenuButton.transform);
+            EngineLoop.RunUntil(() => SceneName == "02 Map", 600);
+            Assert.Equal("02 Map", SceneName);
+            Assert.Same(ev, Singleton<CPlayerProgress>.Instance.PlayedLevel);
+            Assert.Equal(1f, Time.timeScale);
+            Settle();
+
             PlayEvent("soldier_hunt");
             GameAnalytics.Events.Clear();
             Assert.IsType<ObjectiveGameController>(Level);
@@ -102,17 +105,6 @@ namespace Tests
             Assert.Equal("3/3", GameUI.Instance.PointsScore.text);
             EndsWith(true, 30);
             Assert.Contains(GameAnalytics.Events, e => e.StartsWith("design health:avg_fps:"));
-
-            // Left from the pause panel while the start count runs: back on the map, the level played and lost.
-            var ev = PlayEvent("soldier_hunt");
-            EngineLoop.RunUntil(() => UnityEngine.Object.FindObjectOfType<StartCounter>() != null, 60);
-            GameObject.Find("PauseButton").GetComponent<Button>().onClick.Invoke();
-            EngineLoop.Step();
-            UnityEngine.Object.FindObjectOfType<PausePanel>().GoToMain();
-            EngineLoop.RunUntil(() => SceneName == "02 Map", 600);
-            Assert.Equal("02 Map", SceneName);
-            Assert.Same(ev, Singleton<CPlayerProgress>.Instance.PlayedLevel);
-            Assert.Equal(1f, Time.timeScale);
         }
 
         [Fact]
@@ -207,6 +199,18 @@ namespace Tests
             EndsWith(false, 50);
         }
 
+        /// <summary>Taps the screen (where a chest of the field shows) prize after prize, until the chest open panel closes.</summary>
+        private static void ClickThroughThePrize()
+        {
+            EngineLoop.RunUntil(() => UnityEngine.Object.FindObjectOfType<ChestOpen>() != null, 300);
+            ChestOpen open;
+            for (var i = 0; i < 20 && (open = UnityEngine.Object.FindObjectOfType<ChestOpen>()) != null; i++)
+            {
+                Touch(Chests[1]);
+                EngineLoop.Run(60);
+            }
+        }
+
         private static ChestEnemy[] Chests => UnityEngine.Object.FindObjectsOfType<ChestEnemy>();
 
         [Fact]
@@ -217,7 +221,7 @@ namespace Tests
             EngineLoop.RunUntil(() => Chests.All(c => !string.IsNullOrEmpty(c.Key)), 600);
             foreach (var pair in Chests.GroupBy(c => c.Key))
             {
-                foreach (var chest in pair) Hit(chest);
+                foreach (var chest in pair) Touch(chest);
                 EngineLoop.Run(90);
             }
             EndsWith(true, 30);
@@ -226,8 +230,8 @@ namespace Tests
             EngineLoop.RunUntil(() => Chests.All(c => !string.IsNullOrEmpty(c.Key)), 600);
             for (var i = 0; i < 2; i++)
             {
-                Hit(Chests.First(c => c.Key == "Soldier"));
-                Hit(Chests.First(c => c.Key == "Ninja"));
+                Touch(Chests.First(c => c.Key == "Soldier"));
+                Touch(Chests.First(c => c.Key == "Ninja"));
                 EngineLoop.Run(90);
             }
             EndsWith(false, 37);
@@ -240,26 +244,27 @@ namespace Tests
             Assert.IsType<ChoosePrizeController>(Level);
             EngineLoop.Run(300);
             var coins = PFPlayerData.GetCurrencyBalance("SO");
-            Hit(Chests[0]);
-            EngineLoop.RunUntil(() => UnityEngine.Object.FindObjectOfType<ChestOpen>() != null, 300);
-            for (var i = 0; i < 10 && UnityEngine.Object.FindObjectOfType<ChestOpen>() != null; i++)
-            {
-                Hit(Chests[1]);
-                EngineLoop.Run(60);
-            }
+            Touch(Chests[0]);
+            ClickThroughThePrize();
             Assert.True(PFPlayerData.GetCurrencyBalance("SO") > coins);
             EngineLoop.RunUntil(() => GameOver != null, 600);
             Settle();
 
             // The game over's own chest opened: its prize doesn't end the level a second time.
             GameOver.OpenChest(0);
-            for (var i = 0; i < 10 && UnityEngine.Object.FindObjectOfType<ChestOpen>() != null; i++)
-            {
-                Hit(Chests[1]);
-                EngineLoop.Run(60);
-            }
+            ClickThroughThePrize();
             Settle();
             Assert.Equal(20, ServerXp);
+        }
+
+        [Fact]
+        public void TheTutorialWinRecordsNoChestRewardSinceTheServerGaveNone()
+        {
+            GameAnalytics.Events.Clear();
+            StartGame();
+            SmashUntilTheEnd();
+            Assert.Equal("50/50", GameUI.Instance.PointsScore.text);
+            Assert.DoesNotContain(GameAnalytics.Events, e => e.StartsWith("resource Source:") && e.Contains("level_chest"));
         }
     }
 }
