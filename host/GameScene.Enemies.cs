@@ -85,7 +85,6 @@ namespace Host
             }
             Register("enemies/miniboxer", Enemy<EnemyMiniBoxerV2>("MiniBoxer", boxer => boxer.CoveringObj = Scenes.New("Cover", boxer.transform),
                 "defense", "defense_to_uncover", "uncover", "hit_defense", "hit_uncover"));
-            Register("enemies/shadowninja", Enemy<Ninja>("ShadowNinja"));
             RegisterBosses();
         }
 

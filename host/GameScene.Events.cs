@@ -1,6 +1,5 @@
-// "03 Game", its events part: the menu's selection, the sheep of the sheep hunt (bundle "enemies/sheep"), which a held
-// finger captures, and the lake field of the fast puzzle event (bundle "scenarios": the field's
-// holes on the bank, and the water its water enemies come up from).
+// "03 Game", its events part: the menu's selection, and the sheep of the sheep hunt (bundle "enemies/sheep"), which a
+// held finger captures.
 using AssetBundles;
 using Midelio;
 using Spine.Unity;
@@ -10,12 +9,6 @@ namespace Host
 {
     public static partial class GameScene
     {
-        /// <summary>Registers the events' fields.</summary>
-        private static void RegisterEvents()
-        {
-            AssetBundleManager.RegisterAsset("scenarios", "Lake", EngineLoop.Prefab("Lake", Lake));
-        }
-
         /// <summary>
         /// The menu's selection behind its buttons: it takes the hue and saturation of the button
         /// tapped last (Menu_Button_Selected); the game's content sits in MainContent_Movement.
@@ -51,20 +44,6 @@ namespace Host
                 var rescue = sheep.GetComponentInChildren<SkeletonAnimation>().skeletonDataAsset.GetSkeletonData(true).FindAnimation("Rescue");
                 rescue.Events.Add(new Spine.Event(0.2f, new Spine.EventData("Desintegrate")));
             }, "Hold", "Rescue");
-        }
-
-        /// <summary>The lake: the holes of a field on its bank, and the water split into cells a water enemy comes up in.</summary>
-        private static void Lake(GameObject go)
-        {
-            Scenario(go);
-            var bank = go.GetComponentInChildren<MappingPositionController>();
-            var lake = bank.gameObject.AddComponent<RiverPositionController>();
-            lake.AvailablePositions = bank.AvailablePositions;
-            Object.DestroyImmediate(bank);
-            lake.WaterHolesParent = Scenes.New("Water", go.transform);
-            lake.WidthDivisions = lake.HeightDivisions = 1;
-            lake.MapWidth = 6f;
-            lake.MapHeight = 4f;
         }
     }
 }

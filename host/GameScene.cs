@@ -40,12 +40,15 @@ namespace Host
                 Panel(IXTERELPanelNames.PauseUI, EngineLoop.Prefab("PauseUI", Pause))
             };
             ChestPanels(panels);
-            Scenes.Image("PauseButton", ui.transform).gameObject.AddComponent<PauseButton>();
+            var pauseButton = Scenes.Image("PauseButton", ui.transform);
+            pauseButton.rectTransform.anchoredPosition = new Vector2(440f, 860f);
+            pauseButton.gameObject.AddComponent<PauseButton>();
             Menu(ui.transform);
             MenuSelection(ui.transform);
 
             var detect = Scenes.Add<DetectGameMode>("GameMode");
             detect.EnemyController = enemyStatus;
+            Modes(panels, enemyStatus);
 
             Scenes.Add<ObjectPool>("Pool");
             Scenes.Ui(Scenes.Add<InGameHelp>("InGameHelp"));
@@ -143,7 +146,7 @@ namespace Host
             RegisterBoss();
             RegisterEnemies();
             RegisterSkills();
-            RegisterEvents();
+            RegisterModes();
             AssetBundleManager.RegisterAsset("ui/gameplay", "WhiteOverlay", EngineLoop.Prefab("WhiteOverlay", go =>
             {
                 go.AddComponent<RectTransform>();
@@ -318,6 +321,9 @@ namespace Host
             go.AddComponent<RectTransform>();
             var panel = Scenes.Ui(go.AddComponent<PausePanel>());
             panel.PanelAnim = go.AddComponent<PanelAnimator>();
+            panel.MainMenuButton.GetComponent<RectTransform>().anchoredPosition = new Vector2(0f, -300f);
+            panel.MainMenuButton.AddComponent<Image>();
+            panel.MainMenuButton.AddComponent<Button>().onClick.AddListener(panel.GoToMain);
         }
 
         private static Sprite Sprite(string name)

@@ -54,8 +54,13 @@ public class FastPuzzleController : SurvivalGameController
     {
         _ended = true;
         EnemyEvents.DisableHammer();
-        SPlayfab.UpdateLeaderboard(_leaderboardId,_eventScore);
         base.EndGame();
+    }
+
+    protected override void DetermineResult()
+    {
+        SPlayfab.UpdateLeaderboard(_leaderboardId,_eventScore);
+        base.DetermineResult();
     }
 
     protected virtual void PointsScored(int player, int points)
