@@ -167,6 +167,8 @@ namespace Host
             loading.Loading = Scenes.Image("Loading", c).gameObject;
             loading.WhiteTween = Scenes.Image("WhiteTween", c);
             loading.WhiteTween.color = new Color(1f, 1f, 1f, 0f);
+            // The fade over the whole screen lets taps through to the map under it.
+            loading.WhiteTween.raycastTarget = false;
 
             var spinner = canvas.AddComponent<CSpinner>();
             spinner.Spinner = Scenes.Image("Spinner", c, false).gameObject;

@@ -144,13 +144,14 @@ public class AreaInfoUI : MonoBehaviour
     private void GetTierReward()
     {
         _waitingReward = true;
-        CPlayerProgress.Instance.GetTierReward(_worldProgress.WorldId, GetTierRewardCallback);
+        var tier = _worldProgress.CurrentTier;
+        CPlayerProgress.Instance.GetTierReward(_worldProgress.WorldId, reward => GetTierRewardCallback(reward, tier));
     }
 
-    private void GetTierRewardCallback(MRewardResult reward)
+    private void GetTierRewardCallback(MRewardResult reward, int tier)
     {
-        var price = _world.Tiers[_worldProgress.CurrentTier - 1].Cost;
-        GameEvents.BaseRewardCollected(_world.WorldId, _worldProgress.CurrentTier - 1, reward, price);
+        var price = _world.Tiers[tier].Cost;
+        GameEvents.BaseRewardCollected(_world.WorldId, tier, reward, price);
 
         _totalParts = SPlayfab.GetPartAmount(_world.Part);
         _reward = reward;

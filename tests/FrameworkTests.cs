@@ -62,7 +62,12 @@ namespace Tests
         [Fact]
         public void ATutorialStageStartsOnItsTriggerAndThePlayerResumesAtTheNextStage()
         {
-            StartAsReturningPlayer();
+            // A player back after the first tutorial only.
+            StartGame();
+            Singleton<MidelioTutorial>.Instance.SkipTutorial("FTUE");
+            Settle();
+            Restart();
+            StartGame();
             MapTutorialScene();
 
             // With no level just played, the map's first stage ends at once and the tutorial moves on.

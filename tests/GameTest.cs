@@ -102,13 +102,13 @@ namespace Tests
         }
 
         /// <summary>
-        /// A player who has been through the first tutorial: a new player starts, the game records the
-        /// FTUE tutorial as done in the player's data, and the game starts again, opening the map.
+        /// A player who has been through the tutorials: a new player starts, the game records the first,
+        /// the map's and the parts tutorials as done in the player's data, and the game starts again, opening the map.
         /// </summary>
         protected static string StartAsReturningPlayer()
         {
             StartGame();
-            Singleton<MidelioTutorial>.Instance.SkipTutorial("FTUE");
+            foreach (var tutorial in new[] { "FTUE", "MapFTUE", "Parts" }) Singleton<MidelioTutorial>.Instance.SkipTutorial(tutorial);
             Settle();
             Restart();
             return StartGame();

@@ -80,36 +80,120 @@ namespace Tests
         // ---- the map ------------------------------------------------------------------------------
 
         [Fact]
-        public void TappingALockedCellAndSayingYesBuysItAndOpensTheNextCell()
+        public void ADragPansTheMapToTheSecondWorldsFarCells()
+        {
+            OnMap();
+            var cam = Camera.main;
+            var far = Map.Worlds[1].Levels.OrderBy(l => l.transform.position.x).Last();
+            bool OnScreen(Component c) => new Rect(0f, 0f, Screen.width, Screen.height).Contains(cam.WorldToScreenPoint(c.transform.position));
+            Assert.True(OnScreen(Map.Worlds[0]));
+            Assert.False(OnScreen(far));
+
+            // The finger goes from the right edge to the left in small steps: the map follows it.
+            var from = new Vector2(Screen.width - 40f, Screen.height / 2f);
+            Input.SetTouches(new Touch { position = from, phase = TouchPhase.Began });
+            EngineLoop.Step();
+            for (var i = 0; i < 4; i++)
+            {
+                for (var x = from.x; x > 40f; x -= 50f)
+                {
+                    Input.SetTouches(new Touch { position = new Vector2(x, from.y), phase = TouchPhase.Moved });
+                    EngineLoop.Step();
+                }
+                Input.SetTouches(new Touch { position = new Vector2(40f, from.y), phase = TouchPhase.Ended });
+                EngineLoop.Step();
+                Input.SetTouches(new Touch { position = from, phase = TouchPhase.Began });
+                EngineLoop.Step();
+            }
+            Input.SetTouches();
+            EngineLoop.Step();
+            Assert.True(OnScreen(far));
+            Assert.False(OnScreen(Map.Worlds[0]));
+        }
+
+        [Fact]
+        public void OnlyTheFirstWorldsFirstCellIsOpenAndTheLockedCellsOfALockedWorldKeepTheirOverlay()
+        {
+            OnMap();
+            var farm = Map.Worlds[0];
+            var beach = Map.Worlds[1];
+            Assert.Equal(new[] { 0 }, World(1)["UnlockedLevels"].Select(l => (int)l["I"]));
+            Assert.Empty(World(2)["UnlockedLevels"]);
+            Assert.Equal(beach.Levels.Length, World(2)["LockedLevels"].Count());
+            Assert.True(beach.Levels.Length > 40);
+            Assert.All(beach.Levels, l => Assert.Equal(LevelState.LOCKED, l.State));
+            // The locked world is fogged hard, ground and cells alike; the open world's cells keep their own
+            // overlay: soft where they can be bought, hard further out, as hard as the obstacles next to them.
+            const float hard = 100f / 255f, soft = 140f / 255f, clear = 1f;
+            float Shade(Component hexagon) => hexagon.GetComponent<SpriteRenderer>().color.r;
+            Assert.All(beach.Hexagons.Concat<Component>(beach.Levels), h => Assert.Equal(hard, Shade(h), 3));
+            Assert.All(farm.Hexagons, h => Assert.Equal(clear, Shade(h), 3));
+            Assert.All(farm.Levels.Skip(1), l => Assert.Equal(l.DistanceToBase == 1 || l.Adjacents.Contains(farm.Levels[0]) ? soft : hard, Shade(l), 3));
+            Assert.All(farm.Obstacles, o => Assert.Equal(hard, Shade(o), 3));
+        }
+
+        [Fact]
+        public void TappingALockedCellAndSayingYesBuysItAndOpensTheNextCells()
         {
             OnMap();
             var cells = Map.Worlds[0].Levels;
-            Assert.False(cells[2].GetComponent<BoxCollider2D>().enabled);
+            var next = cells[1].Adjacents.First(c => c.DistanceToBase == 2 && !cells[0].Adjacents.Contains(c));
+            Assert.False(next.GetComponent<BoxCollider2D>().enabled);
 
             Tap(cells[1]);
             Assert.Contains("50", Dialog.Description.text);
+            Tap(Dialog.Grid.transform.Find("No"));
+            Assert.Equal(500, Currency("SO"));
+            Tap(cells[1]);
             Yes();
 
             Assert.Equal(450, Currency("SO"));
             Assert.Equal(450, PFPlayerData.GetCurrencyBalance("SO"));
-            Assert.Equal(new[] { 2, 3 }, World(1)["LockedLevels"].Values<int>());
+            Assert.DoesNotContain(1, World(1)["LockedLevels"].Values<int>());
             Assert.Contains(World(1)["UnlockedLevels"], l => (int)l["I"] == 1 && (int)l["M"] == (int)GameMode.CLASSIC);
             Assert.Equal(LevelState.UNLOCKED, cells[1].State);
-            Assert.True(cells[2].GetComponent<BoxCollider2D>().enabled);
-            Assert.Equal("<sprite=0> 100", cells[2].GetComponentInChildren<TextMeshPro>().text);
+            Assert.True(next.GetComponent<BoxCollider2D>().enabled);
+            Assert.Equal("<sprite=0> 100", next.GetComponentInChildren<TextMeshPro>().text);
 
-            ReturnWith(p => { });
+            ReturnWith(p => p["Currencies"]["SO"] = 40);
             Assert.Equal(LevelState.UNLOCKED, Map.Worlds[0].Levels[1].State);
+            // Too few coins: the dialog asks, but Yes buys nothing.
+            Tap(Map.Worlds[0].Levels[2]);
+            Yes();
+            Assert.Equal(40, Currency("SO"));
+            Assert.Equal(LevelState.LOCKED, Map.Worlds[0].Levels[2].State);
+        }
+
+        [Fact]
+        public void ATreasureCellBoughtOpensItsChestAndGivesTheWorldsMapReward()
+        {
+            OnMap();
+            var treasure = Map.Worlds[0].Levels.Single(l => l.HasChest);
+            Tap(treasure);
+            Yes();
+            var found = Object.FindObjectOfType<VMapRewardFound>();
+            Assert.Equal("Rare", found.NewChest.Skeleton.Skin.Name);
+            Assert.Equal(LevelState.UNLOCKED, treasure.State);
+            Tap(found.transform.Find("TapToOpen"));
+            ClickThroughRewards();
+
+            // The rare chest (the farm's MapRewardId 2) holds coins, hammer coins and wood.
+            Assert.True(Currency("SO") >= 450 + 50);
+            Assert.True(Currency("HA") > 30);
+            Assert.True((int)Data("parts").First(p => (string)p["K"] == "wood")["A"] > 0);
+            Assert.Contains(World(1)["UnlockedLevels"], l => (int)l["I"] == Array.IndexOf(Map.Worlds[0].Levels, treasure));
         }
 
         [Fact]
         public void AWorldNextToAnOwnedCellIsBoughtOnceThePlayerHasReachedItsLevel()
         {
             OnMap();
-            Singleton<MidelioTutorial>.Instance.SkipTutorial("MapFTUE");
             var beach = Map.Worlds[1];
             Assert.True(beach.Overlay.activeSelf);
-            foreach (var cell in Map.Worlds[0].Levels.Skip(1))
+            var touching = beach.OtherWorldAdjacents.First(c => !c.HasChest);
+            var middle = touching.Adjacents.First(c => c.DistanceToBase == 2 && !c.HasChest);
+            var first = middle.Adjacents.First(c => c.DistanceToBase == 1 && !c.HasChest);
+            foreach (var cell in new[] { first, middle, touching })
             {
                 Tap(cell);
                 Yes();
@@ -146,9 +230,9 @@ namespace Tests
         {
             OnMap(p => SetData(p, "parts", JArray.Parse("[{'K':'wood','A':12},{'K':'shell','A':0}]")));
             var farm = Map.Worlds[0];
-            var bubble = farm.transform.Cast<Transform>().Select(t => t.GetComponent<VMapBubbleV2>()).Single(b => b != null);
+            Assert.NotNull(farm.GetComponentInChildren<VMapBubbleV2>());
 
-            bubble.OnClick();
+            Tap(farm);
             EngineLoop.Run(120);
             ClickThroughRewards();
 
@@ -211,7 +295,6 @@ namespace Tests
         public void ACellPlayedFromTheMapIsUsedUpAndTheServerPaysForTheResult(bool won)
         {
             OnMap(p => SetData(p, "counters", new JObject { ["lvl"] = "1", ["xp"] = "80" }));
-            Singleton<MidelioTutorial>.Instance.SkipTutorial("MapFTUE");
 
             Assert.Equal(won ? "2" : null, PlayCell(0, won));
 
@@ -233,13 +316,14 @@ namespace Tests
         public void TimeAwayFromTheMapBringsAttacksOnPlayedCellsOfWorldsPlayedEnough()
         {
             StartAsReturningPlayer();
+            var cellCount = Map.Worlds[0].Levels.Length;
             var lastAttack = DateTime.MinValue;
             ReturnWith(p =>
             {
                 var progress = JObject.Parse((string)p["Data"]["progress"]["Value"]);
                 lastAttack = DateTime.Parse((string)progress["LastAttack"]);
                 var farm = progress["WorldProgresses"][0];
-                farm["LockedLevels"] = new JArray(3);
+                farm["LockedLevels"] = new JArray(Enumerable.Range(3, cellCount - 3));
                 farm["UnlockedLevels"] = new JArray();
                 farm["PlayedLevels"] = 2;
                 farm["NBLevels"] = 3;
