@@ -152,7 +152,7 @@ namespace Host
             tutorial.Tutorials = new[]
             {
                 Tutorial("FTUE", 0, "FTUEWelcomeStage", "FTUELevel1", "FTUEGameOver"),
-                Tutorial("MapFTUE", 1, "InitMapStage", "FirstLinkFTUE"),
+                Tutorial("MapFTUE", 1, "InitMapStage", "BuyCellState", "FirstLinkFTUE"),
                 Tutorial("Parts", 2, "PartsStage")
             };
             tutorial.Tutorials[1].Dependencies = new[] { "FTUE" };

@@ -47,6 +47,8 @@ namespace Host
             Scenes.Add<EventSystem>("EventSystem");
             Scenes.Add<FinishedLoading>("FinishedLoading");
             var panels = Panels();
+            Tutorials();
+            Profile(panels);
 
             var mapGo = Scenes.New("Map");
             var map = mapGo.AddComponent<CMap>();

@@ -18,6 +18,7 @@ namespace Host
             SceneManager.RegisterBuilder(GameScene.Name, GameScene.Build);
             GameScene.RegisterScenarios();
             GameScene.RegisterTutorial();
+            MapScene.RegisterTutorial();
         }
 
         /// <summary>A new scene object, under parent when given.</summary>

@@ -68,7 +68,7 @@ namespace Tests
             Settle();
             Restart();
             StartGame();
-            MapTutorialScene();
+            Settle();
 
             // With no level just played, the map's first stage ends at once and the tutorial moves on.
             Assert.Contains("design tutorial:InitMapStage:start 1", GameAnalytics.Events);
@@ -78,7 +78,7 @@ namespace Tests
             Assert.Equal("02 Map", StartGame());
             var mapTutorial = Singleton<MidelioTutorial>.Instance.Tutorials.Single(t => t.TutorialID == "MapFTUE");
             Assert.Equal(1, mapTutorial.CurrentStageNumber);
-            Assert.Equal("FirstLinkFTUE", mapTutorial.CurrentStage);
+            Assert.Equal("BuyCellState", mapTutorial.CurrentStage);
             Assert.True(Singleton<MidelioTutorial>.Instance.IsCompleted("FTUE"));
         }
 

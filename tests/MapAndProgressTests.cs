@@ -4,6 +4,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using GameAnalyticsSDK;
 using Midelio;
 using Newtonsoft.Json.Linq;
 using PlayFab.Internal;
@@ -412,31 +413,96 @@ namespace Tests
         // ---- events and the player's profile ------------------------------------------------------
 
         [Fact]
+        public void TheHomeBaseOpensTheProfileWhereANameIsSetAndAnEmptyOrTakenOneRefused()
+        {
+            OnMap(p =>
+            {
+                var other = (JObject)p.DeepClone();
+                other["DisplayName"] = "Taken";
+                ((JObject)p.Parent.Parent)["someone-else"] = other;
+            });
+            Tap(Object.FindObjectOfType<CInitialBaseMap>());
+            var profile = Object.FindObjectOfType<VProfile>();
+            Assert.Equal("ID " + PFPlayerData.GetPlayerId(), profile.UserId.text);
+            var form = profile.GetComponentInChildren<UsernamePanel>();
+            var shownName = profile.GetComponentInChildren<DisplayName_Binder>().DisplayName_Label;
+            form.NameLabel.text = "Hammer Joe";
+            Tap(form.transform.Find("Confirm"));
+            Assert.Equal("Hammer Joe", (string)Player["DisplayName"]);
+            Assert.Equal("Hammer Joe", PFPlayerData.GetPlayersDisplayname());
+            Assert.Equal("Hammer Joe", shownName.text);
+
+            // The level shown along the top opens the profile too; its field renames the player as it is typed into.
+            var top = Object.FindObjectOfType<UserLevelBinder>();
+            Tap(top);
+            Object.FindObjectOfType<VProfile>().NewNameInput.text = "Joe the Hammer";
+            Settle();
+            Assert.Equal("Joe the Hammer", (string)Player["DisplayName"]);
+            Assert.Equal("Joe the Hammer", top.NameLabel.text);
+
+            foreach (var refused in new[] { "", "Taken" })
+            {
+                form = Object.FindObjectsOfType<UsernamePanel>().Single(f => f.isActiveAndEnabled);
+                form.NameLabel.text = refused;
+                Tap(form.transform.Find("Confirm"));
+                Assert.NotNull(GameObject.Find("UserNameTaken(Clone)"));
+                Assert.Equal("Joe the Hammer", (string)Player["DisplayName"]);
+                Tap(top);
+            }
+        }
+
+        [Fact]
+        public void TheLastTierClaimedIsReportedWithItsOwnPrice()
+        {
+            OnMap(p =>
+            {
+                SetData(p, "parts", JArray.Parse("[{'K':'wood','A':30},{'K':'shell','A':0}]"));
+                var progress = JObject.Parse((string)p["Data"]["progress"]["Value"]);
+                progress["WorldProgresses"][0]["CurrentTier"] = 1;
+                SetData(p, "progress", progress);
+            });
+            Tap(Map.Worlds[0]);
+            EngineLoop.Run(120);
+            ClickThroughRewards();
+
+            Assert.Contains("design map:reward_collected:farm 1", GameAnalytics.Events);
+            Assert.Contains("design sink:area_reward:farm:wood 25", GameAnalytics.Events);
+            Assert.Equal(5, (int)Data("parts").First(p => (string)p["K"] == "wood")["A"]);
+        }
+
+        [Fact]
+        public void ANewPlayersMapTutorialHasThemBuyTheCellItPointsAt()
+        {
+            StartGame();
+            Singleton<MidelioTutorial>.Instance.SkipTutorial("FTUE");
+            Settle();
+            Restart();
+            Assert.Equal("02 Map", StartGame());
+            Settle();
+            var tutorial = Singleton<MidelioTutorial>.Instance.Tutorials.Single(t => t.TutorialID == "MapFTUE");
+            var stage = Object.FindObjectOfType<BuyCellState>();
+            Assert.True(stage.Hand.activeInHierarchy);
+            // While it runs, the world can't be bought and a level played pays nothing: the hand's cell it is.
+            Touch(stage.Hand.GetComponent<UnityEngine.UI.Image>());
+            Settle();
+            Assert.False(stage.Hand.activeSelf);
+            Yes();
+
+            Assert.Equal(LevelState.UNLOCKED, Map.Worlds[0].Levels[Host.MapScene.TutorialCell].State);
+            Assert.Equal(450, Currency("SO"));
+            Assert.Equal("FirstLinkFTUE", tutorial.CurrentStage);
+            Assert.Equal(2, (int)JArray.Parse((string)Player["Data"]["tutorial_progress"]["Value"]).First(t => (string)t["TutorialID"] == "MapFTUE")["CurrentStage"]);
+        }
+
+        [Fact]
         public void TheEventsPanelListsTheCurrentEventsAndShowsTheSpecialEventsLeaderboardByName()
         {
             OnMap(p => SetData(p, "events", JObject.Parse("{'EventPlays':[{'Id':1,'Plays':3,'End':'2099-12-31T00:00:00'}]}")));
-            UsernamePanel username = null;
-            EngineLoop.Build(() => username = Host.Scenes.Ui(new GameObject("UsernamePanel").AddComponent<UsernamePanel>()));
-            var renamed = 0;
-            Action onRename = () => renamed++;
-            UI_Events.OnChangeUsername += onRename;
-            try
-            {
-                username.NameLabel.text = "Jo";
-                username.Confirm();
-                Settle();
-                Assert.NotNull(GameObject.Find("UserNameTaken(Clone)"));
-                username.NameLabel.text = "Hammer Joe";
-                username.Confirm();
-                Settle();
-            }
-            finally
-            {
-                UI_Events.OnChangeUsername -= onRename;
-            }
-            Assert.Equal(1, renamed);
-            Assert.Equal("Hammer Joe", (string)Player["DisplayName"]);
-            Assert.Equal("Hammer Joe", PFPlayerData.GetPlayersDisplayname());
+            // The player has named themself in their profile.
+            Tap(Object.FindObjectOfType<CInitialBaseMap>());
+            var form = Object.FindObjectOfType<UsernamePanel>();
+            form.NameLabel.text = "Hammer Joe";
+            Tap(form.transform.Find("Confirm"));
 
             SPlayfab.UpdateLeaderboard("fast_puzzle", 120);
             Settle();
