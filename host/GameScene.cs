@@ -48,6 +48,7 @@ namespace Host
             Scenes.Add<ObjectPool>("Pool");
             Scenes.Ui(Scenes.Add<InGameHelp>("InGameHelp"));
             Hammer();
+            MapTutorial(ui.transform);
 
             // The first tutorial: when the level is won, its stages open one after the other over the
             // game over, each a second after the last (a "click" trigger: nothing here is clicked).

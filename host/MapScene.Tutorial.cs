@@ -45,6 +45,7 @@ namespace Host
         /// <summary>The map's tutorial stages in bundle "ui/ftue".</summary>
         public static void RegisterTutorial()
         {
+            GameScene.RegisterMapTutorial();
             Stage<InitMapStage>("MapFTUE", (stage, go) =>
                 go.AddComponent<MapBubbleHiddenTrigger>().TriggerConfigs = new List<BFTutorialTriggerConfig>
                 {

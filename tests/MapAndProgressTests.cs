@@ -264,17 +264,6 @@ namespace Tests
             Assert.Equal((1, index), (dto.WorldId, dto.LevelIndex));
 
             Assert.NotNull(Object.FindObjectOfType<ObjectiveGameController>());
-            // The level-up panel, which the game scene's builder doesn't hold, shows the new level before the game over.
-            Object.FindObjectOfType<PanelController>().Panels.Add(new Panel
-            {
-                PanelName = IXTERELPanelNames.LevelUpUI, LoadingType = PanelLoadingType.Instantiate,
-                Prefab = EngineLoop.Prefab("LevelUpUI", go =>
-                {
-                    go.AddComponent<RectTransform>();
-                    go.AddComponent<PanelAnimator>();
-                    Host.Scenes.Ui(go.AddComponent<LevelUpPanel>()).ChestsImages = new UnityEngine.UI.Image[0];
-                })
-            });
 
             if (won) GameEvents.PointsScored(0, 50);
             else GameEvents.EndGame();
@@ -311,6 +300,8 @@ namespace Tests
             var cell = Map.Worlds[0].Levels[0];
             Assert.Equal(LevelState.PLAYED, cell.State);
             Assert.True(cell.GetComponentInChildren<VMapBubbleV2>().Icon2.enabled);
+            // A won level's parts fly from its cell to the world's base.
+            Assert.Equal(won, Object.FindObjectOfType<FlyingPartsAnimation>() != null);
         }
 
         [Fact]
@@ -492,6 +483,18 @@ namespace Tests
             Assert.Equal(450, Currency("SO"));
             Assert.Equal("FirstLinkFTUE", tutorial.CurrentStage);
             Assert.Equal(2, (int)JArray.Parse((string)Player["Data"]["tutorial_progress"]["Value"]).First(t => (string)t["TutorialID"] == "MapFTUE")["CurrentStage"]);
+
+            // The next level played goes on with the link: the mad scientist tells about it, the player taps on.
+            Tap(Map.Worlds[0].Levels[0]);
+            EngineLoop.RunUntil(() => Object.FindObjectOfType<FirstLinkFTUE>() != null, 600);
+            var links = Object.FindObjectsOfType<LinkEnemy>();
+            Assert.Equal(2, links.Length);
+            var next = Singleton<FTUECharacters>.Instance._nextButton;
+            EngineLoop.RunUntil(() => next.gameObject.activeInHierarchy, 600);
+            Assert.Equal(0f, Time.timeScale);
+            Tap(next.GetComponent<UnityEngine.UI.Image>());
+            Assert.Equal(1f, Time.timeScale);
+            Assert.False(next.gameObject.activeSelf);
         }
 
         [Fact]
