@@ -1,7 +1,8 @@
 // The player's part of a run: taps each of the given buttons once, after it has been on screen
-// for a moment (as a player taps "continue" when the story shows it). In a level it also plays:
-// it taps what a shown tutorial stage offers to tap, after a moment, and otherwise smashes the
-// soldiers standing out of their holes. Every tap is a finger on the screen where the object shows
+// for a moment (as a player taps "continue" when the story shows it). In a level and on the map it
+// also plays: it taps what a shown tutorial stage offers to tap (its button, the cell its hand points
+// at and Yes to the dialog that opens), after a moment, and otherwise smashes the soldiers standing
+// out of their holes. Every tap is a finger on the screen where the object shows
 // (down one frame, up the next), fed through the input stand-in.
 using System.Collections.Generic;
 using System.Linq;
@@ -19,7 +20,7 @@ namespace Host
         public bool PlaysTheLevel;
 
         private float?[] _shownSince;
-        private readonly Dictionary<IPointerClickHandler, float> _tutorialShownSince = new Dictionary<IPointerClickHandler, float>();
+        private readonly Dictionary<Component, float> _tutorialShownSince = new Dictionary<Component, float>();
         private readonly Queue<Touch[]> _finger = new Queue<Touch[]>();
 
         private void Update()
@@ -73,8 +74,12 @@ namespace Host
         private void PlayLevel()
         {
             // What a shown tutorial stage asks to tap: the player reads it, then taps it.
-            var targets = FindObjectsOfType<BFTutorialTrigger>().Where(t => t.GetComponentInParent<BFTutorialStage>() != null && t.GetComponent<Graphic>() != null
-                && t.TriggerConfigs.Any(c => c.Trigger == TutorialTriggers.OnClick)).ToList();
+            var targets = FindObjectsOfType<BFTutorialTrigger>().Where(t => (t.GetComponentInParent<BFTutorialStage>() != null || t.GetComponentInParent<FTUECharacters>() != null)
+                && t.GetComponent<Graphic>() != null && t.TriggerConfigs.Any(c => c.Trigger == TutorialTriggers.OnClick)).Cast<Component>()
+                // On the map: the cell a stage's hand points at, and Yes to the dialog it opens.
+                .Concat(FindObjectsOfType<BuyCellState>().Where(stage => stage.Hand.activeInHierarchy).Select(stage => stage.Hand.GetComponent<Graphic>()))
+                .Concat(FindObjectsOfType<SmartDialog>().Where(d => Singleton<MidelioTutorial>.Instance.IsAnyTutorialRunning).Select(d => d.Grid.transform.Find("Yes")))
+                .ToList();
             foreach (var gone in _tutorialShownSince.Keys.Where(k => !targets.Contains(k)).ToList()) _tutorialShownSince.Remove(gone);
             if (targets.Count > 0)
             {

@@ -19,6 +19,11 @@ namespace Host
                 GameScene.Build();
                 Scenes.Add<PlayerTaps>("Player").PlaysTheLevel = true;
             });
+            SceneManager.RegisterBuilder(MapScene.Name, () =>
+            {
+                MapScene.Build();
+                Scenes.Add<PlayerTaps>("Player").PlaysTheLevel = true;
+            });
             SceneManager.LoadScene(Scenes.First);
             var idle = 0;
             while (EngineLoop.FrameCount < FrameCap && idle < 120)
