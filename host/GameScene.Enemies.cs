@@ -18,6 +18,9 @@ namespace Host
             GameObject.Find("Hammer").GetComponent<Hammer>().HoldPfx = EngineLoop.Prefab("HoldPfx", go => go.AddComponent<ParticleSystem>());
         }
 
+        /// <summary>The link enemy and its linked end, which the map tutorial's level also keeps in its pool.</summary>
+        private static GameObject s_Link, s_LinkChild;
+
         private static void Register(string bundle, GameObject prefab)
         {
             AssetBundleManager.RegisterAsset(bundle, prefab.name, prefab);
@@ -64,7 +67,7 @@ namespace Host
                 Hidding(heal);
                 heal.AmountToHeal = 1;
             }));
-            Register("enemies/link", Enemy<LinkEnemy>("Link", link =>
+            Register("enemies/link", s_Link = Enemy<LinkEnemy>("Link", link =>
             {
                 Link(link);
                 link.IsMaster = true;
@@ -72,7 +75,7 @@ namespace Host
                 link.SiblingPrefab = "LinkChild";
                 link.LinkPrefab = EngineLoop.Prefab("Link", LinkController);
             }));
-            Register("enemies/link", Enemy<LinkEnemy>("LinkChild", Link));
+            Register("enemies/link", s_LinkChild = Enemy<LinkEnemy>("LinkChild", Link));
             Register("enemies/arrow", Enemy<ArrowEnemy>("Arrow", Arrow));
             for (var order = 1; order <= 3; order++)
             {

@@ -56,6 +56,7 @@ namespace Host
             HoldEffect();
             SkillButton(ui.transform);
             ShakeAndHelp();
+            MapTutorial(ui.transform);
 
             // The first tutorial: when the level is won, its stages open one after the other over the
             // game over, each a second after the last (a "click" trigger: nothing here is clicked).

@@ -154,7 +154,7 @@ namespace Host
             tutorial.Tutorials = new[]
             {
                 Tutorial("FTUE", 0, "FTUEWelcomeStage", "FTUELevel1", "FTUEGameOver"),
-                Tutorial("MapFTUE", 1, "InitMapStage", "FirstLinkFTUE"),
+                Tutorial("MapFTUE", 1, "InitMapStage", "BuyCellState", "FirstLinkFTUE"),
                 Tutorial("Parts", 2, "PartsStage")
             };
             tutorial.Tutorials[1].Dependencies = new[] { "FTUE" };
@@ -169,6 +169,8 @@ namespace Host
             loading.Loading = Scenes.Image("Loading", c).gameObject;
             loading.WhiteTween = Scenes.Image("WhiteTween", c);
             loading.WhiteTween.color = new Color(1f, 1f, 1f, 0f);
+            // The fade over the whole screen lets taps through to the map under it.
+            loading.WhiteTween.raycastTarget = false;
 
             var spinner = canvas.AddComponent<CSpinner>();
             spinner.Spinner = Scenes.Image("Spinner", c, false).gameObject;

@@ -20,11 +20,6 @@ namespace Tests
 {
     public class ChestAndHammerTests : GameTest
     {
-        private static T Shown<T>() where T : Component
-        {
-            return Object.FindObjectsOfType<T>().FirstOrDefault(c => c.gameObject.activeInHierarchy);
-        }
-
         /// <summary>A tap on a button of the map's bottom bar.</summary>
         private static void Bar(string button) => Tap(GameObject.Find("BottomButtons").transform.Find(button));
 

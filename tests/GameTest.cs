@@ -104,6 +104,12 @@ namespace Tests
             Input.SetTouches();
         }
 
+        /// <summary>The first object with that script that is on screen, or null.</summary>
+        protected static T Shown<T>() where T : Component
+        {
+            return UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(c => c.gameObject.activeInHierarchy);
+        }
+
         /// <summary>A finger taps the object, then the game settles.</summary>
         protected static void Tap(Component target)
         {
@@ -112,13 +118,13 @@ namespace Tests
         }
 
         /// <summary>
-        /// A player who has been through the first tutorial: a new player starts, the game records the
-        /// FTUE tutorial as done in the player's data, and the game starts again, opening the map.
+        /// A player who has been through the tutorials: a new player starts, the game records the first,
+        /// the map's and the parts tutorials as done in the player's data, and the game starts again, opening the map.
         /// </summary>
         protected static string StartAsReturningPlayer()
         {
             StartGame();
-            Singleton<MidelioTutorial>.Instance.SkipTutorial("FTUE");
+            foreach (var tutorial in new[] { "FTUE", "MapFTUE", "Parts" }) Singleton<MidelioTutorial>.Instance.SkipTutorial(tutorial);
             Settle();
             Restart();
             return StartGame();

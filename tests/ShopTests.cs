@@ -20,11 +20,6 @@ namespace Tests
     {
         // ---- what the player sees and taps ------------------------------------------------------
 
-        private static T Shown<T>() where T : Component
-        {
-            return Object.FindObjectsOfType<T>().FirstOrDefault(c => c.gameObject.activeInHierarchy);
-        }
-
         private static Button ShownButton(string name)
         {
             return Object.FindObjectsOfType<Button>().Single(b => b.name == name && b.gameObject.activeInHierarchy);
