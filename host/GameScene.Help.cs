@@ -1,5 +1,6 @@
-// "03 Game", the in-game help: its hand and hammer (hidden until the help points at an enemy the
-// player doesn't know yet) play their hint animations.
+// "03 Game", the screen shake and the in-game help: the main camera shakes when the hammer smashes
+// (unless the player switched it off), and the in-game help's hand and hammer (hidden until the help
+// points at an enemy the player doesn't know yet) play their hint animations.
 using Midelio;
 using Spine.Unity;
 using UnityEngine;
@@ -10,6 +11,7 @@ namespace Host
     {
         private static void ShakeAndHelp()
         {
+            Camera.main.gameObject.AddComponent<ScreenShake>();
             var help = GameObject.Find("InGameHelp").transform;
             foreach (var name in new[] { "_handAnimation", "_hammerAnimation" })
             {

@@ -17,9 +17,9 @@ namespace Host
 
         private static void Settings(PanelController panels)
         {
-            panels.Panels.Add(Panel(IXTERELPanelNames.Settings, SettingsPanel));
-            panels.Panels.Add(Panel(IXTERELPanelNames.RateUsUI, RateUs));
-            panels.Panels.Add(Panel(IXTERELPanelNames.RateUsMessageUI, go =>
+            panels.Panels.Add(Panel(IXTERELPanelNames.Settings, Animated(SettingsPanel)));
+            panels.Panels.Add(Panel(IXTERELPanelNames.RateUsUI, Animated(RateUs)));
+            panels.Panels.Add(Panel(IXTERELPanelNames.RateUsMessageUI, Animated(go =>
             {
                 var message = go.AddComponent<RateUsMessage>();
                 message.RateInput = Scenes.Image("RateInput", go.transform).gameObject.AddComponent<TMP_InputField>();
@@ -28,8 +28,8 @@ namespace Host
                 feedback.OkButton = At(Scenes.Image("Send", go.transform), 0f, -200f).gameObject.AddComponent<BoxCollider>();
                 feedback.OkButton.gameObject.AddComponent<Button>().onClick.AddListener(message.ButtonSend);
                 At(Scenes.Image("Cancel", go.transform), 0f, -350f).gameObject.AddComponent<Button>().onClick.AddListener(message.ButtonCancel);
-            }));
-            panels.Panels.Add(Panel(IXTERELPanelNames.HelpPopup, Ui<HelpPopup>()));
+            })));
+            panels.Panels.Add(Panel(IXTERELPanelNames.HelpPopup, Animated(Ui<HelpPopup>())));
 
             var button = At(Scenes.Image("SettingsButton", panels.transform), 470f, 880f);
             button.gameObject.AddComponent<OpenAndClosePanel>().PanelToShoww = IXTERELPanelNames.Settings;
@@ -48,6 +48,16 @@ namespace Host
         }
 
         private static bool s_LanguageOptionRegistered;
+
+        /// <summary>A panel that animates in and out as it is shown and hidden.</summary>
+        private static System.Action<GameObject> Animated(System.Action<GameObject> build)
+        {
+            return go =>
+            {
+                go.AddComponent<PanelAnimator>();
+                build(go);
+            };
+        }
 
         /// <summary>A UI object placed at a point of its parent.</summary>
         private static Image At(Image image, float x, float y)

@@ -110,6 +110,14 @@ namespace Tests
             return UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(c => c.gameObject.activeInHierarchy);
         }
 
+        /// <summary>Once the map has settled, the player closes the offer popup that it shows a returning player, if it shows.</summary>
+        protected static void CloseOfferPopup()
+        {
+            Settle();
+            var popup = Shown<VOfferPopup>();
+            if (popup != null) Tap(popup.GetComponentsInChildren<UnityEngine.UI.Button>().Single(b => b.name == "CloseButton"));
+        }
+
         /// <summary>A finger taps the object, then the game settles.</summary>
         protected static void Tap(Component target)
         {

@@ -28,7 +28,7 @@ namespace Tests
             Enemy found = null;
             EngineLoop.RunUntil(() => (found = Level._enemiesOnScreen.FirstOrDefault(e => e.Config.Type == type
                 && e.State == Enemy.EnemyState.STAYING)) != null || GameOver != null, 60 * 40);
-            return found;
+            return GameOver != null ? null : found;
         }
 
         /// <summary>Smashes standing soldiers (two taps each) until the level ends.</summary>

@@ -28,8 +28,7 @@ namespace Tests
         {
             StartAsReturningPlayer();
             ReturnWith(change ?? (p => { }));
-            // The map's offer shows at each start until the time it showed is saved: the player closes it.
-            Tap(Shown<VOfferPopup>().GetComponentsInChildren<UnityEngine.UI.Button>().Single(b => b.name == "CloseButton"));
+            CloseOfferPopup();
         }
 
         private static CMap Map => Object.FindObjectOfType<CMap>();

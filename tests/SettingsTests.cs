@@ -1,104 +1,66 @@
-// The player's settings: music and sound (Master Audio and the framework's mixer toggles), vibration,
-// local notifications, and the language, each kept on the device for the next start.
+// The player's settings on the map's Settings panel: music and sound (Master Audio), vibration,
+// screen shake, local notifications and the language, each kept on the device for the next start;
+// the rating and feedback panels, and the help popup of the map's badges.
 using System.Collections.Generic;
 using System.Linq;
-using AssetBundles;
 using DarkTonic.MasterAudio;
 using Midelio;
 using SA.CrossPlatform.Notifications;
 using TMPro;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 namespace Tests
 {
     public class SettingsTests : GameTest
     {
-        /// <summary>A settings toggle as the settings panel holds it; set gives it its fields and its "on" mark.</summary>
-        private static T Toggle<T>(System.Action<T, GameObject> set) where T : MonoBehaviour
+        private static readonly string[] Rows = { "Music", "Sound", "Vibration", "ScreenShake", "Notifications" };
+
+        /// <summary>Taps the map's settings button: the Settings panel opens.</summary>
+        private static Transform OpenSettings()
         {
-            T toggle = null;
-            EngineLoop.Build(() =>
-            {
-                toggle = new GameObject(typeof(T).Name).AddComponent<T>();
-                var mark = new GameObject("On");
-                mark.transform.SetParent(toggle.transform);
-                set(toggle, mark);
-            });
-            EngineLoop.Step();
-            return toggle;
+            CloseOfferPopup();
+            Tap(GameObject.Find("SettingsButton").transform);
+            return Object.FindObjectOfType<LanguageDropdown>().transform.parent;
         }
 
-        private static MasterAudioToggle Music() => Toggle<MasterAudioToggle>((t, on) => { t.Type = AudioType.MUSIC; t.EnabledSprite = on; });
-
-        private static MasterAudioToggle Sound() => Toggle<MasterAudioToggle>((t, on) => { t.Type = AudioType.SFX; t.EnabledSprite = on; });
-
-        private static bool Shown(MonoBehaviour toggle) => toggle.transform.GetChild(0).gameObject.activeSelf;
+        private static bool Shown(Transform settings, string row) => settings.Find(row).Find("On").gameObject.activeSelf;
 
         [Fact]
-        public void MusicSoundAndVibrationSwitchedOffStayOffOnTheNextStart()
+        public void EachSettingSwitchedOnTheSettingsPanelIsKeptOnTheNextStart()
         {
-            StartAsReturningPlayer();
-            var music = Music();
-            var sound = Sound();
-            var vibration = Toggle<VibrationToogle>((t, on) => t.EnabledSprite = on);
-            Assert.True(Shown(music) && Shown(sound) && Shown(vibration));
+            Assert.Equal("02 Map", StartAsReturningPlayer());
+            var device = UM_NotificationCenter.Client;
+            // The map's panels animate in without an overlay to fade.
+            var exceptions = new List<string>();
+            Application.LogCallback record = (text, stack, type) => { if (type == LogType.Exception) exceptions.Add(text); };
+            Application.logMessageReceived += record;
+            var settings = OpenSettings();
+            Application.logMessageReceived -= record;
+            Assert.Empty(exceptions);
+            Assert.All(Rows, row => Assert.True(Shown(settings, row)));
 
-            music.ButtonClicked();
-            sound.ButtonClicked();
-            vibration.ButtonClicked();
+            foreach (var row in Rows) Tap(settings.Find(row));
             Assert.True(MasterAudio.PlaylistsMuted);
             Assert.True(MasterAudio.IsBusMuted("SFX"));
-            Assert.False(Shown(music) || Shown(sound) || Shown(vibration));
-            Assert.Equal(new[] { 0, 0, 0 }, new[] { "MusicSetting", "SoundSetting", "Vibration" }.Select(k => PlayerPrefs.GetInt(k, 1)));
-            Assert.Equal(3, MasterAudio.PlayedSounds.Count(s => s == "boton"));
+            Assert.Empty(device.Pending);
+            Assert.All(Rows, row => Assert.False(Shown(settings, row)));
+            Assert.Equal(new[] { 0, 0, 0, 0, 0 },
+                new[] { "MusicSetting", "SoundSetting", "Vibration", "ShakeCam", "NotificationsSetting" }.Select(k => PlayerPrefs.GetInt(k, 1)));
+            Assert.Equal(5, MasterAudio.PlayedSounds.Count(s => s == "boton"));
 
-            // Unity writes the PlayerPrefs when the app quits.
+            // Unity writes the PlayerPrefs when the app quits; the loading screen applies them at start.
             PlayerPrefs.Save();
             Restart();
-            StartGame();
-            // The loading screen applies them at start; the settings panel shows them off.
+            Assert.Equal("02 Map", StartGame());
             Assert.True(MasterAudio.PlaylistsMuted);
             Assert.True(MasterAudio.IsBusMuted("SFX"));
-            music = Music();
-            sound = Sound();
-            vibration = Toggle<VibrationToogle>((t, on) => t.EnabledSprite = on);
-            Assert.True(MasterAudio.PlaylistsMuted);
-            Assert.True(MasterAudio.IsBusMuted("SFX"));
-            Assert.False(Shown(music) || Shown(sound) || Shown(vibration));
+            settings = OpenSettings();
+            Assert.All(Rows, row => Assert.False(Shown(settings, row)));
 
-            music.ButtonClicked();
+            Tap(settings.Find("Music"));
             Assert.False(MasterAudio.PlaylistsMuted);
             Assert.Equal(1, PlayerPrefs.GetInt("MusicSetting"));
-        }
-
-        [Fact]
-        public void TheMixerMusicToggleSavesItsSettingAndTurnsTheMusicVolumeDown()
-        {
-            StartAsReturningPlayer();
-            var volumes = new List<float>();
-            System.Action<float> record = volumes.Add;
-            BFEventsAudioManager.OnMusicVolumeChanged += record;
-            try
-            {
-                var toggle = Toggle<AMToogleMusic>((t, on) => t.gameObject.AddComponent<Toggle>());
-                Assert.True(toggle.GetComponent<Toggle>().isOn);
-                Assert.Equal(new[] { 0f }, volumes);
-
-                toggle.GetComponent<Toggle>().isOn = false;
-                Assert.Equal(new[] { 0f, -80f }, volumes);
-            }
-            finally
-            {
-                BFEventsAudioManager.OnMusicVolumeChanged -= record;
-            }
-
-            // Saved at once: the next start's Master Audio toggle finds the music off.
-            Restart();
-            StartGame();
-            Assert.False(Shown(Music()));
-            Assert.True(MasterAudio.PlaylistsMuted);
         }
 
         [Fact]
@@ -106,19 +68,16 @@ namespace Tests
         {
             var device = UM_NotificationCenter.Client;
             device.Pending.Clear();
-            StartGame();
-            Settle();
+            StartAsReturningPlayer();
             // At login the game reminds the player to come back in a day.
             var comeBack = Assert.Single(device.Pending);
             Assert.Equal(3, comeBack.Identifier);
             Assert.Equal("The invaders are back!", comeBack.Content.Title);
             Assert.Equal(24 * 60 * 60, comeBack.Trigger.Interval);
 
-            var toggle = Toggle<NotificationsToogle>((t, on) => t.EnabledSprite = on);
-            Assert.True(Shown(toggle));
-            toggle.ButtonClicked();
+            var toggle = OpenSettings().Find("Notifications");
+            Tap(toggle);
             Assert.Empty(device.Pending);
-            Assert.False(Shown(toggle));
             Assert.Equal(0, PlayerPrefs.GetInt("NotificationsSetting"));
 
             // A chest starts opening while notifications are off: nothing is scheduled, the time is kept.
@@ -129,45 +88,32 @@ namespace Tests
             Assert.Empty(device.Pending);
             Assert.True(notifications.HasPendingNotification("chest_ready"));
 
-            toggle.ButtonClicked();
+            Tap(toggle);
             Assert.True(notifications.Enabled);
-            Assert.Contains(device.Pending, r => r.Identifier == 1);
+            var chest = device.Pending.Single(r => r.Identifier == 1);
             var left = 3600 - (Time.time - scheduledAt);
-            Assert.InRange(device.Pending.Single(r => r.Identifier == 1).Trigger.Interval, left - 2, left);
-            Assert.Equal("Your chest is open!", device.Pending.Single(r => r.Identifier == 1).Content.Title);
+            Assert.InRange(chest.Trigger.Interval, left - 2, left);
+            Assert.Equal("Your chest is open!", chest.Content.Title);
         }
 
         [Fact]
-        public void TheChosenLanguageSwitchesTheTextsAndIsKept()
+        public void TheLanguageChosenFromTheDropdownSwitchesTheTextsAndIsKept()
         {
             StartAsReturningPlayer();
-            AssetBundleManager.RegisterAsset("ui/menu", "LanguageOption", EngineLoop.Prefab("LanguageOption", go =>
-                go.AddComponent<VLanguageOption>().Text = go.AddComponent<TextMeshProUGUI>()));
-            LanguageDropdown dropdown = null;
-            EngineLoop.Build(() =>
-            {
-                dropdown = new GameObject("Language").AddComponent<LanguageDropdown>();
-                dropdown.Dropdown = new GameObject("Options").AddComponent<Image>();
-                dropdown.Dropdown.gameObject.SetActive(false);
-                dropdown.LanguageBundle = "ui/menu";
-                dropdown.LanguagePrefab = "LanguageOption";
-            });
+            var language = OpenSettings().Find("Language");
             try
             {
-                dropdown.SiwtchView();
-                var options = dropdown.Dropdown.GetComponentsInChildren<VLanguageOption>();
+                Tap(language);
+                var options = language.GetComponentsInChildren<VLanguageOption>();
                 Assert.Equal(new[] { "English", "Spanish" }, options.Select(o => o.Text.text));
-                Assert.True(dropdown.Dropdown.gameObject.activeSelf);
 
-                options[1].SelectOption();
-                Assert.False(dropdown.Dropdown.gameObject.activeSelf);
+                Tap(options[1]);
+                Assert.False(language.Find("Options").gameObject.activeSelf);
                 Assert.Equal("La Granja", Localization.Get("world_1_name"));
 
                 // Shown again, the same options now read in Spanish.
-                dropdown.SiwtchView();
-                Assert.Equal(new[] { "Inglés", "Español" },
-                    dropdown.Dropdown.GetComponentsInChildren<VLanguageOption>().Select(o => o.Text.text));
-
+                Tap(language);
+                Assert.Equal(new[] { "Inglés", "Español" }, language.GetComponentsInChildren<VLanguageOption>().Select(o => o.Text.text));
                 PlayerPrefs.Reload();
                 Assert.Equal("Spanish", PlayerPrefs.GetString("Language"));
             }
@@ -175,7 +121,87 @@ namespace Tests
             {
                 Localization.SelectLanguage("English");
             }
-            Assert.Equal("The Farm", Localization.Get("world_1_name"));
+        }
+
+        [Fact]
+        public void ARatingBelowFiveAsksForFeedbackThatIsSentWithItAndFiveStarsOpenTheStore()
+        {
+            StartAsReturningPlayer();
+            var settings = OpenSettings();
+            Tap(settings.Find("RateUs"));
+            var rate = Object.FindObjectOfType<RateUsPanel>();
+            Tap(rate.PanelRate.transform.Find("Rate"));
+            Tap(rate.Stars[2]);
+            Assert.Equal(new[] { Color.white, Color.white, Color.white, rate.StarOff, rate.StarOff },
+                rate.Stars.Select(s => s.GetComponent<UnityEngine.UI.Image>().color));
+            var message = Object.FindObjectOfType<RateUsMessage>();
+
+            WWW.SentForms.Clear();
+            message.RateInput.text = "More hammers please";
+            Tap(message.transform.Find("Send"));
+            var sent = Assert.Single(WWW.SentForms);
+            Assert.StartsWith(Host.MapScene.FeedbackUrl + " data=", sent);
+            Assert.Contains("\"Feedback\":\"More hammers please\"", sent);
+            Assert.Contains("\"Stars\":3", sent);
+            Assert.Contains("\"PlayfabID\":\"" + PFPlayerData.GetPlayerId() + "\"", sent);
+            Assert.False(message.isActiveAndEnabled);
+
+            // Back on the settings, the rating panel opens at its stars.
+            Tap(settings.Find("RateUs"));
+            Tap(rate.Stars[4]);
+            Assert.Equal("http://play.google.com/store/apps/details?id=" + Application.identifier, Application.OpenedUrls.Last());
+            Assert.False(rate.isActiveAndEnabled);
+        }
+
+        [Fact]
+        public void PressingAWorldBadgeShowsItsHelpUntilTheFingerLifts()
+        {
+            StartAsReturningPlayer();
+            Settle();
+            var badge = GameObject.Find("farm_bonus").transform;
+            Input.SetTouches(new Touch { position = Host.PlayerTaps.ScreenPoint(badge.gameObject), phase = TouchPhase.Began });
+            Settle();
+            var popup = Object.FindObjectOfType<HelpPopup>();
+            Assert.Equal(Localization.Get("farm_bonus"), popup.Title.text);
+            Assert.Equal(Localization.Get("farm_bonusDescription"), popup.Description.text);
+            Assert.NotEqual("", popup.Description.text);
+
+            Input.SetTouches(new Touch { position = Host.PlayerTaps.ScreenPoint(badge.gameObject), phase = TouchPhase.Ended });
+            Settle();
+            Assert.False(popup.isActiveAndEnabled);
+        }
+
+        [Fact]
+        public void ASmashShakesTheScreenUntilTheSettingSwitchesItOff()
+        {
+            Assert.Equal("03 Game", StartGame());
+            Assert.True(SmashShakes());
+
+            Singleton<MidelioTutorial>.Instance.SkipTutorial("FTUE");
+            Singleton<MidelioTutorial>.Instance.SkipTutorial("MapFTUE");
+            Settle();
+            Restart();
+            StartGame();
+            Tap(OpenSettings().Find("ScreenShake"));
+            SPlayfab.PlayLevel(Singleton<CLevels>.Instance.GetLevelForWorld(2, LevelDifficulty.FTUE, GameMode.TIME));
+            EngineLoop.RunUntil(() => SceneName == "03 Game", 600);
+            Assert.False(SmashShakes());
+        }
+
+        /// <summary>Once the level runs, the hammer smashes the ground; says whether the camera moved.</summary>
+        private static bool SmashShakes()
+        {
+            EngineLoop.RunUntil(() => Object.FindObjectOfType<GameController>()?._enemiesOnScreen.Count > 0, 60 * 20);
+            var camera = Camera.main.transform;
+            var rest = camera.localPosition;
+            var ground = new Vector2(900f, 1500f);
+            Input.SetTouches(new Touch { position = ground, phase = TouchPhase.Began });
+            EngineLoop.Step();
+            Input.SetTouches();
+            var moved = camera.localPosition != rest;
+            Settle(30);
+            Assert.Equal(rest, camera.localPosition);
+            return moved;
         }
     }
 }

@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine's player loop: the one public class that the host and the tests
 // call to run frames. Each frame: queued posts, pending Awake/OnEnable/Start, FixedUpdate (one fixed
 // step a frame), Update, due
-// coroutines, Invoke timers, tickers (tweens, animations), LateUpdate, then the destroy queue.
+// coroutines, Invoke timers, tickers (tweens, animations), LateUpdate, the UI layouts, then the destroy queue.
 // Time advances a fixed 1/60 s a frame.
 using System;
 using System.Collections.Generic;
@@ -187,6 +187,7 @@ namespace UnityEngine
                 s_Background.Remove(tick);
             }
             foreach (var mb in LiveBehaviours()) if (mb.isActiveAndEnabled) mb.SendMessageToSelf("LateUpdate");
+            foreach (var go in AllObjects.ToArray()) foreach (var g in go.ComponentList.OfType<UI.HorizontalOrVerticalLayoutGroup>()) if (g.isActiveAndEnabled) g.Layout();
             foreach (var mb in LiveBehaviours()) mb.RunCoroutines(true);
             FlushDestroyQueue();
             SceneManagement.SceneManager.LoadPending();

@@ -190,12 +190,15 @@ namespace UnityEngine.UI
     {
     }
 
-    /// <summary>Lays its active children out in a row (left to right) or a column (top down), each at its own height or width, as Unity rebuilds layouts each frame.</summary>
+    /// <summary>
+    /// Lays its active children out from its upper left corner in a row (left to right) or a column (top down), each at its
+    /// own height or width, as Unity rebuilds the layouts of shown canvases at the end of each frame (EngineLoop calls Layout).
+    /// </summary>
     public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
     {
         internal abstract bool Vertical { get; }
 
-        private void LateUpdate()
+        internal void Layout()
         {
             if (!(transform is RectTransform own)) return;
             var area = own.rect;
@@ -204,9 +207,9 @@ namespace UnityEngine.UI
             {
                 if (!child.gameObject.activeSelf || !(child is RectTransform rect)) continue;
                 var size = rect.rect.size;
-                rect.localPosition = Vertical
-                    ? new Vector3(rect.localPosition.x, area.yMax - at - size.y * (1f - rect.pivot.y), rect.localPosition.z)
-                    : new Vector3(area.xMin + at + size.x * rect.pivot.x, rect.localPosition.y, rect.localPosition.z);
+                var x = area.xMin + size.x * rect.pivot.x;
+                var y = area.yMax - size.y * (1f - rect.pivot.y);
+                rect.localPosition = Vertical ? new Vector3(x, y - at, rect.localPosition.z) : new Vector3(x + at, y, rect.localPosition.z);
                 at += Vertical ? size.y : size.x;
             }
         }
