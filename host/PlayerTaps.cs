@@ -1,8 +1,9 @@
 // The player's part of a run: taps each of the given buttons once, after it has been on screen
 // for a moment (as a player taps "continue" when the story shows it). In a level and on the map it
 // also plays: it taps what a shown tutorial stage offers to tap (its button, the cell its hand points
-// at and Yes to the dialog that opens), after a moment, and otherwise smashes the soldiers standing
-// out of their holes. Every tap is a finger on the screen where the object shows
+// at and Yes to the dialog that opens), after a moment, plays the level the map tutorial goes on in,
+// breaks a link between enemies with a swipe, and otherwise smashes the enemies standing out of their
+// holes (all but the good ones). Every tap is a finger on the screen where the object shows
 // (down one frame, up the next), fed through the input stand-in.
 using System.Collections.Generic;
 using System.Linq;
@@ -22,6 +23,7 @@ namespace Host
         private float?[] _shownSince;
         private readonly Dictionary<Component, float> _tutorialShownSince = new Dictionary<Component, float>();
         private readonly Queue<Touch[]> _finger = new Queue<Touch[]>();
+        private bool _levelPlayed;
 
         private void Update()
         {
@@ -80,6 +82,11 @@ namespace Host
                 .Concat(FindObjectsOfType<BuyCellState>().Where(stage => stage.Hand.activeInHierarchy).Select(stage => stage.Hand.GetComponent<Graphic>()))
                 .Concat(FindObjectsOfType<SmartDialog>().Where(d => Singleton<MidelioTutorial>.Instance.IsAnyTutorialRunning).Select(d => d.Grid.transform.Find("Yes")))
                 .ToList();
+            // The map tutorial goes on in a level: the player plays the first world's first cell, once.
+            var map = FindObjectOfType<CMap>();
+            var level = map != null && !_levelPlayed && Singleton<MidelioTutorial>.Instance.Tutorials.Any(t => t.TutorialID == "MapFTUE" && t.CurrentStage == "FirstLinkFTUE")
+                ? map.Worlds[0].Levels[0] : null;
+            if (level != null) targets.Add(level);
             foreach (var gone in _tutorialShownSince.Keys.Where(k => !targets.Contains(k)).ToList()) _tutorialShownSince.Remove(gone);
             if (targets.Count > 0)
             {
@@ -88,11 +95,26 @@ namespace Host
                 if (Time.time - _tutorialShownSince[target] >= SecondsBeforeTap)
                 {
                     _tutorialShownSince.Remove(target);
+                    _levelPlayed |= target == level;
                     Tap(target);
                 }
                 return;
             }
-            var soldier = FindObjectsOfType<Enemy>().FirstOrDefault(e => e.State == Enemy.EnemyState.STAYING && e.GetCurrentHealth() > 0f && e.Config != null && e.Config.Type == EnemyType.BAD);
+            // A link between enemies is broken by a finger drawn along it.
+            var link = FindObjectsOfType<LinkCollider>().Where(l => l.gameObject.activeInHierarchy).OrderBy(l => l.LinkOrder).ToList();
+            if (link.Count > 0 && Time.timeScale > 0f)
+            {
+                Debug.Log("[player] swipes the link");
+                var phase = TouchPhase.Began;
+                foreach (var part in link)
+                {
+                    _finger.Enqueue(new[] { new Touch { position = ScreenPoint(part.gameObject), phase = phase } });
+                    phase = TouchPhase.Moved;
+                }
+                _finger.Enqueue(new Touch[0]);
+                return;
+            }
+            var soldier = FindObjectsOfType<Enemy>().FirstOrDefault(e => e.State == Enemy.EnemyState.STAYING && e.GetCurrentHealth() > 0f && e.Config != null && e.Config.Type != EnemyType.GOOD);
             if (soldier == null || Camera.main == null) return;
             Debug.Log("[player] smashes " + soldier.name);
             Tap(soldier);

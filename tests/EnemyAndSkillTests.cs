@@ -75,20 +75,6 @@ namespace Tests
             Input.SetTouches();
         }
 
-        /// <summary>A finger drawn over the points on the screen.</summary>
-        private static void Swipe(IEnumerable<Vector2> points)
-        {
-            var phase = TouchPhase.Began;
-            foreach (var point in points)
-            {
-                Input.SetTouches(new Touch { position = point, phase = phase });
-                EngineLoop.Step();
-                phase = TouchPhase.Moved;
-            }
-            Input.SetTouches();
-            EngineLoop.Step();
-        }
-
         private static bool Gone(Enemy enemy) => !Level._enemiesOnScreen.Contains(enemy) || !enemy.gameObject.activeInHierarchy;
 
         private static string Animation(Component enemy) => enemy.GetComponentInChildren<SkeletonAnimation>().state.GetCurrent(0)?.Animation.Name;

@@ -118,6 +118,20 @@ namespace Tests
             if (popup != null) Tap(popup.GetComponentsInChildren<UnityEngine.UI.Button>().Single(b => b.name == "CloseButton"));
         }
 
+        /// <summary>A finger drawn over the points on the screen.</summary>
+        protected static void Swipe(IEnumerable<Vector2> points)
+        {
+            var phase = TouchPhase.Began;
+            foreach (var point in points)
+            {
+                Input.SetTouches(new Touch { position = point, phase = phase });
+                EngineLoop.Step();
+                phase = TouchPhase.Moved;
+            }
+            Input.SetTouches();
+            EngineLoop.Step();
+        }
+
         /// <summary>A finger taps the object, then the game settles.</summary>
         protected static void Tap(Component target)
         {

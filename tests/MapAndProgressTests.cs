@@ -489,6 +489,14 @@ namespace Tests
             Tap(next.GetComponent<UnityEngine.UI.Image>());
             Assert.Equal(1f, Time.timeScale);
             Assert.False(next.gameObject.activeSelf);
+
+            // A finger breaks the link, and the three links smashed end the map tutorial.
+            Swipe(Object.FindObjectsOfType<LinkCollider>().Where(l => l.gameObject.activeInHierarchy).OrderBy(l => l.LinkOrder)
+                .Select(l => Host.PlayerTaps.ScreenPoint(l.gameObject)));
+            Assert.False(Singleton<MidelioTutorial>.Instance.IsCompleted("MapFTUE"));
+            foreach (var link in links) Touch(link);
+            Settle();
+            Assert.True(Singleton<MidelioTutorial>.Instance.IsCompleted("MapFTUE"));
         }
 
         [Fact]
