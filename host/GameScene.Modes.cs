@@ -1,5 +1,5 @@
 // "03 Game", what the game modes of the title's events need: the frame counter (CFps), the enemy
-// status bar that shows the player's hits, the prize chest's panel; and in the bundles the river
+// status bar that shows the player's hits (the prize chest opens in the chests' ChestOpenUI); and in the bundles the river
 // scenario of the fast puzzle (RiverPositionController), the treasure scenario of the memotest and
 // the prize choice (trapdoor chests, ChestEnemy), the ninja (bundle "enemies/ninja") and the rival
 // hammer of the versus levels (bundle "ai": Player_AI with its AI_Hammer).
@@ -16,18 +16,10 @@ namespace Host
     {
         public const int Chests = 4;
 
-        private static void Modes(PanelController panels, EnemyStatus_Controller enemyStatus)
+        private static void Modes(EnemyStatus_Controller enemyStatus)
         {
             enemyStatus.IsPlayerStatus = true;
             Scenes.Add<CFps>("CFps");
-            if (panels.Panels.All(p => p.PanelName != IXTERELPanelNames.ChestOpenUI))
-            {
-                panels.Panels.Add(Panel(IXTERELPanelNames.ChestOpenUI, EngineLoop.Prefab("ChestOpenUI", go =>
-                {
-                    go.AddComponent<RectTransform>();
-                    Scenes.Ui(go.AddComponent<ChestOpen>());
-                })));
-            }
         }
 
         public static void RegisterModes()

@@ -48,7 +48,7 @@ namespace Host
 
             var detect = Scenes.Add<DetectGameMode>("GameMode");
             detect.EnemyController = enemyStatus;
-            Modes(panels, enemyStatus);
+            Modes(enemyStatus);
 
             Scenes.Add<ObjectPool>("Pool");
             Scenes.Ui(Scenes.Add<InGameHelp>("InGameHelp"));
