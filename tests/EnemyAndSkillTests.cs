@@ -54,16 +54,8 @@ namespace Tests
 
         private static Vector2 At(Component target) => Host.PlayerTaps.ScreenPoint(target.gameObject);
 
-        /// <summary>A finger's tap (down one frame, up the next) where the object shows on the screen.</summary>
-        private static void Smash(Component target)
-        {
-            var at = At(target);
-            Input.SetTouches(new Touch { position = at, phase = TouchPhase.Began });
-            EngineLoop.Step();
-            Input.SetTouches(new Touch { position = at, phase = TouchPhase.Ended });
-            EngineLoop.Step();
-            Input.SetTouches();
-        }
+        /// <summary>A finger's tap where the object shows on the screen (GameTest.Touch).</summary>
+        private static void Smash(Component target) => Touch(target);
 
         /// <summary>Fingers held down on the objects for the seconds, then lifted.</summary>
         private static void Hold(float seconds, params Component[] targets)

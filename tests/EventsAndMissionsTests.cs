@@ -23,24 +23,6 @@ namespace Tests
 
         private static GameController Level => Object.FindObjectOfType<GameController>();
 
-        /// <summary>A returning player, with the change made to their record on the server, on the map.</summary>
-        private static void OnMap(Action<JObject> change)
-        {
-            StartAsReturningPlayer();
-            Singleton<MidelioTutorial>.Instance.SkipTutorial("MapFTUE");
-            Settle();
-            Restart();
-            var state = JObject.Parse(File.ReadAllText(StateFile));
-            change((JObject)((JProperty)state["Players"].First).Value);
-            File.WriteAllText(StateFile, state.ToString());
-            Assert.Equal("02 Map", StartGame());
-            Settle();
-        }
-
-        private static void SetData(JObject player, string key, JToken value)
-        {
-            player["Data"][key] = new JObject { ["Value"] = value.ToString(Newtonsoft.Json.Formatting.None) };
-        }
 
         /// <summary>The server's daily missions with one mission's amount set.</summary>
         private static Action<JObject> MissionAt(string id, int amount, bool complete = false) => p =>

@@ -110,6 +110,31 @@ namespace Tests
             return UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(c => c.gameObject.activeInHierarchy);
         }
 
+        /// <summary>A returning player (with the change made to their record on the server) on the map, its offer popup closed.</summary>
+        protected static void OnMap(Action<JObject> change = null)
+        {
+            StartAsReturningPlayer();
+            ReturnWith(change ?? (p => { }));
+            CloseOfferPopup();
+        }
+
+        /// <summary>The game starts again on this device after the server's record of the player was changed.</summary>
+        protected static void ReturnWith(Action<JObject> change, TimeSpan later = default)
+        {
+            Restart();
+            var state = JObject.Parse(File.ReadAllText(StateFile));
+            change((JObject)((JProperty)state["Players"].First).Value);
+            File.WriteAllText(StateFile, state.ToString());
+            PlayFabServer.ClockOffset = later;
+            Assert.Equal("02 Map", StartGame());
+            Settle();
+        }
+
+        protected static void SetData(JObject player, string key, JToken value)
+        {
+            player["Data"][key] = new JObject { ["Value"] = value.ToString(Newtonsoft.Json.Formatting.None) };
+        }
+
         /// <summary>Once the map has settled, the player closes the offer popup that it shows a returning player, if it shows.</summary>
         protected static void CloseOfferPopup()
         {

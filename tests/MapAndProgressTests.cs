@@ -23,32 +23,8 @@ namespace Tests
 
         private static JObject World(int id) => (JObject)Data("progress")["WorldProgresses"].First(w => (int)w["WorldId"] == id);
 
-        /// <summary>A returning player (with the change made to their record on the server) on the map.</summary>
-        private static void OnMap(Action<JObject> change = null)
-        {
-            StartAsReturningPlayer();
-            ReturnWith(change ?? (p => { }));
-            CloseOfferPopup();
-        }
-
         private static CMap Map => Object.FindObjectOfType<CMap>();
 
-        /// <summary>The game starts again on this device after the server's record of the player was changed.</summary>
-        private static void ReturnWith(Action<JObject> change, TimeSpan later = default)
-        {
-            Restart();
-            var state = JObject.Parse(File.ReadAllText(StateFile));
-            change((JObject)((JProperty)state["Players"].First).Value);
-            File.WriteAllText(StateFile, state.ToString());
-            PlayFabServer.ClockOffset = later;
-            Assert.Equal("02 Map", StartGame());
-            Settle();
-        }
-
-        private static void SetData(JObject player, string key, JToken value)
-        {
-            player["Data"][key] = new JObject { ["Value"] = value.ToString(Newtonsoft.Json.Formatting.None) };
-        }
 
         /// <summary>Answers the shown yes/no dialog.</summary>
         private static SmartDialog Dialog => Object.FindObjectsOfType<SmartDialog>().FirstOrDefault(d => d.gameObject.activeInHierarchy);
