@@ -224,13 +224,15 @@ namespace Host
             return world;
         }
 
-        /// <summary>The map's UI: one PanelController (id 0) with the panels the map shows, each made from a prefab.</summary>
+        /// <summary>The map's UI: one PanelController (id 0) with the panels the map shows, each made from a prefab; the back key closes the top one, or asks to quit.</summary>
         private static PanelController Panels()
         {
             var canvas = Scenes.New("MapCanvas");
             canvas.AddComponent<RectTransform>();
             canvas.AddComponent<Canvas>();
             var panels = canvas.AddComponent<PanelController>();
+            panels.UseBackButton = true;
+            panels.useExitPanel = true;
             panels.Panels = new List<Panel>
             {
                 Panel(IXTERELPanelNames.AreYouSure, Ui<SmartDialog>(d =>

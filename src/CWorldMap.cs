@@ -82,7 +82,7 @@ public class CWorldMap : MonoBehaviour, IClickableMap
 		{
 			unlockedLevels.Add(_worldProgress.LockedLevels[i]);
 		}
-		if (Singleton<CPlayerProgress>.Instance.PlayedLevel != null && Singleton<CPlayerProgress>.Instance.PlayedLevel.WorldId == WorldId)
+		if (Singleton<CPlayerProgress>.Instance.PlayedLevel != null && !(Singleton<CPlayerProgress>.Instance.PlayedLevel is EventDTO) && Singleton<CPlayerProgress>.Instance.PlayedLevel.WorldId == WorldId)
 		{
 			Levels[Singleton<CPlayerProgress>.Instance.PlayedLevel.LevelIndex].ConfigLevelMap(_world, (WorldState)_worldProgress.State, LevelState.PLAYED, Singleton<CPlayerProgress>.Instance.PlayedLevel.LevelIndex, Singleton<CPlayerProgress>.Instance.PlayedLevelResult, _pool);
 			unlockedLevels.Add(Singleton<CPlayerProgress>.Instance.PlayedLevel.LevelIndex);

@@ -78,12 +78,12 @@ namespace Tests
         /// <summary>Waits, smashing nothing, until the level ends.</summary>
         private static void Idle() => EngineLoop.RunUntil(() => GameOver != null, 60 * 90);
 
-        [Fact]
-        public void AKillObjectiveEventLeftFromPauseDuringTheCountIsLostThenWonBySmashingItsSoldiers()
+        /// <summary>The first cell of the map's first world, where the events' levels belong.</summary>
+        private static CLevelMap FirstCell => UnityEngine.Object.FindObjectOfType<CMap>().Worlds[0].Levels[0];
+
+        /// <summary>The pause button, then the pause panel's main menu button: back on the map.</summary>
+        private static void LeaveFromPause()
         {
-            // Left from the pause panel while the start count runs: back on the map, the level played and lost.
-            var ev = PlayEvent("soldier_hunt");
-            EngineLoop.RunUntil(() => UnityEngine.Object.FindObjectOfType<StartCounter>() != null, 60);
             Touch(GameObject.Find("PauseButton").transform);
             EngineLoop.RunUntil(() => Time.timeScale == 0f, 120);
             var pause = UnityEngine.Object.FindObjectOfType<PausePanel>();
@@ -91,9 +91,20 @@ namespace Tests
             Touch(pause.MainMenuButton.transform);
             EngineLoop.RunUntil(() => SceneName == "02 Map", 600);
             Assert.Equal("02 Map", SceneName);
-            Assert.Same(ev, Singleton<CPlayerProgress>.Instance.PlayedLevel);
             Assert.Equal(1f, Time.timeScale);
             Settle();
+        }
+
+        [Fact]
+        public void AKillObjectiveEventLeftFromPauseDuringTheCountIsLostThenWonBySmashingItsSoldiers()
+        {
+            // Left from the pause panel while the start count runs: back on the map, the level played and lost.
+            var ev = PlayEvent("soldier_hunt");
+            EngineLoop.RunUntil(() => UnityEngine.Object.FindObjectOfType<StartCounter>() != null, 60);
+            LeaveFromPause();
+            Assert.Same(ev, Singleton<CPlayerProgress>.Instance.PlayedLevel);
+            // An event is no cell of the map: the first cell stays as the record has it.
+            Assert.Equal(LevelState.UNLOCKED, FirstCell.State);
 
             PlayEvent("soldier_hunt");
             GameAnalytics.Events.Clear();
@@ -105,6 +116,39 @@ namespace Tests
             Assert.Equal("3/3", GameUI.Instance.PointsScore.text);
             EndsWith(true, 30);
             Assert.Contains(GameAnalytics.Events, e => e.StartsWith("design health:avg_fps:"));
+            Assert.Equal(LevelState.UNLOCKED, FirstCell.State);
+            Assert.Null(UnityEngine.Object.FindObjectOfType<FlyingPartsAnimation>());
+
+            BaseLevelDTO played = null;
+            BFHelpers.OnLevelFinishedLoadingWithConfigEvent += d => played = (BaseLevelDTO)d;
+            Tap(FirstCell);
+            EngineLoop.RunUntil(() => played != null, 600);
+            Assert.Equal((1, 0, false), (played.WorldId, played.LevelIndex, played is EventDTO));
+        }
+
+        /// <summary>Runs until the level's count is over and its start is recorded.</summary>
+        private static void Started() => EngineLoop.RunUntil(() => GameAnalytics.Events.Any(e => e.StartsWith("progression Start:")), 600);
+
+        [Fact]
+        public void ALevelLeftDuringItsCountRecordsNoFailAndOneLeftAfterItsCountRecordsItsOwn()
+        {
+            PlayEvent("soldier_hunt");
+            GameAnalytics.Events.Clear();
+            Started();
+            GameEvents.EndGame();
+            EndsWith(false, 7);
+
+            PlayEvent("survival");
+            GameAnalytics.Events.Clear();
+            EngineLoop.RunUntil(() => UnityEngine.Object.FindObjectOfType<StartCounter>() != null, 60);
+            LeaveFromPause();
+            Assert.DoesNotContain(GameAnalytics.Events, e => e.StartsWith("progression "));
+
+            PlayEvent("survival");
+            Started();
+            LeaveFromPause();
+            Assert.Single(GameAnalytics.Events, e => e.StartsWith("progression Fail:") && e.Contains(":SURVIVAL "));
+            Assert.DoesNotContain(GameAnalytics.Events, e => e.Contains(":OBJECTIVE "));
         }
 
         [Fact]

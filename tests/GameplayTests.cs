@@ -180,6 +180,18 @@ namespace Tests
         }
 
         [Fact]
+        public void InADebugBuildTheWKeyWinsTheLevel()
+        {
+            PlayALevelAsReturningPlayer();
+            Standing(EnemyType.BAD);
+            Input.SetKey(KeyCode.W, true);
+            EngineLoop.Step();
+            Input.SetKey(KeyCode.W, false);
+            Settle();
+            Assert.True(GameOver.WonPanel.activeSelf);
+        }
+
+        [Fact]
         public void PauseFreezesTheLevelUntilResumedAndLeavingFromPauseRecordsTheLevelAsLost()
         {
             var level = PlayALevelAsReturningPlayer();

@@ -63,6 +63,32 @@ namespace Tests
             Assert.Equal(1, PlayerPrefs.GetInt("MusicSetting"));
         }
 
+        /// <summary>The device's back key, down one frame and up the next.</summary>
+        private static void PressBack()
+        {
+            Input.SetKey(KeyCode.Escape, true);
+            EngineLoop.Step();
+            Input.SetKey(KeyCode.Escape, false);
+            Settle();
+        }
+
+        [Fact]
+        public void TheBackKeyClosesTheTopPanelAndWithNoneOpenAsksToQuit()
+        {
+            StartAsReturningPlayer();
+            var settings = OpenSettings();
+            Assert.True(settings.gameObject.activeInHierarchy);
+            PressBack();
+            Assert.False(settings.gameObject.activeInHierarchy);
+            Assert.Null(Shown<SmartDialog>());
+
+            PressBack();
+            var dialog = Shown<SmartDialog>();
+            Assert.Equal(Localization.Get("quit_game"), dialog.Title.text);
+            Tap(dialog.GetComponentsInChildren<UnityEngine.UI.Button>().Single(b => b.name == "No"));
+            Assert.Null(Shown<SmartDialog>());
+        }
+
         [Fact]
         public void NotificationsOffDropsTheScheduledOnesAndOnAgainSchedulesThoseStillDue()
         {

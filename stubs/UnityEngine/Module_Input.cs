@@ -1,6 +1,6 @@
 // Stand-in for Unity's input module: Input (touches, mouse, keys, axes, gyro), Touch, TouchPhase,
-// KeyCode. Nothing reads a device: the host and the tests feed the state with Input.SetTouches
-// and SetMouse (no key or axis is ever pressed). A key or button pressed or released between frames reads as
+// KeyCode. Nothing reads a device: the host and the tests feed the state with Input.SetTouches,
+// SetMouse and SetKey (no axis is ever moved). A key or button pressed or released between frames reads as
 // "Down"/"Up" during the next frame only. Touches set stay until changed: a Began touch reads as
 // Stationary after its first frame, an Ended/Canceled one is gone after its frame. Like a phone,
 // touch 0 also drives the mouse (position, button 0). A press and release also send OnMouseDown /
@@ -38,6 +38,7 @@ namespace UnityEngine
         private static Touch[] s_Touches = new Touch[0];
         private static int s_TouchFrame;
         private static Vector3 s_MousePosition;
+        // The mouse buttons (0-2) and the keys (their KeyCode, above those) that are down, and the frame each changed.
         private static readonly Dictionary<int, (bool held, int frame)> s_Buttons = new Dictionary<int, (bool, int)>();
 
         public static Gyroscope gyro { get; } = new Gyroscope();
@@ -64,6 +65,9 @@ namespace UnityEngine
             s_MousePosition = position;
             if (down.HasValue) Press(button, down.Value);
         }
+
+        /// <summary>Feeds the state of a key (host/tests).</summary>
+        public static void SetKey(KeyCode key, bool down) => Press((int)key, down);
 
         private static void Press(int button, bool down)
         {
@@ -96,11 +100,11 @@ namespace UnityEngine
 
         public static bool GetMouseButtonUp(int button) => s_Buttons.TryGetValue(button, out var b) && !b.held && b.frame == EngineLoop.FrameCount;
 
-        public static bool GetKey(KeyCode key) => false;
+        public static bool GetKey(KeyCode key) => GetMouseButton((int)key);
 
-        public static bool GetKeyDown(KeyCode key) => false;
+        public static bool GetKeyDown(KeyCode key) => GetMouseButtonDown((int)key);
 
-        public static bool GetKeyUp(KeyCode key) => false;
+        public static bool GetKeyUp(KeyCode key) => GetMouseButtonUp((int)key);
 
         public static float GetAxis(string axisName) => 0f;
     }
