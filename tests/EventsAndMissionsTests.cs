@@ -221,6 +221,24 @@ namespace Tests
         }
 
         [Fact]
+        public void TheFirstStartOfANewDayRenewsTheMissionsWhileASecondStartTheSameDayKeepsThem()
+        {
+            OnMap(MissionAt("dm_sheep", 10, true));
+            OpenEvents();
+            Tap(Object.FindObjectsOfType<Daily_UI>().Single(r => r.BtnCompleted.activeSelf).BtnCompleted.GetComponent<Button>());
+            ReturnWith(p => { });
+            Assert.Equal((10, true), (LocalMission("dm_sheep").Amount, LocalMission("dm_sheep").IsCollected));
+
+            ReturnWith(p => { }, TimeSpan.FromHours(25));
+            CloseOfferPopup();
+            Assert.Equal((0, false), (LocalMission("dm_sheep").Amount, LocalMission("dm_sheep").IsCollected));
+            PlayEvent("sheep_hunt");
+            Assert.Equal(3, CaptureSheep().Item1);
+            EndLevel(false);
+            Assert.Equal((3, false), ((int)Mission("dm_sheep")["Amount"], (bool)Mission("dm_sheep")["IsCollected"]));
+        }
+
+        [Fact]
         public void MissionProgressOfALevelLeftFromThePauseIsDropped()
         {
             OnMap(p => { });

@@ -18,6 +18,8 @@ namespace PlayFab.Internal
     {
         public string PlayFabId;
         public DateTime Created;
+        /// <summary>Start of the player's last session; the first session of a new day renews the daily missions.</summary>
+        public DateTime LastLogin;
         public string DisplayName;
         public Dictionary<string, UserDataRecord> Data = new Dictionary<string, UserDataRecord>();
         public Dictionary<string, int> Currencies = new Dictionary<string, int>();
@@ -126,13 +128,15 @@ namespace PlayFab.Internal
                 created = true;
             }
             s_LoggedIn = id;
+            if (State.Players[id].LastLogin.Date < Now.Date) CloudScript.Execute(State.Players[id], "resetDailyData", null);
+            State.Players[id].LastLogin = Now;
             return new LoginResult { PlayFabId = id, NewlyCreated = created };
         }
 
         /// <summary>A new account: the currencies' initial deposits and the starter items from Server.json.</summary>
         private static PlayerState NewPlayer(string id)
         {
-            var player = new PlayerState { PlayFabId = id, Created = Now };
+            var player = new PlayerState { PlayFabId = id, Created = Now, LastLogin = Now };
             foreach (var pair in (JObject)Server["Currencies"])
                 player.Currencies[pair.Key] = (int)pair.Value["Initial"];
             foreach (var itemId in Server["StarterItems"].ToObject<string[]>())
