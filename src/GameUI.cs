@@ -82,6 +82,7 @@ public class GameUI : Singleton<GameUI>
         GameEvents.OnCounter += UpdateCounter;
 
         EnemyEvents.OnEnemyStatusChanged += EnemyHit;
+        EnemyEvents.OnSheepCaptured += SheepCaptured;
     }
 
 
@@ -97,6 +98,7 @@ public class GameUI : Singleton<GameUI>
         GameEvents.OnCounter -= UpdateCounter;
 
         EnemyEvents.OnEnemyStatusChanged -= EnemyHit;
+        EnemyEvents.OnSheepCaptured -= SheepCaptured;
     }
     #endregion
 
@@ -142,6 +144,16 @@ public class GameUI : Singleton<GameUI>
             _playerObjective = _killObjective.Amount;
             ObjetiveSprite = SAssetBundles.LoadEnemyIcon(_killObjective.What);
             
+            UpdateObjectiveLabel();
+        }
+
+        if(dto.LevelObjective == Objective.COLLECT)
+        {
+            _collectObjective = JsonUtility.FromJson<CollectObjective>(dto.Objective_Data);
+            _playerObjectiveAmount = 0;
+            _playerObjective = _collectObjective.Amount;
+            ObjetiveSprite = SAssetBundles.LoadEnemyIcon(_collectObjective.What);
+
             UpdateObjectiveLabel();
         }
        
@@ -256,7 +268,7 @@ public class GameUI : Singleton<GameUI>
 
     public void UpdateScoreLabel()
     {
-        if(!_bossMode && _killObjective == null)
+        if(!_bossMode && _killObjective == null && _collectObjective == null)
         {
             PointsScore.text = string.Format("{0}/{1}", _playerScore, _pointObjective);
 
@@ -271,6 +283,16 @@ public class GameUI : Singleton<GameUI>
     private void EnemyKilled(Enemy en, bool wasHitByPlayer)
     {
         if(_killObjective != null && _killObjective.What == en.NameInPlayfab)
+        {
+            _playerObjectiveAmount++;
+            UpdateObjectiveLabel();
+        }
+    }
+
+    // Collect objective event
+    private void SheepCaptured(Enemy en, bool wasCapturedByPlayer)
+    {
+        if(_collectObjective != null && wasCapturedByPlayer && _collectObjective.What == en.NameInPlayfab)
         {
             _playerObjectiveAmount++;
             UpdateObjectiveLabel();

@@ -177,6 +177,19 @@ namespace Tests
         }
 
         [Fact]
+        public void TheSheepHuntsHudCountsTheSheepCapturedForItsObjective()
+        {
+            OnMap(p => { });
+            PlayEvent("sheep_hunt");
+            var hud = Object.FindObjectOfType<GameUI>().PointsScore;
+            Assert.Equal("0/3", hud.text);
+            CaptureSheep(1);
+            Assert.Equal("1/3", hud.text);
+            CaptureSheep(1);
+            Assert.Equal("2/3", hud.text);
+        }
+
+        [Fact]
         public void AMissionCompletedInALostLevelCompletesOnTheNextWin()
         {
             OnMap(MissionAt("dm_sheep", 9));
