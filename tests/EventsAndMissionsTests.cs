@@ -177,6 +177,19 @@ namespace Tests
         }
 
         [Fact]
+        public void TheSheepHuntsHudCountsTheSheepCapturedForItsObjective()
+        {
+            OnMap(p => { });
+            PlayEvent("sheep_hunt");
+            var hud = Object.FindObjectOfType<GameUI>().PointsScore;
+            Assert.Equal("0/3", hud.text);
+            CaptureSheep(1);
+            Assert.Equal("1/3", hud.text);
+            CaptureSheep(1);
+            Assert.Equal("2/3", hud.text);
+        }
+
+        [Fact]
         public void AMissionCompletedInALostLevelCompletesOnTheNextWin()
         {
             OnMap(MissionAt("dm_sheep", 9));
@@ -218,6 +231,24 @@ namespace Tests
             Assert.Equal(0, answered);
             Assert.Equal(ha + 2, (int)Player["Currencies"]["HA"]);
             Assert.False((bool)Mission("dm_hammer_water")["IsCollected"]);
+        }
+
+        [Fact]
+        public void TheFirstStartOfANewDayRenewsTheMissionsWhileASecondStartTheSameDayKeepsThem()
+        {
+            OnMap(MissionAt("dm_sheep", 10, true));
+            OpenEvents();
+            Tap(Object.FindObjectsOfType<Daily_UI>().Single(r => r.BtnCompleted.activeSelf).BtnCompleted.GetComponent<Button>());
+            ReturnWith(p => { });
+            Assert.Equal((10, true), (LocalMission("dm_sheep").Amount, LocalMission("dm_sheep").IsCollected));
+
+            ReturnWith(p => { }, TimeSpan.FromHours(25));
+            CloseOfferPopup();
+            Assert.Equal((0, false), (LocalMission("dm_sheep").Amount, LocalMission("dm_sheep").IsCollected));
+            PlayEvent("sheep_hunt");
+            Assert.Equal(3, CaptureSheep().Item1);
+            EndLevel(false);
+            Assert.Equal((3, false), ((int)Mission("dm_sheep")["Amount"], (bool)Mission("dm_sheep")["IsCollected"]));
         }
 
         [Fact]
