@@ -155,7 +155,7 @@ namespace Host
             {
                 Tutorial("FTUE", 0, "FTUEWelcomeStage", "FTUELevel1", "FTUEGameOver"),
                 Tutorial("MapFTUE", 1, "InitMapStage", "BuyCellState", "FirstLinkFTUE"),
-                Tutorial("Parts", 2, "PartsStage")
+                Tutorial("Parts", 1, "PartsStage")
             };
             tutorial.Tutorials[1].Dependencies = new[] { "FTUE" };
             tutorial.Tutorials[2].Dependencies = new[] { "MapFTUE" };

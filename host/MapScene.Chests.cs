@@ -148,7 +148,7 @@ namespace Host
             upgradeButton.CancelColor = Color.red;
             var stat = Scenes.Image("UpgradeDamage", upgrade).gameObject.AddComponent<UpgradeStatButton>();
             stat.transform.localPosition = new Vector3(300f, -150f, 0f);
-            stat.ItemKey = IXTERELItemKeys.SHIPYARD;
+            stat.ItemKey = IXTERELItemKeys.MINES;
             stat.Name = "Damage";
             stat.Upgrades = new[] { 30, 60, 100 }.Select(price => new UpgradeData
             {

@@ -41,7 +41,8 @@ namespace Host
             cam.MinY = FirstBase.y - 4f;
             cam.MaxY = FirstBase.y + 5f;
             cam.MinSize = cam.MaxSize = 10f;
-            cam.StartDragDistance = 0.2f;
+            // Compared between one frame's finger and the next: a finger moving two pixels a frame pans.
+            cam.StartDragDistance = 0.02f;
             // The pan is scaled by the frame time (1/60 s): the map follows the finger one to one.
             cam.Sensibility = 60f;
             Scenes.Add<EventSystem>("EventSystem");
@@ -111,6 +112,8 @@ namespace Host
         /// <summary>The chest found on a treasure cell; a tap goes on to open it (ChestOpenUI).</summary>
         private static void MapRewardFound(GameObject go)
         {
+            // Its own canvas, as the panels that animate out: hidden, it stays on to open the chest.
+            go.AddComponent<Canvas>();
             go.AddComponent<PanelAnimatorUnity>().Anim = go.AddComponent<Animator>();
             var found = Scenes.Ui(go.AddComponent<VMapRewardFound>());
             var tap = Scenes.Image("TapToOpen", go.transform);

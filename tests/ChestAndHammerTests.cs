@@ -331,32 +331,37 @@ namespace Tests
         }
 
         [Fact]
-        public void AStatUpgradeIsBoughtAfterConfirmingWhileItsPriceCanBePaid()
+        public void TheHammersScreensStatUpgradeAsksItsPriceThenRaisesTheMinesDamageAndTakesTheGoldWhileThereIsEnough()
         {
             StartAsReturningPlayer();
             var inventory = Singleton<UserController>.Instance.Inventory;
-            var damage = new BF_Stat { StatKey = IXTERELStatKeys.Damage, CurrentValue = 1f };
-            inventory.UnlockItem(new BF_UserItem("Hammer", IXTERELItemKeys.SHIPYARD, "", IXTERELGroupItemKeys.Other, new List<BF_Stat> { damage }, 1));
-            inventory.UnlockItem(new BF_UserItem("Gold", IXTERELItemKeys.GOLD, "", IXTERELGroupItemKeys.Other, new List<BF_Stat>(), 100));
-            Bar("Hammers");
-            var button = Shown<UpgradeStatButton>();
+            // The player buys the mine in the item store for 50 of their 100 gold.
+            Tap(Object.FindObjectsOfType<Button>().Single(b => b.name == "ItemStoreButton" && b.gameObject.activeInHierarchy));
+            var store = Shown<BFStoreItemBinder>().transform.parent;
+            Tap(store.Find("MINES/BuySoft"));
+            Yes();
+            Tap(store.Find("CloseButton"));
+            Assert.Equal(50, inventory.GetItemAmount(IXTERELItemKeys.GOLD));
 
+            Bar("Hammers");
+            var button = Shown<VCHammerWorlds>().GetComponentInChildren<UpgradeStatButton>();
+            var damage = inventory.GetItem(IXTERELItemKeys.MINES).GetStat(IXTERELStatKeys.Damage);
             Tap(button);
             Assert.Equal("Damage x 30 GOLD", Shown<SmartDialog>().Description.text);
+            Assert.Equal((1f, 50), (damage.CurrentValue, inventory.GetItemAmount(IXTERELItemKeys.GOLD)));
             Yes();
-            Tap(button);
-            Yes();
-            Assert.Equal(10, inventory.GetItemAmount(IXTERELItemKeys.GOLD));
+            Assert.Equal((1.5f, 20), (damage.CurrentValue, inventory.GetItemAmount(IXTERELItemKeys.GOLD)));
 
-            // 100 for the third: too much, nothing is asked.
+            // 60 for the second: too much, nothing is asked and nothing changes.
             Tap(button);
             Assert.Null(Shown<SmartDialog>());
+            Assert.Equal((1.5f, 20), (damage.CurrentValue, inventory.GetItemAmount(IXTERELItemKeys.GOLD)));
 
             Restart();
             StartGame();
             inventory = Singleton<UserController>.Instance.Inventory;
-            var stat = inventory.GetItem(IXTERELItemKeys.SHIPYARD).GetStat(IXTERELStatKeys.Damage);
-            Assert.Equal((2f, 2, 10), (stat.CurrentValue, stat.UpgradeLevel, inventory.GetItemAmount(IXTERELItemKeys.GOLD)));
+            var stat = inventory.GetItem(IXTERELItemKeys.MINES).GetStat(IXTERELStatKeys.Damage);
+            Assert.Equal((1.5f, 1, 20), (stat.CurrentValue, stat.UpgradeLevel, inventory.GetItemAmount(IXTERELItemKeys.GOLD)));
         }
     }
 }

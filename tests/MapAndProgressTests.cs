@@ -2,6 +2,7 @@
 // daily missions, events and their leaderboard, the player's name and tags. Each test starts on the
 // map of a returning player; the server's state is read from the PlayFab stand-in's saved file.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using GameAnalyticsSDK;
@@ -35,23 +36,26 @@ namespace Tests
             Tap(Dialog.Grid.transform.Find("Yes"));
         }
 
-        /// <summary>Clicks through the shown reward (ChestOpen waits for a click per item).</summary>
-        private static void ClickThroughRewards()
+        /// <summary>Clicks through the shown reward (ChestOpen waits for a click per item); the items it showed.</summary>
+        private static List<string> ClickThroughRewards()
         {
-            for (var i = 0; i < 20 && Object.FindObjectsOfType<ChestOpen>().Any(c => c.gameObject.activeInHierarchy); i++)
+            var shown = new List<string>();
+            for (var i = 0; i < 20 && Shown<ChestOpen>() != null; i++)
             {
                 Input.SetMouse(Vector3.zero, 0, true);
                 EngineLoop.Step();
                 Input.SetMouse(Vector3.zero, 0, false);
                 EngineLoop.Run(60);
+                if (Shown<ChestOpen>()?.TitleLabel.text is { Length: > 0 } item) shown.Add(item);
             }
             Settle();
+            return shown;
         }
 
         // ---- the map ------------------------------------------------------------------------------
 
         [Fact]
-        public void ADragPansTheMapToTheSecondWorldsFarCells()
+        public void ASlowDragPansTheMapToTheSecondWorldsFarCells()
         {
             OnMap();
             var cam = Camera.main;
@@ -60,13 +64,13 @@ namespace Tests
             Assert.True(OnScreen(Map.Worlds[0]));
             Assert.False(OnScreen(far));
 
-            // The finger goes from the right edge to the left in small steps: the map follows it.
+            // The finger goes slowly from the right edge to the left, 5 pixels a frame: the map follows it.
             var from = new Vector2(Screen.width - 40f, Screen.height / 2f);
             Input.SetTouches(new Touch { position = from, phase = TouchPhase.Began });
             EngineLoop.Step();
             for (var i = 0; i < 4; i++)
             {
-                for (var x = from.x; x > 40f; x -= 50f)
+                for (var x = from.x; x > 40f; x -= 5f)
                 {
                     Input.SetTouches(new Touch { position = new Vector2(x, from.y), phase = TouchPhase.Moved });
                     EngineLoop.Step();
@@ -146,13 +150,17 @@ namespace Tests
             Assert.Equal("Rare", found.NewChest.Skeleton.Skin.Name);
             Assert.Equal(LevelState.UNLOCKED, treasure.State);
             Tap(found.transform.Find("TapToOpen"));
-            ClickThroughRewards();
+            var shown = ClickThroughRewards();
 
-            // The rare chest (the farm's MapRewardId 2) holds coins, hammer coins and wood.
+            // The rare chest (the farm's MapRewardId 2) holds coins, hammer coins and wood, shown one by one.
             Assert.True(Currency("SO") >= 450 + 50);
             Assert.True(Currency("HA") > 30);
-            Assert.True((int)Data("parts").First(p => (string)p["K"] == "wood")["A"] > 0);
+            var wood = (int)Data("parts").First(p => (string)p["K"] == "wood")["A"];
+            Assert.True(wood > 0);
+            Assert.Equal(new[] { (Currency("SO") - 450).ToString(), (Currency("HA") - 30).ToString(), wood.ToString() }, shown);
             Assert.Contains(World(1)["UnlockedLevels"], l => (int)l["I"] == Array.IndexOf(Map.Worlds[0].Levels, treasure));
+            // The opened chest leaves the cell its bubble to play it.
+            Assert.True(treasure.GetComponentInChildren<VMapBubbleV2>().gameObject.activeInHierarchy);
         }
 
         [Fact]
@@ -473,6 +481,27 @@ namespace Tests
             foreach (var link in links) Touch(link);
             Settle();
             Assert.True(Singleton<MidelioTutorial>.Instance.IsCompleted("MapFTUE"));
+        }
+
+        [Fact]
+        public void ThePartsTutorialShowsOnTheMapAndIsDoneOnceTheFirstWorldsPartsAreCounted()
+        {
+            StartGame();
+            foreach (var tutorial in new[] { "FTUE", "MapFTUE" }) Singleton<MidelioTutorial>.Instance.SkipTutorial(tutorial);
+            Settle();
+            Restart();
+            Assert.Equal("02 Map", StartGame());
+            Settle();
+            Assert.True(Shown<PartsAnimationEndedTrigger>().GetComponent<Canvas>().enabled);
+            Assert.False(Singleton<MidelioTutorial>.Instance.IsCompleted("Parts"));
+
+            // The stage points at the first world's base: its area info counts its parts, which ends the stage.
+            CloseOfferPopup();
+            Tap(Map.Worlds[0]);
+            EngineLoop.Run(120);
+            Assert.NotNull(Shown<AreaInfoUI>());
+            Assert.True(Singleton<MidelioTutorial>.Instance.IsCompleted("Parts"));
+            Assert.Equal(1, (int)JArray.Parse((string)Player["Data"]["tutorial_progress"]["Value"]).First(t => (string)t["TutorialID"] == "Parts")["CurrentStage"]);
         }
 
         [Fact]
