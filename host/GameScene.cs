@@ -300,12 +300,15 @@ namespace Host
             counter.Texts = new[] { "3", "2", "1", "GO!" };
         }
 
-        /// <summary>The game over panel: won or lost, the level bar and the chests.</summary>
+        /// <summary>The game over panel: won or lost, the level bar, the chests, replay and back to the map.</summary>
         private static void GameOver(GameObject go)
         {
             go.AddComponent<RectTransform>();
             go.AddComponent<PanelAnimator>();
-            GameOverChests(Scenes.Ui(go.AddComponent<GameOver_UI>()));
+            var gameOver = Scenes.Ui(go.AddComponent<GameOver_UI>());
+            GameOverChests(gameOver);
+            Tappable(gameOver.ReplayButton, new Vector2(-200f, -500f), gameOver.ButtonReplay);
+            Tappable(gameOver.MainMenuButton, new Vector2(200f, -500f), gameOver.ButtonMainMenu);
         }
 
         /// <summary>The player's new level with its chest, shown before the game over.</summary>
@@ -322,9 +325,16 @@ namespace Host
             go.AddComponent<RectTransform>();
             var panel = Scenes.Ui(go.AddComponent<PausePanel>());
             panel.PanelAnim = go.AddComponent<PanelAnimator>();
-            panel.MainMenuButton.GetComponent<RectTransform>().anchoredPosition = new Vector2(0f, -300f);
-            panel.MainMenuButton.AddComponent<Image>();
-            panel.MainMenuButton.AddComponent<Button>().onClick.AddListener(panel.GoToMain);
+            Tappable(panel.MainMenuButton, new Vector2(0f, -300f), panel.GoToMain);
+            MapScene.ButtonAt(go.transform, "ResumeButton", Vector2.zero, panel.Resume);
+        }
+
+        /// <summary>A panel's button: its image where it shows, and the handler a tap on it calls.</summary>
+        private static void Tappable(GameObject button, Vector2 at, UnityEngine.Events.UnityAction onClick)
+        {
+            button.GetComponent<RectTransform>().anchoredPosition = at;
+            button.AddComponent<Image>();
+            button.AddComponent<Button>().onClick.AddListener(onClick);
         }
 
         private static Sprite Sprite(string name)

@@ -37,7 +37,7 @@ namespace Host
         private static void List<T>(string name, T controller, float x, System.Action<T, Transform> set) where T : Component
         {
             var table = Scenes.New(name, controller.transform);
-            table.AddComponent<RectTransform>().anchoredPosition = new Vector2(x, 600f);
+            table.AddComponent<RectTransform>().anchoredPosition = new Vector2(x, 700f);
             table.AddComponent<VerticalLayoutGroup>();
             set(controller, table.transform);
         }
@@ -61,7 +61,7 @@ namespace Host
         /// <summary>The row's backgrounds, behind the rest of the row.</summary>
         private static Image[] Backgrounds(Component row)
         {
-            row.gameObject.AddComponent<RectTransform>().sizeDelta = new Vector2(500f, 120f);
+            row.gameObject.AddComponent<RectTransform>().sizeDelta = new Vector2(500f, 75f);
             var backgrounds = Row(row);
             for (var i = backgrounds.Length - 1; i >= 0; i--) backgrounds[i].transform.SetSiblingIndex(0);
             return backgrounds;
@@ -70,6 +70,7 @@ namespace Host
         private static void RowButton(GameObject go, float x, UnityEngine.Events.UnityAction click)
         {
             ((RectTransform)go.transform).anchoredPosition = new Vector2(x, 0f);
+            ((RectTransform)go.transform).sizeDelta = new Vector2(100f, 70f);
             go.AddComponent<Image>();
             go.AddComponent<Button>().onClick.AddListener(click);
         }

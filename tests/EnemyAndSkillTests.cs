@@ -1,11 +1,13 @@
 // The enemy kinds, the bosses and the hammer's skills in "03 Game": a player past the tutorials
-// plays the title's level that names each kind or boss, and smashes, holds or swipes them as the
-// screen shows them; the assertions read what the game computed (health, score, game over).
+// plays the level where each kind or boss is met, from its map cell or its row in the events panel,
+// and smashes, holds or swipes them as the screen shows them; the assertions read what the game
+// computed (health, score, game over).
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using Midelio;
 using Spine.Unity;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -20,34 +22,61 @@ namespace Tests
 
         private static string Score => GameUI.Instance.PointsScore.text;
 
-        /// <summary>A returning player (with the hammer of the catalog, if given, granted and selected) plays the level of the first world with this number.</summary>
-        private static void Play(int number, string hammer = null)
+        private static CMap Map => Object.FindObjectOfType<CMap>();
+
+        /// <summary>A returning player (with the hammer of the catalog, if given, granted and selected) plays the level of the events panel's row with that name.</summary>
+        private static void Play(string eventName, string hammer = null)
         {
             StartAsReturningPlayer();
-            Singleton<MidelioTutorial>.Instance.SkipTutorial("MapFTUE");
+            Play(hammer, p => { }, () =>
+            {
+                Tap(Object.FindObjectOfType<CEventMap>());
+                return Object.FindObjectsOfType<Event_UI>().Single(e => e.Name.text == eventName).PlayButton.transform;
+            });
+        }
+
+        /// <summary>As Play, the level of a map cell: the farm's first cell, open already, or the beach's cell nearest the camera, opened on the server as a cell of the mode.</summary>
+        private static void PlayCell(int world, GameMode mode = GameMode.CLASSIC, string hammer = null)
+        {
+            StartAsReturningPlayer();
+            var cells = Map.Worlds[world - 1].Levels;
+            var index = world == 1 ? 0 : Array.IndexOf(cells, cells.OrderBy(c => Vector2.Distance(c.transform.position, Camera.main.transform.position)).First());
+            Play(hammer, p =>
+            {
+                if (world == 1) return;
+                var progress = JObject.Parse((string)p["Data"]["progress"]["Value"]);
+                var beach = progress["WorldProgresses"][1];
+                beach["State"] = 1;
+                beach["LockedLevels"].First(l => (int)l == index).Remove();
+                beach["UnlockedLevels"] = new JArray(new JObject { ["I"] = index, ["D"] = 1, ["M"] = (int)mode });
+                SetData(p, "progress", progress);
+            }, () => Map.Worlds[world - 1].Levels[index]);
+        }
+
+        private static void Play(string hammer, Action<JObject> change, Func<Component> level)
+        {
+            // A hammer won: on the next start its art loads with the player's hammers, and the player picks it.
+            if (hammer != null) SPlayfab.GrantHammer(hammer, null, null);
             Settle();
+            ReturnWith(change);
+            CloseOfferPopup();
             if (hammer != null)
             {
-                // A hammer won: on the next start its art loads with the player's hammers, and the player picks it.
-                SPlayfab.GrantHammer(hammer, null, null);
-                Settle();
-                Restart();
-                StartGame();
                 SPlayfab.SelectHammer(Hammer_Instance.GetInstance(PFPlayerData.GetAllItemsOfClass("hammer").First(i => i.ItemId == hammer)));
                 Settle();
             }
-            SPlayfab.PlayLevel(Singleton<CLevels>.Instance.Levels.Single(l => l.WorldId == 1 && l.LevelNumber == number));
+            Touch(level());
             EngineLoop.RunUntil(() => SceneName == "03 Game" && Level != null, 600);
         }
 
         private static bool Wait(Func<bool> until, float seconds = 20f) => EngineLoop.RunUntil(until, (int)(seconds * 60)) || until();
 
         /// <summary>Runs until enemies of the type stand out of their holes and match; the first that does.</summary>
-        private static T Standing<T>(Func<T, bool> also = null) where T : Enemy
+        private static T Standing<T>(Func<T, bool> also = null, float seconds = 20f) where T : Enemy
         {
             T found = null;
             Wait(() => (found = Level._enemiesOnScreen.OfType<T>().FirstOrDefault(e => e.State == Enemy.EnemyState.STAYING
-                && e.gameObject.activeInHierarchy && (also == null || also(e)))) != null);
+                && e.gameObject.activeInHierarchy && (also == null || also(e)))) != null, seconds);
             Assert.NotNull(found);
             return found;
         }
@@ -74,7 +103,7 @@ namespace Tests
         [Fact]
         public void ABombBlowsUpOnTheEnemiesAroundItAndAnArrowShootsTheOneInItsLine()
         {
-            Play(101);
+            PlayCell(2);
             SoldierEnemy neighbour = null;
             var bomb = Standing<BombEnemy>(b => (neighbour = Level._enemiesOnScreen.OfType<SoldierEnemy>().FirstOrDefault(s => s.State == Enemy.EnemyState.STAYING
                 && Vector3.Distance(s.transform.position, b.BombCenter.position) < 2f)) != null);
@@ -84,10 +113,9 @@ namespace Tests
             Wait(() => Gone(bomb) && Gone(neighbour), 2f);
             Assert.True(int.Parse(Score.Split('/')[0]) >= 20);
 
-            Play(109);
             SoldierEnemy target = null;
             var arrow = Standing<ArrowEnemy>(a => (target = Level._enemiesOnScreen.OfType<SoldierEnemy>().FirstOrDefault(s => s.State == Enemy.EnemyState.STAYING
-                && InLine(a, s))) != null);
+                && InLine(a, s))) != null, 60f);
             Smash(arrow);
             EngineLoop.Run(20);
             Assert.True(arrow.Killed);
@@ -109,7 +137,7 @@ namespace Tests
         [Fact]
         public void AShakeEnemyIsShieldedUntilThePhoneIsShaken()
         {
-            Play(102);
+            PlayCell(2);
             var shake = Standing<ShakeEnemy>();
             Smash(shake);
             Assert.Equal(1f, shake.GetCurrentHealth());
@@ -124,7 +152,7 @@ namespace Tests
         [Fact]
         public void AHoldEnemyIsKilledOnlyByHoldingItAndCallsSoldiersIfLeftAlone()
         {
-            Play(103);
+            Play("hold");
             var hold = Standing<HoldEnemy>();
             Smash(hold);
             Assert.Equal(2f, hold.GetCurrentHealth());
@@ -141,7 +169,7 @@ namespace Tests
         [Fact]
         public void EnemiesThatHoldTogetherDieOnlyWhenAllAreHeldAtOnce()
         {
-            Play(104);
+            Play("hold_together");
             var master = Standing<HoldMultipleEnemy>(h => h.Sibling != null);
             var sibling = Standing<HoldMultipleEnemy>(h => h.Sibling == null);
             Hold(1f, master);
@@ -155,7 +183,7 @@ namespace Tests
         [Fact]
         public void ASpawnerSplitsIntoTwoChildrenThatFreeItsHoleOnceBothAreSmashed()
         {
-            Play(105);
+            Play("spawner");
             var spawner = Standing<SpawnerEnemy>();
             Smash(spawner);
             ChildEnemy[] children = null;
@@ -169,7 +197,7 @@ namespace Tests
         [Fact]
         public void ASmashedWormInksTheScreenUntilAFingerRubsItClean()
         {
-            Play(106);
+            PlayCell(2);
             var rubbed = 0;
             Action clean = () => rubbed++;
             GameEvents.OnCameraMaskCleanWithFinger += clean;
@@ -201,7 +229,7 @@ namespace Tests
         [Fact]
         public void HiddingEnemiesTakeNoHarmBehindTheirShieldAndTheHealingOneHealsWhenHitThere()
         {
-            Play(107);
+            PlayCell(2);
             var hidding = Standing<HiddingEnemy>(h => !(h is HiddingEnemy_Heal) && h.Defense_Sprite.enabled);
             Smash(hidding);
             Assert.Equal(1f, hidding.GetCurrentHealth());
@@ -220,7 +248,7 @@ namespace Tests
         [Fact]
         public void LinkedEnemiesCanBeSmashedOnlyOnceAFingerBreaksTheirLink()
         {
-            Play(108);
+            Play("link");
             var master = Standing<LinkEnemy>(l => l.IsMaster);
             LinkCollider[] link = null;
             Wait(() => (link = Object.FindObjectsOfType<LinkCollider>().Where(l => l.gameObject.activeInHierarchy).OrderBy(l => l.LinkOrder).ToArray()).Length > 0, 2f);
@@ -234,7 +262,7 @@ namespace Tests
         [Fact]
         public void OrderedEnemiesBlockEveryHitOutOfTheirOrder()
         {
-            Play(110);
+            Play("ordered");
             var first = Standing<OrderedEnemy>(o => o.OrderNumber == 1);
             var second = Standing<OrderedEnemy>(o => o.OrderNumber == 2);
             var third = Standing<OrderedEnemy>(o => o.OrderNumber == 3);
@@ -252,7 +280,7 @@ namespace Tests
         [Fact]
         public void ABoxerCoversLongerWhenHitAndIsKnockedOutOnlyUncovered()
         {
-            Play(111);
+            PlayCell(2);
             var boxer = Standing<EnemyMiniBoxerV2>();
             Smash(boxer);
             Assert.Equal((1f, "hit_defense"), (boxer.GetCurrentHealth(), Animation(boxer)));
@@ -265,7 +293,7 @@ namespace Tests
         [Fact]
         public void ANinjaThatGetsAwayHurtsThePlayerOnlyIfItWasNeverHit()
         {
-            Play(112);
+            Play("ninja_run");
             var damage = new List<float>();
             Action<float> hurt = damage.Add;
             GameEvents.OnTookDamage += hurt;
@@ -290,7 +318,8 @@ namespace Tests
         {
             Assert.True(Wait(() => GameOver != null, seconds));
             Assert.True(GameOver.LostPanel.activeSelf);
-            GameOver.ButtonReplay();
+            Wait(() => GameOver.transform.localScale == Vector3.one, 1f);
+            Touch(GameOver.ReplayButton.transform);
             EngineLoop.RunUntil(() => GameOver == null && Level != null, 600);
         }
 
@@ -305,7 +334,7 @@ namespace Tests
         [Fact]
         public void TheBlowfishEatsTheSheepUnlessItIsSmashedSmallThroughBothStages()
         {
-            Play(113);
+            PlayCell(2, GameMode.BOSS);
             ReplayAfterTheLoss(70f);
 
             var blowfish = Object.FindObjectOfType<BlowfishBoss>();
@@ -321,7 +350,7 @@ namespace Tests
         [Fact]
         public void TentacoolSplitsIntoTwoWhenBeatenAndHurtsThePlayerEachTimeItDives()
         {
-            Play(114);
+            Play("tentacool");
             ReplayAfterTheLoss(40f);
 
             var boss = Object.FindObjectsOfType<SwimmingEnemy>().Single(s => s.IsBoss && s.gameObject.activeInHierarchy);
@@ -344,7 +373,7 @@ namespace Tests
         [Fact]
         public void TentacruelIsHurtOnlyWhileStunnedByATentaclesExplodingBlowfish()
         {
-            Play(115);
+            Play("tentacruel");
             ReplayAfterTheLoss(40f);
 
             var boss = Object.FindObjectOfType<Tentacruel>();
@@ -361,7 +390,7 @@ namespace Tests
         [Fact]
         public void PetePunchesThePlayerOutUnlessHisGloveIsHitAndFallsToHitsOnTheHead()
         {
-            Play(116);
+            Play("pete");
             ReplayAfterTheLoss(40f);
 
             var pete = Object.FindObjectOfType<PeteWithSteroids>();
@@ -373,7 +402,7 @@ namespace Tests
         [Fact]
         public void BunnyzordShootsThePlayerDownUnlessABombBlowsUpAllItsPowerCells()
         {
-            Play(117);
+            Play("bunnyzord");
             ReplayAfterTheLoss(40f);
 
             var cells = Object.FindObjectsOfType<PowerCell>().Where(c => c.gameObject.activeInHierarchy).ToArray();
@@ -389,7 +418,7 @@ namespace Tests
         [Fact]
         public void TheSkillButtonUsesTheHammersActiveSkillAgainOnlyOnceItsCooldownHasRunOut()
         {
-            Play(101);
+            PlayCell(2);
             var heals = new List<float>();
             Action<float> healed = heals.Add;
             GameEvents.OnHeal += healed;
@@ -416,7 +445,7 @@ namespace Tests
         [Fact]
         public void AnExplosionHitsEveryBadEnemyOnScreenAndTheHammersPassivesStrengthenAndSpeedItUp()
         {
-            Play(1, "4");
+            PlayCell(1, hammer: "4");
             Assert.Equal(1.5f, Level.WhackStayMultiplier);
             Standing<SoldierEnemy>();
             var sheep = Standing<Sheep>();
@@ -443,7 +472,7 @@ namespace Tests
         [Fact]
         public void ADamageBuffLetsOneSmashKillASoldierWhileItLasts()
         {
-            Play(1, "7");
+            PlayCell(1, hammer: "7");
             Smash(SkillButton);
             var soldier = Standing<SoldierEnemy>();
             Smash(soldier);
@@ -457,9 +486,9 @@ namespace Tests
         [Fact]
         public void IgnoringDefensesASmashGoesThroughAShield()
         {
-            Play(107, "8");
-            Smash(SkillButton);
+            PlayCell(2, hammer: "8");
             var hidding = Standing<HiddingEnemy>(h => !(h is HiddingEnemy_Heal) && h.Defense_Sprite.enabled);
+            Smash(SkillButton);
             Smash(hidding);
             Assert.True(hidding.GetCurrentHealth() <= 0);
         }
@@ -467,7 +496,7 @@ namespace Tests
         [Fact]
         public void AFreezeKeepsTheEnemiesOnScreenStillForItsTime()
         {
-            Play(1, "2");
+            PlayCell(1, hammer: "2");
             var soldier = Standing<SoldierEnemy>();
             Smash(SkillButton);
             EngineLoop.Run(60 * 5);
@@ -478,7 +507,7 @@ namespace Tests
         [Fact]
         public void WhileTheFrostbiteBuffLastsEachHitFreezesTheEnemyHit()
         {
-            Play(1, "9");
+            PlayCell(1, hammer: "9");
             Smash(SkillButton);
             var soldier = Standing<SoldierEnemy>();
             Smash(soldier);
@@ -490,7 +519,7 @@ namespace Tests
         [Fact]
         public void TheShepherdsSkillCapturesTheSheepOnScreen()
         {
-            Play(1, "6");
+            PlayCell(1, hammer: "6");
             var sheep = Standing<Sheep>();
             Smash(SkillButton);
             Assert.Equal("Rescue", Animation(sheep));
@@ -499,7 +528,7 @@ namespace Tests
         [Fact]
         public void TheClearSkillWipesTheWormsInkOffTheScreen()
         {
-            Play(106, "5");
+            PlayCell(2, hammer: "5");
             var mask = Object.FindObjectOfType<MaskCamera>();
             Smash(Standing<EraseEnemy>());
             EngineLoop.Run(30);

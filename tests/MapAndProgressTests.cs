@@ -491,7 +491,8 @@ namespace Tests
 
             Tap(Map.Events);
             var events = Object.FindObjectsOfType<Event_UI>().ToDictionary(e => e.Name.text);
-            Assert.Equal(new[] { "choose_prize", "fast_puzzle", "memotest", "ninja", "sheep_hunt", "soldier_hunt", "survival", "time_attack", "time_survival", "versus", "week_survival" },
+            Assert.Equal(new[] { "bunnyzord", "choose_prize", "fast_puzzle", "hold", "hold_together", "link", "memotest", "ninja", "ninja_run", "ordered", "pete", "sheep_hunt",
+                "soldier_hunt", "spawner", "survival", "tentacool", "tentacruel", "time_attack", "time_survival", "versus", "week_survival" },
                 events.Keys.OrderBy(k => k, StringComparer.Ordinal));
             // The sheep hunt was played as often as it may be; only the special event has a leaderboard.
             Assert.False(events["sheep_hunt"].PlayButton.activeSelf);
