@@ -89,6 +89,12 @@ namespace Tests
             Touch(soldier);
             Assert.Equal(1f, soldier.GetCurrentHealth());
             Assert.Equal("0/50", Score);
+            // Paused and resumed with a tap on each button, the level plays on to its end.
+            Touch(GameObject.Find("PauseButton").transform);
+            EngineLoop.Run(30);
+            Assert.Equal(0f, Time.timeScale);
+            Touch(Object.FindObjectOfType<PausePanel>().transform.Find("ResumeButton"));
+            Assert.Equal(1f, Time.timeScale);
             Touch(soldier);
             EngineLoop.Run(60);
             Assert.Equal("10/50", Score);
@@ -129,7 +135,8 @@ namespace Tests
             var achievements = ServerData("achievement_progress");
             Assert.Equal(0, (int)achievements["Matches"]);
 
-            GameOver.ButtonReplay();
+            Settle();
+            Touch(GameOver.ReplayButton.transform);
             EngineLoop.RunUntil(() => GameOver == null && Level != null, 600);
             Assert.Equal(40, Level.Dto.LevelIndex);
             Assert.NotNull(Standing(EnemyType.BAD));
@@ -174,7 +181,13 @@ namespace Tests
             Assert.True(PFPlayerData.GetCurrencyBalance("SO") > coins);
             Assert.Equal(ServerCurrency("SO"), PFPlayerData.GetCurrencyBalance("SO"));
 
-            GameOver.ButtonMainMenu();
+            // The game over's replay plays the level again; lost this time, its main-menu button goes back to the map.
+            Touch(GameOver.ReplayButton.transform);
+            EngineLoop.RunUntil(() => GameOver == null && Level != null, 600);
+            EngineLoop.RunUntil(() => GameOver != null, 60 * 40);
+            Settle();
+            Assert.True(GameOver.LostPanel.activeSelf);
+            Touch(GameOver.MainMenuButton.transform);
             EngineLoop.RunUntil(() => SceneName == "02 Map", 600);
             Assert.Equal("02 Map", SceneName);
         }
@@ -196,7 +209,7 @@ namespace Tests
             Touch(soldier);
             Assert.Equal(2f, soldier.GetCurrentHealth());
 
-            pause.Resume();
+            Touch(pause.transform.Find("ResumeButton"));
             EngineLoop.Run(30);
             Assert.False(pause.gameObject.activeInHierarchy);
             Touch(soldier);

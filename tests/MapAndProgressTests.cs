@@ -243,7 +243,7 @@ namespace Tests
             var newLevel = levelUp?.LevelLabel.text;
             levelUp?.Continue();
             Settle();
-            Object.FindObjectOfType<GameOver_UI>().ButtonMainMenu();
+            Touch(Object.FindObjectOfType<GameOver_UI>().MainMenuButton.transform);
             EngineLoop.RunUntil(() => SceneName == "02 Map", 600);
             EngineLoop.Step();
             return newLevel;
