@@ -251,7 +251,7 @@ namespace Tests
             var newLevel = levelUp?.LevelLabel.text;
             levelUp?.Continue();
             Settle();
-            Object.FindObjectOfType<GameOver_UI>().ButtonMainMenu();
+            Touch(Object.FindObjectOfType<GameOver_UI>().MainMenuButton.transform);
             EngineLoop.RunUntil(() => SceneName == "02 Map", 600);
             EngineLoop.Step();
             return newLevel;
@@ -520,7 +520,8 @@ namespace Tests
 
             Tap(Map.Events);
             var events = Object.FindObjectsOfType<Event_UI>().ToDictionary(e => e.Name.text);
-            Assert.Equal(new[] { "choose_prize", "fast_puzzle", "memotest", "ninja", "sheep_hunt", "soldier_hunt", "survival", "time_attack", "time_survival", "versus", "week_survival" },
+            Assert.Equal(new[] { "bunnyzord", "choose_prize", "fast_puzzle", "hold", "hold_together", "link", "memotest", "ninja", "ninja_run", "ordered", "pete", "sheep_hunt",
+                "soldier_hunt", "spawner", "survival", "tentacool", "tentacruel", "time_attack", "time_survival", "versus", "week_survival" },
                 events.Keys.OrderBy(k => k, StringComparer.Ordinal));
             // The sheep hunt was played as often as it may be; only the special event has a leaderboard.
             Assert.False(events["sheep_hunt"].PlayButton.activeSelf);
