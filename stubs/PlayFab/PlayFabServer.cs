@@ -128,8 +128,8 @@ namespace PlayFab.Internal
                 created = true;
             }
             s_LoggedIn = id;
-            if (State.Players[id].LastLogin.Date < Now.Date) CloudScript.Execute(State.Players[id], "resetDailyData", null);
-            State.Players[id].LastLogin = Now;
+            if (Player.LastLogin.Date < Now.Date) CloudScript.Execute(Player, "resetDailyData", null);
+            Player.LastLogin = Now;
             return new LoginResult { PlayFabId = id, NewlyCreated = created };
         }
 
