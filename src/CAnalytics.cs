@@ -415,6 +415,7 @@ public class CAnalytics : MonoBehaviour {
         MWorld world = Singleton<CWorlds>.Instance.GetWorld(_levelDto.WorldId);
         GAProgressionStatus state = result ? GAProgressionStatus.Complete : GAProgressionStatus.Fail;
         GameAnalytics.NewProgressionEvent(state, world.Name, _levelDto.Difficulty.ToString(), _levelDto.LevelGameMode.ToString(), Singleton<CPlayerProgress>.Instance.GetTotalLevelsPlayed());
+        _levelDto = null;
     }
 
     void GameEndedFromPause()
@@ -423,6 +424,7 @@ public class CAnalytics : MonoBehaviour {
         MWorld world = Singleton<CWorlds>.Instance.GetWorld(_levelDto.WorldId);
         GAProgressionStatus state = GAProgressionStatus.Fail;
         GameAnalytics.NewProgressionEvent(state, world.Name, _levelDto.Difficulty.ToString(), _levelDto.LevelGameMode.ToString(), Singleton<CPlayerProgress>.Instance.GetTotalLevelsPlayed());
+        _levelDto = null;
     }
     #endregion
 

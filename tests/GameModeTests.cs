@@ -130,13 +130,31 @@ namespace Tests
         private static void Started() => EngineLoop.RunUntil(() => GameAnalytics.Events.Any(e => e.StartsWith("progression Start:")), 600);
 
         [Fact]
-        public void ALevelLeftDuringItsCountRecordsNoFailAndOneLeftAfterItsCountRecordsItsOwn()
+        public void ALevelLeftDuringItsCountRecordsNoProgressionWhateverItsDifficultyAndOneLeftAfterItsCountRecordsItsOwnFail()
         {
+            // The first cell is attacked by a level of FTUE difficulty, whose loading sends no level-loaded event.
+            OnMap(p =>
+            {
+                var progress = JObject.Parse((string)p["Data"]["progress"]["Value"]);
+                progress["WorldProgresses"][0]["UnlockedLevels"] = new JArray();
+                progress["WorldProgresses"][0]["AttackedLevels"] = new JArray(new JObject { ["I"] = 0, ["D"] = 2, ["M"] = 1, ["T"] = progress["LastAttack"] });
+                SetData(p, "progress", progress);
+            });
+            void LeaveDuringTheCount(Component start)
+            {
+                Touch(start);
+                EngineLoop.RunUntil(() => UnityEngine.Object.FindObjectOfType<StartCounter>() != null, 600);
+                GameAnalytics.Events.Clear();
+                LeaveFromPause();
+                Assert.DoesNotContain(GameAnalytics.Events, e => e.StartsWith("progression "));
+            }
+
             PlayEvent("soldier_hunt");
             GameAnalytics.Events.Clear();
             Started();
             GameEvents.EndGame();
             EndsWith(false, 7);
+            LeaveDuringTheCount(FirstCell);
 
             PlayEvent("survival");
             GameAnalytics.Events.Clear();
@@ -149,6 +167,7 @@ namespace Tests
             LeaveFromPause();
             Assert.Single(GameAnalytics.Events, e => e.StartsWith("progression Fail:") && e.Contains(":SURVIVAL "));
             Assert.DoesNotContain(GameAnalytics.Events, e => e.Contains(":OBJECTIVE "));
+            LeaveDuringTheCount(FirstCell);
         }
 
         [Fact]

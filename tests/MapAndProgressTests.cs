@@ -283,6 +283,32 @@ namespace Tests
         }
 
         [Fact]
+        public void ACellLostThenReplayedFromTheGameOverAndLostAgainCountsOnePlayedCell()
+        {
+            OnMap();
+            GameAnalytics.Events.Clear();
+            Tap(Map.Worlds[0].Levels[0]);
+            foreach (var replay in new[] { true, false })
+            {
+                // Lost once its count is over and its start is recorded.
+                EngineLoop.RunUntil(() => GameAnalytics.Events.Any(e => e.StartsWith("progression Start:")), 60 * 20);
+                GameEvents.EndGame();
+                EngineLoop.RunUntil(() => Object.FindObjectOfType<GameOver_UI>() != null, 600);
+                Settle();
+                var gameOver = Object.FindObjectOfType<GameOver_UI>();
+                GameAnalytics.Events.Clear();
+                Touch((replay ? gameOver.ReplayButton : gameOver.MainMenuButton).transform);
+                EngineLoop.RunUntil(() => Object.FindObjectOfType<GameOver_UI>() == null, 600);
+            }
+            EngineLoop.RunUntil(() => SceneName == "02 Map", 600);
+            Settle();
+            Assert.Equal(1, (int)World(1)["PlayedLevels"]);
+            Assert.Equal(1, Singleton<CPlayerProgress>.Instance.GetWorldProgress(1).PlayedLevels);
+            ReturnWith(p => { });
+            Assert.Equal(1, Singleton<CPlayerProgress>.Instance.GetWorldProgress(1).PlayedLevels);
+        }
+
+        [Fact]
         public void TimeAwayFromTheMapBringsAttacksOnPlayedCellsOfWorldsPlayedEnough()
         {
             StartAsReturningPlayer();

@@ -425,8 +425,10 @@ namespace PlayFab.Internal
                 if (attacked != null) attacked.Remove();
                 else
                 {
-                    Array(world, "UnlockedLevels").Where(l => (int)l["I"] == index).ToList().ForEach(l => l.Remove());
-                    world["PlayedLevels"] = (int)world["PlayedLevels"] + 1;
+                    // As the game counts it: a cell is played once, as it leaves the open cells; a replay counts nothing.
+                    var open = Array(world, "UnlockedLevels").Where(l => (int)l["I"] == index).ToList();
+                    open.ForEach(l => l.Remove());
+                    if (open.Count > 0) world["PlayedLevels"] = (int)world["PlayedLevels"] + 1;
                 }
                 SetData(player, "progress", progress.ToString(Formatting.None));
             }
