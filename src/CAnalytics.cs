@@ -379,7 +379,6 @@ public class CAnalytics : MonoBehaviour {
     #region Health
     void GameLoaded(float time)
     {
-        _levelDto = null;
         string ev = string.Format("{0}:{1}", KAnalytics.health, "mapToGame_load_time");
         float value = time;
         GameAnalytics.NewDesignEvent(ev, value);
