@@ -28,7 +28,7 @@ public static class BF_FormatHelpers
     public static string FormatHour(int totalSeconds)
     {
         TimeSpan ts = new TimeSpan(0, 0, totalSeconds);
-        int hours = ts.Hours;
+        int hours = (ts.Days * 24) + ts.Hours;
         string minutes, seconds;
 
         if (ts.Minutes > 9)

@@ -12,6 +12,7 @@ public class Button_Offset : MonoBehaviour
 	private bool _clicked;
 
 	private bool _playSound = true;
+	private EventTrigger.Entry _exitEntry;
 
 	void OnPress(bool pressedDown)
 	{
@@ -48,13 +49,15 @@ public class Button_Offset : MonoBehaviour
 
     private void AddPointerExit()
     {
-        //connecting again the pointer exit
+        //connecting the pointer exit once; the trigger keeps it while the button is disabled
+        if (_exitEntry != null) return;
         EventTrigger trigger = GetComponentInParent<EventTrigger>();
         
         EventTrigger.Entry entry = new EventTrigger.Entry();
         entry.eventID = EventTriggerType.PointerExit;
         entry.callback.AddListener((eventData) => { Fix_Position_Release(); });
         trigger.triggers.Add(entry);
+        _exitEntry = entry;
     }
 
 

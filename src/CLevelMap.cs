@@ -112,12 +112,12 @@ public class CLevelMap : MonoBehaviour, IClickableMap
 		{
 			_mapRewardId = world.MapRewardId;
 			_treasureAnim = GetComponentInChildren<Animator>();
-			_treasureAnim.transform.localPosition = Vector3.up * 0.2f;
 			if (_treasureAnim == null)
 			{
 				Debug.LogError("There a missing Animator for this treasure/chest");
 				return;
 			}
+			_treasureAnim.transform.localPosition = Vector3.up * 0.2f;
 			if (State == LevelState.LOCKED)
 			{
 				_treasureAnim.Play("TreasureIdle", 0, 0f);
@@ -149,12 +149,12 @@ public class CLevelMap : MonoBehaviour, IClickableMap
 		{
 			_mapRewardId = world.MapRewardId;
 			_treasureAnim = GetComponentInChildren<Animator>();
-			_treasureAnim.transform.localPosition = Vector3.up * 0.2f;
 			if (_treasureAnim == null)
 			{
 				Debug.LogError("There a missing Animator for this treasure/chest");
 				return;
 			}
+			_treasureAnim.transform.localPosition = Vector3.up * 0.2f;
 			if (State == LevelState.LOCKED)
 			{
 				_treasureAnim.Play("TreasureIdle", 0, 0f);
@@ -324,6 +324,7 @@ public class CLevelMap : MonoBehaviour, IClickableMap
     {
         if (!_attackShown && !_animInProgress)
         {
+            PoolBubble();
             var bubbleGo = _pool.GetObjectForType("map", "MapBubble");
             bubbleGo.transform.SetParent(transform);
             bubbleGo.transform.localPosition = Vector3.zero;

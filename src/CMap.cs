@@ -63,7 +63,7 @@ public class CMap : MonoBehaviour
 				worldProgresses[i].NBLevels = worldProgresses[i].PlayedLevels;
 			}
 		}
-		needsSave = needsSave || AddAttacks(worldInfo, progress);
+		needsSave = AddAttacks(worldInfo, progress) || needsSave;
 		for (var i = 0; i < worlds.Length; i++)
 		{
 		   	Worlds[i].ConfigWorldMap(worlds[i], worldProgresses[i], _newAttacks, Pool);
@@ -134,6 +134,11 @@ public class CMap : MonoBehaviour
 			if (Singleton<CPlayerProgress>.Instance.PlayedLevel != null && worldId == Singleton<CPlayerProgress>.Instance.PlayedLevel.WorldId)
 			{
 				availableLevels.Remove(Singleton<CPlayerProgress>.Instance.PlayedLevel.LevelIndex);
+			}
+			if (availableLevels.Count == 0)
+			{
+				// No played cell is left to attack: the attacks stay queued.
+				break;
 			}
 
 			var luckyLevel = Random.Range(0, availableLevels.Count);

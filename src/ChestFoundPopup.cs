@@ -83,7 +83,7 @@ public class ChestFoundPopup : MonoBehaviour
         _baseChestWon = JsonUtility.FromJson<Chest_Model>(catalogItem.CustomData);
         NewChest.Skeleton.SetSkin(_baseChestWon.Name);
         NewChest.transform.parent.gameObject.transform.localScale = Vector3.one * 1.4f;
-        GreenLabel.text = string.Format(Localization.Get("open_with_cost"), SPlayfab.GetChestSpeedupCost(_openingChest));
+        GreenLabel.text = string.Format(Localization.Get("open_with_cost"), SPlayfab.GetChestSpeedupCost(_baseChestWon));
         _greenAction = GrantAndOpen;
         OpeningChest.transform.parent.gameObject.SetActive(false);
         RedButton.SetActive(false);

@@ -164,14 +164,18 @@ public class ChestSlotUI : MonoBehaviour
 		{
 			return;
 		}
+		var baseChest = _chest.BaseChest;
 		SPlayfab.OpenChest(_chest, "myChests", delegate (MRewardResult reward)
 		{
 			BFEventsGameFlow.ShowPanelAndKeepPrevious(IXTERELPanelNames.ChestOpenUI, delegate (GameObject x)
 			{
-				x.GetComponent<ChestOpen>().ConfigChestOpen(reward, true);
+				x.GetComponent<ChestOpen>().ConfigChestOpen(reward, true, baseChest);
 
 			});
 		}, delegate (string error) {
+			BFEventsGameFlow.ShowPanel(IXTERELPanelNames.AreYouSure, delegate (GameObject x) {
+				x.GetComponent<SmartDialog>().Config(error, "", null, null, true);
+			});
 		});
 	}
 

@@ -111,9 +111,9 @@ public class Dropdown : MonoBehaviour
 
     public virtual string GetValue(string key)
     {
-        // Returns null when Data has not been created yet or lacks the key, so SelectedValueString
-        // is null before any selection.
-        if (Data != null && Data.ContainsKey(key))
+        // Returns null when the key is null, or Data has not been created yet or lacks the key, so
+        // SelectedValueString is null before any selection.
+        if (key != null && Data != null && Data.ContainsKey(key))
         {
             return Data[key];
         }

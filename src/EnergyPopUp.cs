@@ -52,9 +52,10 @@ public class EnergyPopUp : MonoBehaviour
     private void RechargeSuccess(ExecuteCloudScriptResult result)
     {
         PlayFab.Json.JsonObject json = (PlayFab.Json.JsonObject)result.FunctionResult;
-        json.TryGetValue("status", out object parseStatus);
+        object parseStatus = null;
+        json?.TryGetValue("status", out parseStatus);
 
-        bool status = Boolean.Parse(parseStatus.ToString());
+        bool status = parseStatus != null && Boolean.Parse(parseStatus.ToString());
 
         if (status)
         {
@@ -72,6 +73,7 @@ public class EnergyPopUp : MonoBehaviour
 
     private void RechargeError(PlayFabError error)
     {
+        BFHelpers.HideSpinner();
         CNoConnection.Instance.Show();
         Debug.Log(error.ErrorMessage);
     }

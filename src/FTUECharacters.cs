@@ -80,29 +80,30 @@ public class FTUECharacters : Midelio.Singleton<FTUECharacters>{
 
 	public void HideCharacters( Action callback = null)
 	{
-		if(_chars != null && _characterSkeletons != null && _dialog.gameObject.activeInHierarchy)
+		if(_chars != null && _characterSkeletons != null)
 		{
-			if(_dialog.transform.localScale.x != 0)
-			{
-				_dialog.transform.DOScale(0, 0.2f).SetUpdate(true).OnComplete(
-					()=>{
-						_dialog.gameObject.SetActive(false);
-						for (int i = 0; i < _characterSkeletons.Count; i++) {
-							var iaux = i;
-							_characterSkeletons[i].rectTransform.DOAnchorPosY(-1500, 0.25f).SetUpdate(true).OnComplete(
-								()=>{
-									_characterSkeletons[iaux].gameObject.SetActive(false);
-									if(iaux == _characterSkeletons.Count - 1 && callback != null)
+			// A dialog already hidden (inactive or scaled to nothing) goes at once; the characters leave all the same.
+			_dialog.transform.DOScale(0, _dialog.gameObject.activeInHierarchy && _dialog.transform.localScale.x != 0 ? 0.2f : 0f).SetUpdate(true).OnComplete(
+				()=>{
+					_dialog.gameObject.SetActive(false);
+					for (int i = 0; i < _characterSkeletons.Count; i++) {
+						var iaux = i;
+						_characterSkeletons[i].rectTransform.DOAnchorPosY(-1500, 0.25f).SetUpdate(true).OnComplete(
+							()=>{
+								_characterSkeletons[iaux].gameObject.SetActive(false);
+								if(iaux == _characterSkeletons.Count - 1)
+								{
+									_chars.gameObject.SetActive(false);
+									if(callback != null)
 									{
-										_chars.gameObject.SetActive(false);
 										callback();
 									}
 								}
-							);	
-						}
+							}
+						);	
 					}
-				);
-			}	
+				}
+			);
 		}
 		CharactersActive = false;
 	}	
@@ -164,6 +165,7 @@ public class FTUECharacters : Midelio.Singleton<FTUECharacters>{
 		{
 			if(_charactersAdded[i]==name)
 			{
+				Destroy(_characterSkeletons[i].gameObject);
 				_charactersAdded.RemoveAt(i);
 				_characterSkeletons.RemoveAt(i);
 				CharacterAnimStates.RemoveAt(i);

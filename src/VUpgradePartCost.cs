@@ -20,7 +20,7 @@ public class VUpgradePartCost : MonoBehaviour
         {
             gameObject.SetActive(true);
             Icon.sprite = SAssetBundles.LoadPartIcon(_UpgradePart.K);           
-            Amount.text = string.Format("{1}/{0}", _UpgradePart.A.ToString(), _playerPart.A.ToString());
+            Amount.text = string.Format("{1}/{0}", _UpgradePart.A.ToString(), (_playerPart != null ? _playerPart.A : 0).ToString());
         }
         else
         {

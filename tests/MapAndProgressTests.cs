@@ -140,6 +140,18 @@ namespace Tests
         }
 
         [Fact]
+        public void AnOpenCellKeepsOneBubbleWhenTheCellNextToItIsBought()
+        {
+            OnMap();
+            var cells = Map.Worlds[0].Levels;
+            Assert.Contains(cells[0], cells[1].Adjacents);
+            Tap(cells[1]);
+            Yes();
+            Assert.Single(cells[0].GetComponentsInChildren<VMapBubbleV2>(true));
+            Assert.Single(cells[1].GetComponentsInChildren<VMapBubbleV2>(true));
+        }
+
+        [Fact]
         public void ATreasureCellBoughtOpensItsChestAndGivesTheWorldsMapReward()
         {
             OnMap();
@@ -340,6 +352,28 @@ namespace Tests
             Assert.Contains(mode, new[] { GameMode.CLASSIC, GameMode.BOSS });
             Assert.Equal(mode == GameMode.BOSS ? 0 : 4, (int)World(1)["NBLevels"]);
             Assert.Empty(World(2)["AttackedLevels"]);
+        }
+
+        [Fact]
+        public void AnAttackDueOnAWorldWithNoPlayedCellToAttackStaysQueued()
+        {
+            StartAsReturningPlayer();
+            var cellCount = Map.Worlds[0].Levels.Length;
+            ReturnWith(p =>
+            {
+                // The record counts two played cells, but both of its cells are still open (none played).
+                var progress = JObject.Parse((string)p["Data"]["progress"]["Value"]);
+                var farm = progress["WorldProgresses"][0];
+                farm["LockedLevels"] = new JArray(Enumerable.Range(2, cellCount - 2));
+                farm["UnlockedLevels"] = new JArray(Enumerable.Range(0, 2).Select(i => new JObject { ["I"] = i, ["D"] = 1, ["M"] = 1 }));
+                farm["PlayedLevels"] = 2;
+                SetData(p, "progress", progress);
+            }, TimeSpan.FromMinutes(65));
+
+            // The map opens with its cells as the record has them; the attack due waits for a played cell.
+            Assert.Equal(LevelState.UNLOCKED, Map.Worlds[0].Levels[1].State);
+            Assert.Equal(1, (int)Data("progress")["QueuedAttacks"]);
+            Assert.Empty(World(1)["AttackedLevels"]);
         }
 
         // ---- daily missions -----------------------------------------------------------------------

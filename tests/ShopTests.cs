@@ -234,6 +234,23 @@ namespace Tests
         }
 
         [Fact]
+        public void ARefillLostWithTheConnectionTakesTheSpinnerDownForTheNoConnectionScreen()
+        {
+            StartAsReturningPlayer();
+            Singleton<CPlayerProgress>.Instance.LevelStarted(Singleton<EventsController>.Instance.GetEvents().First(e => e.EnergyCost == 1));
+            Settle();
+            Tap(Object.FindObjectOfType<ShowRechargeEnergyPanel>());
+            Tap(Shown<EnergyPopUp>().LabelCost);
+
+            // The server forgets the session before the player says yes: the refill fails.
+            PlayFab.Internal.PlayFabServer.Reset();
+            Yes();
+            Assert.True(Singleton<CNoConnection>.Instance.Panel.activeSelf);
+            Assert.False(SpinnerShown);
+            Assert.Equal(9, PFPlayerData.GetCurrencyBalance("EN"));
+        }
+
+        [Fact]
         public void SpentEnergyRechargesOnItsOwnOnceItsTimeHasPassed()
         {
             StartAsReturningPlayer();
