@@ -4,6 +4,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Midelio;
+using Spine.Unity;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Audio;
@@ -175,6 +176,8 @@ namespace Host
             var spinner = canvas.AddComponent<CSpinner>();
             spinner.Spinner = Scenes.Image("Spinner", c, false).gameObject;
             spinner.TextTween = Scenes.Image("SpinnerText", spinner.Spinner.transform).transform;
+            // The spinner's Spine animation, whose events pulse the text.
+            Scenes.Add<SkeletonAnimation>("SpinnerAnimation", spinner.Spinner.transform).gameObject.AddComponent<MeshRenderer>();
 
             var noConnection = canvas.AddComponent<CNoConnection>();
             noConnection.Panel = Scenes.Image("NoConnectionPanel", c, false).gameObject;

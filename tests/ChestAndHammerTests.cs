@@ -1,7 +1,7 @@
 // Chests and hammers, through the map's bottom bar and the game over: chests kept in the four slots,
 // started, sped up or opened on their timer (SPlayfab's chest calls and their cloud script
-// functions); a chest won after a level; the player's hammers (selected, shown with their skills,
-// chosen again, granted, upgraded).
+// functions); a chest won after a level (and the spinner its storing shows); the player's hammers
+// (selected, shown with their skills, chosen again, granted, upgraded).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -200,6 +200,24 @@ namespace Tests
             SameChestsOnBothSides();
             Assert.Equal("1", GameObject.Find("BottomButtons").GetComponent<VBottomButtons>().ChestConfig.NotifLabel.text);
             Assert.True(Rows()[1].ButtonStart.activeSelf);
+        }
+
+        [Fact]
+        public void TheSpinnerShownAgainPulsesItsTextOnceForEachEventOfItsAnimation()
+        {
+            StartAsReturningPlayer();
+            GrantChests(true, Enum_ChestTypes.RARE);
+            // Storing the chest shows the spinner twice, the second time while shown: it finds its animation.
+            Tap(ChestWonAfterALevel().GreenButton.transform);
+            EngineLoop.RunUntil(() => SceneName == MapScene.Name, 600);
+            Settle();
+            // The random hammer's call to the server shows it once more.
+            Bar("Hammers");
+            Tap(Shown<GetHammerFromCloudscript>());
+
+            var state = Object.FindObjectOfType<CSpinner>().Spinner.GetComponentInChildren<Spine.Unity.SkeletonAnimation>(true).state;
+            var pulses = (Delegate)typeof(Spine.AnimationState).GetField("Event", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(state);
+            Assert.Single(pulses.GetInvocationList());
         }
 
         [Fact]

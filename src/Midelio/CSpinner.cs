@@ -58,6 +58,8 @@ namespace Midelio
             if (_anim != null && _anim.state != null)
             {
                 var skeleton = _anim.skeleton;
+                // Unhooked first, so a spinner shown again still pulses once an event.
+                _anim.state.Event -= OnEventReceived;
                 _anim.state.Event += OnEventReceived;
             }
 
