@@ -36,9 +36,9 @@ namespace Midelio
         {
             for (int i = 0; i < Stats.Count; i++)
             {
-                // Reads _binder.item, which the binder sets in its own Start, so that Start must
-                // already have run.
-                BF_Stat storeStat = _binder.item.GetStat(Stats[i].StatKey);
+                // The catalogue entry is looked up here rather than read from _binder.item, which the
+                // binder sets in its own Start, which may run after this one.
+                BF_Stat storeStat = Singleton<StoreController>.Instance.GetStoreItem(_binder.ItemKey).GetStat(Stats[i].StatKey);
                 if (Singleton<UserController>.Instance.Inventory.GetItem(_binder.ItemKey) != null)
                 {
                     storeStat = Singleton<UserController>.Instance.Inventory.GetItem(_binder.ItemKey).GetStat(Stats[i].StatKey);

@@ -177,12 +177,12 @@ namespace Midelio
 
 				if(String.IsNullOrEmpty(stageCfg.SceneName) || stageCfg.SceneName == SceneManager.GetActiveScene().name)
 				{
-					BFEventsGameFlow.EnableHardwareBackButton(false);
-
 					if(String.IsNullOrEmpty(stageCfg.Key) == false && PlayerPrefs.GetInt(stageCfg.Key, 0) != 1)
 					{
 						return;
 					}
+
+					BFEventsGameFlow.EnableHardwareBackButton(false);
 
 					if(CurrentStageNumber == 0)
 					{

@@ -122,7 +122,7 @@ namespace Midelio
 			}
 		}
 
-		protected virtual void Destroy()
+		protected virtual void OnDestroy()
 		{
 			foreach(var t in TriggerConfigs)
 			{

@@ -240,9 +240,10 @@ namespace Midelio {
         /// Counts stacked overlay panels to choose between fading the overlay out and stepping it
         /// down under the next panel; whether the hiding panel is still counted depends on the
         /// caller, since HidePanel and remove-previous pop it before Hide while BackCoroutine pops
-        /// it after.
+        /// it after. An overlay panel being shown in its place (keepOverlay) is not stacked yet, and
+        /// keeps the overlay.
         /// </summary>
-        void OverlayOut(PanelAnimator panel, float animTime)
+        void OverlayOut(PanelAnimator panel, float animTime, bool keepOverlay)
         {
 
             if (UseOverlay && _overlay != null && panel.ShowOverlay())
@@ -250,7 +251,7 @@ namespace Midelio {
                 int count = OverlaysActive();
                 // At most one overlay panel left: fade to transparent, then deactivate the overlay
                 // and move it last so the next OverlayIn starts from the end.
-                if (count <= 1)
+                if (count <= 1 && !keepOverlay)
                 {
                     _overlayColor.DOColor(new Color(0, 0, 0, 0), animTime).OnComplete(() =>
                     {
@@ -547,6 +548,7 @@ namespace Midelio {
                 }
 
                 bool show = false;
+                bool overlayShown = false;
 
                 // If panel is already shown, don't  show it again or fire events
 
@@ -568,6 +570,7 @@ namespace Midelio {
                     if (pA != null && pA.ShowOverlay())
                     {
                         OverlayIn(pA);
+                        overlayShown = true;
                     }
                 }
                 // Hide last panel
@@ -584,7 +587,7 @@ namespace Midelio {
                         // Waits for Hide, which itself waits for the hide animation when that
                         // panel has WaitForPanelAnimations, so the old panel finishes leaving
                         // before the new one appears.
-                        yield return StartCoroutine(Hide(p, panelId));
+                        yield return StartCoroutine(Hide(p, panelId, overlayShown));
                     }
                 }
 
@@ -664,7 +667,7 @@ namespace Midelio {
 
         // Hide panel specified as parameter
         // Hides GameObject assigned inside Panel object passed as parameter, deactivates it and notifies BFEventsGameFlow that it has been removed from Stack.
-        private IEnumerator Hide(Panel panel, int panelId) {
+        private IEnumerator Hide(Panel panel, int panelId, bool keepOverlay = false) {
 
             // Just in case
             _panelHiding = panel.PanelGO;
@@ -680,7 +683,7 @@ namespace Midelio {
                 animDuration = panelAnimator.PlayBackwards();
                 if (panelAnimator.ShowOverlay())
                 {
-                    OverlayOut(panelAnimator, animDuration);    
+                    OverlayOut(panelAnimator, animDuration, keepOverlay);    
                 }
             }
 
@@ -691,22 +694,24 @@ namespace Midelio {
             // PanelHidden fires after the wait but before the object is pooled or switched off.
             BFEventsGameFlow.PanelHidden(panel, panelId);
 
-            if (_panelHiding != null) {
+            // The panel's own object, not _panelHiding, which a Hide started meanwhile may have
+            // set to another panel.
+            if (panel.PanelGO != null) {
 
                 // Pool-loaded panels go back to UIPool; all others are hidden with the Canvas or
                 // SetActive, mirroring Show.
                 if (panel.LoadingType == PanelLoadingType.Resources && UIPool != null)
                 {
-                    UIPool.PoolObject(_panelHiding, false);        
+                    UIPool.PoolObject(panel.PanelGO, false);        
                 }
                 else
                 {
                     
-                    Canvas panelCanvas = _panelHiding.GetComponent<Canvas>();
+                    Canvas panelCanvas = panel.PanelGO.GetComponent<Canvas>();
                     if (panelCanvas != null) {
                         panelCanvas.enabled = false;
                     } else {
-                        _panelHiding.SetActive(false);
+                        panel.PanelGO.SetActive(false);
                     }
                 }
                 // Clearing this lets BackCoroutine accept the next back request.

@@ -1,9 +1,9 @@
 /*
- * Moves this object's local position randomly for a set time whenever any script calls ShakeScreen
- * or ShakeScreenMaster. Those calls reach every enabled instance through static events subscribed
- * in OnEnable. Each accepted request stops the running shake and restarts it with the new values.
- * A master shake sets a flag that makes ordinary requests be ignored until a shake coroutine
- * finishes.
+ * Moves this object's local position randomly around its rest position for a set time whenever any
+ * script calls ShakeScreen or ShakeScreenMaster. Those calls reach every enabled instance through
+ * static events subscribed in OnEnable. Each accepted request stops the running shake and restarts
+ * it with the new values. A master shake sets a flag that makes ordinary requests be ignored until
+ * a shake coroutine finishes or the shake is stopped (StopShake, or the object disabled).
  */
 using System;
 using DG.Tweening;
@@ -43,14 +43,17 @@ namespace Midelio
         private void OnEnable()
         {
             // The rest position is captured here and restored when a shake ends. An attached
-            // camera's orthographic size is also scaled: for example, 5 times the default .95
-            // gives 4.75.
+            // camera's orthographic size is also scaled, on the first enable only: for example, 5
+            // times the default .95 gives 4.75.
             _originalPosition = transform.localPosition;
             
-            _cam = GetComponent<Camera>();
-            if (_cam != null)
+            if (_cam == null)
             {
-                _cam.orthographicSize *= FixedCamSize;            
+                _cam = GetComponent<Camera>();
+                if (_cam != null)
+                {
+                    _cam.orthographicSize *= FixedCamSize;            
+                }
             }
             
             OnShakeScreen += ShakeCamera;
@@ -63,6 +66,7 @@ namespace Midelio
         {
             OnShakeScreen -= ShakeCamera;
             OnShakeScreenMaster -= ShakeCameraMaster;            
+            StopShake();
         }
 
         public void ShakeCamera(Shake shake)
@@ -80,9 +84,23 @@ namespace Midelio
             StartCoroutine(ShakeCameraForSeconds(shake));
         }
 
+        /// <summary>
+        /// Stops a running shake as its end would: back at the rest position, animator on again and
+        /// the master flag cleared.
+        /// </summary>
         public void StopShake()
         {
             StopAllCoroutines();
+            if (shake > 0)
+            {
+                shake = 0;
+                transform.localPosition = _originalPosition;
+                if (ShouldDisableAnimators && _anim != null)
+                {
+                    _anim.enabled = true;
+                }
+            }
+            _masterShakeActive = false;
         }
 
         IEnumerator ShakeCameraForSeconds(Shake shakeAnim)
@@ -100,9 +118,9 @@ namespace Midelio
                 if (Time.timeScale != 0)
                 {
                     // Only x and y of the random point inside a sphere of radius shakeAmount are
-                    // used.
+                    // used, as an offset from the rest position.
                     var randomVector = Random.insideUnitSphere * shakeAmount;
-                    transform.localPosition = new Vector3(randomVector.x, randomVector.y, -10);
+                    transform.localPosition = _originalPosition + new Vector3(randomVector.x, randomVector.y, 0);
                     shake -= Time.deltaTime;
                 }
 

@@ -6,7 +6,7 @@ using UnityEngine;
 namespace Midelio
 {
     /*
-     * This class opens the store url set in AndroidURL when clicked.
+     * This class opens the store url of the platform it is built for (IosURL, WP8URL, else AndroidURL) when clicked.
      * 
      * instance it somewhere (doesn't have to be persistent), fill the links in the inspector.
      */
@@ -19,8 +19,13 @@ namespace Midelio
         private void OnClick()
         {
 
-            // AndroidURL is opened whichever platform the game runs on.
+#if UNITY_IOS
+            Application.OpenURL(IosURL);
+#elif UNITY_WP8
+            Application.OpenURL(WP8URL);
+#else
             Application.OpenURL(AndroidURL);
+#endif
         }
 
 
