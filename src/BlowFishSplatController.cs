@@ -68,12 +68,11 @@ public class BlowFishSplatController : MonoBehaviour {
     }
 
     IEnumerator StoreFish(GameObject fish, float delay, int quadrant) {
-        GetFishesFromQuadrant(quadrant).Add(fish);
-
         var img = fish.GetComponent<Image>();
         img.DOColor(new Color(1, 1, 1, 0), 0.25f).SetDelay(delay + 0.1f).OnComplete(delegate {
             img.color = Color.white;
             fish.SetActive(false);
+            GetFishesFromQuadrant(quadrant).Add(fish);
         });
 
         yield return null;

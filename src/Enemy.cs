@@ -186,6 +186,7 @@ public class Enemy : MonoBehaviour {
   virtual public void ConfigEnemy(SpawnPosition parent) {
     CancelInvoke();
     StopAllCoroutines();
+    _isFrozen = false;
     ConfigEnemy();
     HoldParticles(false);
 
@@ -384,7 +385,7 @@ public class Enemy : MonoBehaviour {
         TimeStamp = Time.time - TimeForTimestamp;
         StopAllCoroutines();
         if (gameObject.activeSelf) {
-          StartCoroutine(KillEnemyAfterDieAnimation());
+          _killEnemyAfterDieAnimationCo = StartCoroutine(KillEnemyAfterDieAnimation());
         }
       }
       else {

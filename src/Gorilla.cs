@@ -97,12 +97,12 @@ public class Gorilla : Enemy {
 
         yield return new WaitForSeconds(2.0f);
 
-        StartCoroutine(Fight());
-
         GameObject whiteOverlay = SAssetBundles.LoadUIElement("UI/gameplay", "WhiteOverlay");
         GameObject wo = Instantiate(whiteOverlay, GameUI.Instance.transform);
         WhiteOverlay woConfig = wo.GetComponent<WhiteOverlay>();
         _initialDelay = woConfig.StayWhiteTime + woConfig.TimeToFade;
+
+        StartCoroutine(Fight());
 
         yield return new WaitForSeconds(0.1f);
 
@@ -347,6 +347,7 @@ public class Gorilla : Enemy {
         float timeStaying = 0;
         float stayTime = Config.WhackStayTime * GameController.Instance.WhackStayMultiplier;
         while (timeStaying < stayTime) {
+            timeStaying += Time.deltaTime;
             yield return null;
         }
 

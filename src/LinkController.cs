@@ -75,7 +75,7 @@ public class LinkController : MonoBehaviour
 		{
 			foreach(var linkFx in _linkFxs)
 			{
-				Destroy(linkFx);
+				Destroy(linkFx.gameObject);
 			}
 			_linkFxs.Clear();
 		}
@@ -97,6 +97,15 @@ public class LinkController : MonoBehaviour
 	void OnDisable()
 	{
 	   GameEvents.OnGameEnded -= HideLink;
+	}
+
+	void OnDestroy()
+	{
+		if(_suscribed)
+		{
+			EnemyEvents.OnLinkSurvived -= LinkSurvived;
+			EnemyEvents.OnLinkBroken -= LinkBroken;
+		}
 	}
 
 	public void ConfigLinkController(LinkEnemy master, List<LinkEnemy> siblings)

@@ -150,7 +150,7 @@ public class LinkEnemy : Enemy
 
 	public override IEnumerator StayForSeconds()
 	{
-		if(IsMaster)
+		if(IsMaster && _siblingEnemies.Count > 0)
 		{
 			PrevLinkId = -1;
 			NextLinkId = 0;

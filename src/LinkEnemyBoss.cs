@@ -51,7 +51,7 @@ public class LinkEnemyBoss : LinkEnemy
 
 	public override IEnumerator StayForSeconds()
 	{
-		if(IsMaster)
+		if(IsMaster && _siblingEnemies.Count > 0)
 		{
 			PrevLinkId = -1;
 			NextLinkId = 0;

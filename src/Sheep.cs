@@ -44,7 +44,7 @@ public class Sheep : HoldEnemy
                 StopAllCoroutines();
                 if (gameObject.activeSelf)
                 {
-                    StartCoroutine(KillEnemyAfterDieAnimation());
+                    _killEnemyAfterDieAnimationCo = StartCoroutine(KillEnemyAfterDieAnimation());
                 }
             }
             else

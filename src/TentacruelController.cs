@@ -31,7 +31,7 @@ public class TentacruelController : SurvivalGameController, IBossController {
         ConfigSurvivalGameController(_dto);
     }
 
-    void Destroy() {
+    void OnDestroy() {
         Tentacruel.OnPhaseAdvanced -= AdvancePhase;
         BlowFishSplatController.OnTentacleAttacked -= TentacleAttacked;
     }

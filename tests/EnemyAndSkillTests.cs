@@ -35,7 +35,7 @@ namespace Tests
             });
         }
 
-        /// <summary>As Play, the level of a map cell: the farm's first cell, open already, or the beach's cell nearest the camera, opened on the server as a cell of the mode.</summary>
+        /// <summary>As Play, the level of a map cell: the farm's first cell, open already, or the beach's cell nearest the camera, opened on the server as a cell of the mode (the farm's as one of a mode other than classic).</summary>
         private static void PlayCell(int world, GameMode mode = GameMode.CLASSIC, string hammer = null)
         {
             StartAsReturningPlayer();
@@ -43,12 +43,12 @@ namespace Tests
             var index = world == 1 ? 0 : Array.IndexOf(cells, cells.OrderBy(c => Vector2.Distance(c.transform.position, Camera.main.transform.position)).First());
             Play(hammer, p =>
             {
-                if (world == 1) return;
+                if (world == 1 && mode == GameMode.CLASSIC) return;
                 var progress = JObject.Parse((string)p["Data"]["progress"]["Value"]);
-                var beach = progress["WorldProgresses"][1];
-                beach["State"] = 1;
-                beach["LockedLevels"].First(l => (int)l == index).Remove();
-                beach["UnlockedLevels"] = new JArray(new JObject { ["I"] = index, ["D"] = 1, ["M"] = (int)mode });
+                var cellWorld = progress["WorldProgresses"][world - 1];
+                cellWorld["State"] = 1;
+                cellWorld["LockedLevels"].FirstOrDefault(l => (int)l == index)?.Remove();
+                cellWorld["UnlockedLevels"] = new JArray(new JObject { ["I"] = index, ["D"] = 1, ["M"] = (int)mode });
                 SetData(p, "progress", progress);
             }, () => Map.Worlds[world - 1].Levels[index]);
         }
@@ -116,6 +116,8 @@ namespace Tests
             SoldierEnemy target = null;
             var arrow = Standing<ArrowEnemy>(a => (target = Level._enemiesOnScreen.OfType<SoldierEnemy>().FirstOrDefault(s => s.State == Enemy.EnemyState.STAYING
                 && InLine(a, s))) != null, 60f);
+            Smash(arrow);
+            // Hit again while it dies, it shoots no second arrow.
             Smash(arrow);
             EngineLoop.Run(20);
             Assert.True(arrow.Killed);
@@ -257,6 +259,22 @@ namespace Tests
             Swipe(link.Select(At));
             Smash(master);
             Assert.Equal(0f, master.GetCurrentHealth());
+
+            // Back from the pool, the master's link holds only the effects of its new segments.
+            var effects = master._linkController.transform;
+            Func<int> effectCount = () => effects.Cast<Transform>().Count(t => t.name.StartsWith(master._linkController.LinkFxPrefab.name));
+            Assert.Equal(2, effectCount());
+            Assert.True(Wait(() => Gone(master), 2f));
+            Standing<LinkEnemy>(l => l == master, 30f);
+            EngineLoop.Step();
+            Assert.Equal(2, effectCount());
+
+            // Left from the pause panel while the link shows, its controller no longer listens for the link's end.
+            Smash(GameObject.Find("PauseButton").transform);
+            EngineLoop.Step();
+            Object.FindObjectOfType<PausePanel>().GoToMain();
+            EngineLoop.RunUntil(() => SceneName == "02 Map", 600);
+            Assert.DoesNotContain(EnemyEvents.OnLinkSurvived.GetInvocationList(), d => d.Target is LinkController);
         }
 
         [Fact]
@@ -375,6 +393,9 @@ namespace Tests
         {
             Play("tentacruel");
             ReplayAfterTheLoss(40f);
+            // The lost level's controller no longer listens to the boss and its tentacles.
+            Assert.Equal(new object[] { Level }, Tentacruel.OnPhaseAdvanced.GetInvocationList().Select(d => d.Target));
+            Assert.Equal(new object[] { Level }, BlowFishSplatController.OnTentacleAttacked.GetInvocationList().Select(d => d.Target).OfType<GameController>());
 
             var boss = Object.FindObjectOfType<Tentacruel>();
             var tentacle = Standing<Tentacle>();
@@ -514,6 +535,35 @@ namespace Tests
             Assert.Equal(1f, soldier.GetCurrentHealth());
             EngineLoop.Run((int)(60 * 3.5f));
             Assert.Equal(Enemy.EnemyState.STAYING, soldier.State);
+        }
+
+        [Fact]
+        public void ASoldierKilledWhileFrozenLeavesItsHoleAgainWhenItComesBack()
+        {
+            PlayCell(1, hammer: "9");
+            Smash(SkillButton);
+            var soldier = Standing<SoldierEnemy>();
+            Smash(soldier);
+            Smash(soldier);
+            Assert.Equal(0f, soldier.GetCurrentHealth());
+            Assert.True(Wait(() => Gone(soldier), 2f));
+            Standing<SoldierEnemy>(s => s == soldier, 30f);
+            Assert.True(Wait(() => soldier.State != Enemy.EnemyState.STAYING, 5f));
+        }
+
+        [Fact]
+        public void TheGorillaComesUpOnlyOnceTheIntrosWhiteFlashHasFadedAndHalfASecondMore()
+        {
+            PlayCell(1, GameMode.BOSS);
+            Assert.True(Wait(() => Object.FindObjectOfType<WhiteOverlay>() != null, 10f));
+            var overlay = Object.FindObjectOfType<WhiteOverlay>();
+            var gorilla = Object.FindObjectsOfType<Gorilla>().Single(g => g.gameObject.activeInHierarchy && g.transform.parent != Level.Pool.transform);
+            Func<bool> up = () => gorilla.Mesh.gameObject.activeInHierarchy;
+            Assert.False(up());
+            var fade = overlay.StayWhiteTime + overlay.TimeToFade;
+            EngineLoop.Run((int)((fade + 0.5f) * 60) - 3);
+            Assert.False(up());
+            Assert.True(Wait(up, 0.2f));
         }
 
         [Fact]
