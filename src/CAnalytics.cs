@@ -525,7 +525,7 @@ public class CAnalytics : MonoBehaviour {
         {
             for (int i = 0; i < reward.P.Count; i++)
             {
-                string ev2 = string.Format("{0}:{1}:{2}:{3}", "sink", type, id, reward.P[i].K);
+                string ev2 = string.Format("{0}:{1}:{2}:{3}", "source", type, id, reward.P[i].K);
                 float value2 = reward.P[i].A;
                 GameAnalytics.NewDesignEvent(ev2, value2);
             }
@@ -534,7 +534,7 @@ public class CAnalytics : MonoBehaviour {
         {
             for (int i = 0; i < reward.H.Count; i++)
             {
-                string ev2 = string.Format("{0}:{1}:{2}:hammer:{3}", "sink", type, id, reward.H[i].ItemId);
+                string ev2 = string.Format("{0}:{1}:{2}:hammer:{3}", "source", type, id, reward.H[i].ItemId);
                 float value2 = 1;
                 GameAnalytics.NewDesignEvent(ev2, value2);
             }

@@ -6,9 +6,9 @@ using PlayFab.Json;
 using UnityEngine;
 
 public static class COfferManager {
-  private static List<MOffer> _availableOffers;
+  private static List<MOffer> _availableOffers = new List<MOffer>();
   private static Dictionary<string, Sprite> _offerImages;
-  private static List<CatalogItem> _offerItems;
+  private static List<CatalogItem> _offerItems = new List<CatalogItem>();
   private static MOffer _currentUserOffer;
   
   public static System.Action<string> OnOfferRemoved;

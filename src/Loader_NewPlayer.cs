@@ -32,6 +32,11 @@ public class Loader_NewPlayer : ILoadable
                         SPlayfab.UpdateServerTime();
                         PFPlayerData.UpdateUserAge();
                     }
+                    else
+                    {
+                        Singleton<CNoConnection>.Instance.Show();
+                        Loggable.Log(ELogType.Error, "NewPlayer", response.Error);
+                    }
                 },
                 obj =>
                 {

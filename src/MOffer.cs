@@ -39,8 +39,8 @@ public class MOffer
             isEqual = false;
         else
         {
-            for (int i = 0; i < Prereqs.Length; i++)
-                if (i < other.Prereqs.Length && !Prereqs[i].IsEqual(other.Prereqs[i]))
+            for (int i = 0; Prereqs != null && i < Prereqs.Length; i++)
+                if (other.Prereqs != null && i < other.Prereqs.Length && !Prereqs[i].IsEqual(other.Prereqs[i]))
                 {
                     isEqual = false;
                     break;

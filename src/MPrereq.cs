@@ -102,7 +102,7 @@ public class MPrereq
         if (!string.IsNullOrEmpty(value))
         {
            int counterNumericValue = -1;
-            int.TryParse(value,out counterNumericValue);
+            if (!int.TryParse(value,out counterNumericValue)) counterNumericValue = -1;
             if (counterNumericValue != -1)
             {
                 if (Comp == "g")

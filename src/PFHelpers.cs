@@ -43,7 +43,7 @@ public class PFHelpers : MonoBehaviour
             while (!ww.isDone);
 
             filePath = Application.persistentDataPath + relativePath;
-            File.WriteAllBytes(filePath, ww.bytes);
+            if (string.IsNullOrEmpty(ww.error)) File.WriteAllBytes(filePath, ww.bytes);
             path = filePath;
         }
         else

@@ -385,7 +385,8 @@ public class PFPlayerData : Loggable {
 	private static void GetOfflinePlayerData() {
 		if ( PFConfig.UseOffline ) {
 			Log(ELogType.Info, "LoadPlayerData", "PlayerData Loaded from local");
-			_playerData = JsonWrapper.DeserializeObject<Dictionary<string, UserDataRecord>>(PFHelpers.GetFile<LocalPlayerData>("playerData").PlayerData);
+			var localPlayerData = PFHelpers.GetFile<LocalPlayerData>("playerData");
+			_playerData = localPlayerData != null ? JsonWrapper.DeserializeObject<Dictionary<string, UserDataRecord>>(localPlayerData.PlayerData) : new Dictionary<string, UserDataRecord>();
 			if ( OnPlayerDataLoaded != null ) {
 				OnPlayerDataLoaded();
 			}
@@ -445,7 +446,7 @@ public class PFPlayerData : Loggable {
 	
 	public static void SetCounters(List<MCounter> counters, bool onlyLocal = false) {
 		if ( _counters == null ) {
-			_counters = GetFromPlayerData<Dictionary<string, string>>("counters");
+			_counters = GetFromPlayerData<Dictionary<string, string>>("counters") ?? new Dictionary<string, string>();
 		}
 		for ( int i = 0; i < counters.Count; i++ ) {
 			var newCounter = counters[i];
@@ -467,7 +468,7 @@ public class PFPlayerData : Loggable {
 
 	public static void SetCounter(MCounter counter, bool onlyLocal = false) {
 		if ( _counters == null ) {
-			_counters = GetFromPlayerData<Dictionary<string, string>>("counters");
+			_counters = GetFromPlayerData<Dictionary<string, string>>("counters") ?? new Dictionary<string, string>();
 		}
 		if ( _counters.ContainsKey(counter.Type) ) {
 			if ( !counter.ShouldAdd ) {
@@ -485,7 +486,7 @@ public class PFPlayerData : Loggable {
 
 	public static void DeleteCounter(string key, bool onlyLocal = false) {
 		if ( _counters == null ) {
-			_counters = new Dictionary<string, string>();
+			_counters = GetFromPlayerData<Dictionary<string, string>>("counters") ?? new Dictionary<string, string>();
 		}
 		if ( _counters.ContainsKey(key) ) {
 			_counters.Remove(key);

@@ -344,7 +344,7 @@ public class SPlayfab : MonoBehaviour
                 var counter = new MCounter()
                 {
                     Type = string.Format("world_{0}_tier", worlds[i].WorldId.ToString()),
-                    Amount = (amount/costAmount).ToString()
+                    Amount = (costAmount > 0 ? amount/costAmount : 0).ToString()
                 };
                 counters.Add(counter);
             }
@@ -874,7 +874,7 @@ public class SPlayfab : MonoBehaviour
         {
             mission.Amount += amount;
 
-            if(mission.Amount == mission.Total)
+            if(mission.Amount >= mission.Total)
             {
                 mission.IsComplete = true;
             }
@@ -941,7 +941,7 @@ public class SPlayfab : MonoBehaviour
 
     public static int GetPlays(int id)
     {
-        var ev = _events.EventPlays.Where(x => x.Id == id).FirstOrDefault();
+        var ev = GetEvents()?.EventPlays.Where(x => x.Id == id).FirstOrDefault();
         if (ev != null)
         {
             return ev.Plays;

@@ -106,18 +106,8 @@ namespace Tests
         [Fact]
         public void ANewerVersionInTitleDataStopsTheLoadingAndItsButtonSendsThePlayerToTheStore()
         {
-            var titleData = (Dictionary<string, string>)typeof(PlayFabServer)
-                .GetProperty("TitleData", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            var version = titleData["version"];
-            titleData["version"] = "1.0.1";
-            try
-            {
-                StartGame();
-            }
-            finally
-            {
-                titleData["version"] = version;
-            }
+            SetTitleData("version", "1.0.1");
+            StartGame();
 
             Assert.Equal(Host.LoaderScene.Name, SceneName);
             var forceUpdate = Object.FindObjectOfType<CForceUpdate>();

@@ -67,6 +67,20 @@ namespace Tests
             return value is ICollection ? Activator.CreateInstance(value.GetType(), value) : value;
         }
 
+        private readonly Dictionary<string, string> m_TitleDataBefore = new Dictionary<string, string>();
+
+        /// <summary>The title's data on the server, as the stand-in serves it to every test.</summary>
+        protected static Dictionary<string, string> TitleData => (Dictionary<string, string>)typeof(PlayFabServer)
+            .GetProperty("TitleData", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+
+        /// <summary>Sets a key of the title's data, or removes it with null, for this test only.</summary>
+        protected void SetTitleData(string key, string value)
+        {
+            if (!m_TitleDataBefore.ContainsKey(key)) m_TitleDataBefore[key] = TitleData.TryGetValue(key, out var before) ? before : null;
+            if (value == null) TitleData.Remove(key);
+            else TitleData[key] = value;
+        }
+
         /// <summary>The PlayFab stand-in's saved state of the players.</summary>
         protected static string StateFile => Path.Combine(PlayFabServer.DataFolder, "playfab_state.json");
 
@@ -180,6 +194,7 @@ namespace Tests
         public void Dispose()
         {
             EngineLoop.Reset();
+            foreach (var pair in m_TitleDataBefore) SetTitleData(pair.Key, pair.Value);
             try
             {
                 Directory.Delete(Root, true);

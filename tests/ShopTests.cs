@@ -4,6 +4,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using GameAnalyticsSDK;
 using Host;
 using Midelio;
 using Newtonsoft.Json.Linq;
@@ -128,6 +129,20 @@ namespace Tests
         }
 
         [Fact]
+        public void ABoughtChestIsReportedAsHaSpentAndItsPartsAsGained()
+        {
+            StartAsReturningPlayer();
+            Click(OpenShop().ContentParent.GetComponentsInChildren<VChestShopItem>()[0].ButtonCost);
+            GameAnalytics.Events.Clear();
+            Yes();
+            EngineLoop.RunUntil(() => Shown<ChestOpen>() != null, 300);
+
+            Assert.Contains("resource Sink:HA 10 shop:normal", GameAnalytics.Events);
+            Assert.Contains("design source:shop:normal:wood 5", GameAnalytics.Events);
+            Assert.DoesNotContain(GameAnalytics.Events, e => e.StartsWith("design sink:"));
+        }
+
+        [Fact]
         public void StorePackGrantsNothingUnpaidAndThePackOncePaid()
         {
             StartAsReturningPlayer();
@@ -195,6 +210,55 @@ namespace Tests
             Assert.True(banner.gameObject.activeSelf);
             EngineLoop.Run(11 * 60);
             Assert.False(banner.gameObject.activeSelf);
+        }
+
+        /// <summary>The title's starter offer as always on: no prereqs.</summary>
+        [Fact]
+        public void AnOfferWithNoPrereqsMarksTheShopButtonOnlyWhileItIsNew()
+        {
+            var offers = JArray.Parse(TitleData["offers"]);
+            ((JObject)offers[0]).Remove("Prereqs");
+            SetTitleData("offers", offers.ToString(Newtonsoft.Json.Formatting.None));
+
+            // The first time on the map the shop's button marks the new offer; the next start, the same offer, no mark.
+            StartAsReturningPlayer();
+            Settle();
+            Assert.True(Object.FindObjectOfType<VBottomButtons>().ShopConfig.NotifBubble.activeSelf);
+            Assert.Equal("starter:1", (string)ServerData("current_offer")["Id"]);
+            Restart();
+            StartGame();
+            CloseOfferPopup();
+            Assert.False(Object.FindObjectOfType<VBottomButtons>().ShopConfig.NotifBubble.activeSelf);
+        }
+
+        [Fact]
+        public void WithNoOffersInTitleDataTheGameLoadsAndTheMapAndShopShowNone()
+        {
+            SetTitleData("offers", null);
+
+            Assert.Equal("02 Map", StartAsReturningPlayer());
+            Settle();
+            Assert.Null(Shown<VOfferPopup>());
+            Assert.Null(Shown<VOfferBadge>());
+            Assert.True(Object.FindObjectOfType<COfferFeatured>().NoOffer.activeSelf);
+            Assert.False(Object.FindObjectOfType<VBottomButtons>().ShopConfig.NotifBubble.activeSelf);
+            var shop = OpenShop();
+            Assert.False(shop.OfferBanner.gameObject.activeSelf);
+            Assert.Equal(7, shop.ContentParent.GetComponentsInChildren<VShopItem>().Length);
+
+            // A store pack, paid (tests only), is no offer: the game gives it as the server did.
+            UM_InAppService.RegisterProduct("ha_pack_small", "$1.99");
+            UM_InAppService.TestPaidForTests = true;
+            try
+            {
+                Click(shop.ContentParent.GetComponentInChildren<VShopItem>().ButtonCost);
+            }
+            finally
+            {
+                UM_InAppService.TestPaidForTests = false;
+            }
+            Assert.Equal((130, 130), (ServerCurrency("HA"), PFPlayerData.GetCurrencyBalance("HA")));
+            Assert.False(SpinnerShown);
         }
 
         [Fact]
