@@ -95,6 +95,7 @@ public class EventNinjaController : SurvivalGameController
                 else
                 {
                     Debug.Log("There are no objects in the pool! If you are adding objects to PooledObjects array manually, make sure to call Pool.Init() after doing it");
+                    PositionNowFree(spawn);
                 }
             }
         }

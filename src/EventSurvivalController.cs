@@ -1,6 +1,7 @@
 using Midelio;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 public class EventSurvivalController : SurvivalGameController
@@ -65,7 +66,7 @@ public class EventSurvivalController : SurvivalGameController
                         for (int i = 0; i < _progression.Waves[_currentWave].Enemies.Length; i++)
                         {
                             string[] split = _progression.Waves[_currentWave].Enemies[i].Split(':');
-                            var prob = new ProbabilityObject(split[0], float.Parse(split[1]));
+                            var prob = new ProbabilityObject(split[0], float.Parse(split[1], CultureInfo.InvariantCulture));
                             EnemyProbability.AddObject(prob);
                         }
 

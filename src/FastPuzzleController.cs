@@ -2,6 +2,7 @@ using System;
 using UnityEngine;
 using Midelio;
 using System.Collections.Generic;
+using System.Globalization;
 
 public class FastPuzzleController : SurvivalGameController
 {
@@ -83,7 +84,7 @@ public class FastPuzzleController : SurvivalGameController
             {
                 string[] s = baseDTO.Enemies[i].Split(':');
                 MidelioPrefab bfPrefab;
-                Midelio.ProbabilityObject pO = new ProbabilityObject(s[0], float.Parse(s[1]));
+                Midelio.ProbabilityObject pO = new ProbabilityObject(s[0], float.Parse(s[1], CultureInfo.InvariantCulture));
                 EnemyProbability.AddObject(pO);
 
                 EnemyConfig config = Midelio.Singleton<EnemyController>.Instance.GetEnemyConfig(s[0]);
@@ -170,6 +171,7 @@ public class FastPuzzleController : SurvivalGameController
                 else
                 {
                     Debug.Log("There are no objects in the pool! If you are adding objects to PooledObjects array manually, make sure to call Pool.Init() after doing it");
+                    PositionNowFree(spawnPosition);
                 }
             }
         }

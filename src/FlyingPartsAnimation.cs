@@ -53,6 +53,7 @@ public class FlyingPartsAnimation : MonoBehaviour {
 
     void AnimationEnded() {
         Debug.Log("<color=white>Flying parts: ENDED</color>");
+        _startAnimationCo = null;
         _pool.PoolObject(gameObject, true);
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Midelio;
@@ -84,6 +85,7 @@ public class GameController : Singleton<GameController> {
 			{
 				HackUsed = true;
 				ForceWin = true;
+				_alreadyHacked = true;
 				StopAllCoroutines();
 				foreach(Enemy en in _enemiesOnScreen)
 				{
@@ -210,7 +212,7 @@ public class GameController : Singleton<GameController> {
 			for (int i = 0; i < baseDTO.Enemies.Length; i++)
 			{
 				string[] arrVal = baseDTO.Enemies[i].Split(':');
-				ProbabilityObject newPrObject = new ProbabilityObject(arrVal[0], float.Parse(arrVal[1]));
+				ProbabilityObject newPrObject = new ProbabilityObject(arrVal[0], float.Parse(arrVal[1], CultureInfo.InvariantCulture));
 				EnemyProbability.AddObject(newPrObject);
 				EnemyConfig ec = Singleton<EnemyController>.Instance.GetEnemyConfig(arrVal[0]);
 				prefabs.Add(new MidelioPrefab { BundleName = ec.AssetBundle, PrefabName = ec.Name });
@@ -376,6 +378,9 @@ public class GameController : Singleton<GameController> {
 					}
 				}, delegate(string error)
 				{
+					// Without the server's answer the result shows with no reward.
+					gameOverReward = new PFBaseResponse { Data = JsonWrapper.SerializeObject(new MRewardResult()) };
+					ShowGameOverUI(gameOverChestModel.Name, won, gameOverReward, false);
 				}
 			);
 		}
@@ -556,6 +561,7 @@ public class GameController : Singleton<GameController> {
 				else
 				{
 					Debug.Log("There are no objects in the pool! If you are adding objects to PooledObjects array manually, make sure to call Pool.Init() after doing it");
+					PositionNowFree(sp);
 				}
 			}
 		}
@@ -636,6 +642,7 @@ public class GameController : Singleton<GameController> {
 				else
 				{
 					Debug.Log("POOL RETURNED NULL (SPAWN SPECIFIC ENEMIES)");
+					PositionNowFree(sp);
 				}
 			}
 		}

@@ -270,9 +270,9 @@ public class GameUI : Singleton<GameUI>
     {
         if(!_bossMode && _killObjective == null && _collectObjective == null)
         {
-            PointsScore.text = string.Format("{0}/{1}", _playerScore, _pointObjective);
+            PointsScore.text = _pointObjective > 0 ? string.Format("{0}/{1}", _playerScore, _pointObjective) : _playerScore.ToString();
 
-            PlayerScore_Progress.fillAmount = _playerScore / _pointObjective;
+            PlayerScore_Progress.fillAmount = _pointObjective > 0 ? _playerScore / _pointObjective : 0f;
         }
     }
     #endregion

@@ -35,6 +35,6 @@ public class HelpTrigger : MonoBehaviour
 
     private Vector3 GetWorldPos()
     {
-        return _UIcamera.transform.InverseTransformPoint(_UIcamera.ScreenToWorldPoint(Input.touches[Input.touchCount - 1].position));
+        return _UIcamera.transform.InverseTransformPoint(_UIcamera.ScreenToWorldPoint(Input.touchCount > 0 ? (Vector3)Input.touches[Input.touchCount - 1].position : Input.mousePosition));
     }
 }

@@ -426,6 +426,7 @@ public class InGameHelp : MonoBehaviour
             StopCoroutine(_linkCoroutine);
             _linkController = null;
             _handAnimation.gameObject.SetActive(false);
+            _isHelpIsRunning = false;
             ShowUnknownHelp();
         }
     }

@@ -176,7 +176,7 @@ public class ObjectiveController : MonoBehaviour
 	
 	private void EnemyKilled(Enemy en, bool wasHitByPlayer)
 	{
-		if (wasHitByPlayer && CurrentObjective == Objective.KILL)
+		if (CurrentObjective == Objective.KILL)
 		{
 			KillObjective _killObjective = (KillObjective)ObjectiveProgress;
 			if (_killObjective.What == en.NameInPlayfab)

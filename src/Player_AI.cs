@@ -180,6 +180,7 @@ public class Player_AI : MonoBehaviour
         int nextOrder = e.OrderNumber + 1;
 
         var options = _currentEnemies.Where(en => en.Config.Points > 0 && en.State == Enemy.EnemyState.STAYING && en is OrderedEnemy).ToList();
+        _priorityEnemy = null;
 
         for (int i = 0; i < options.Count; i++)
         {

@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 
 public class Skill_BuffDamage : Skill_Buff 
 {
@@ -28,7 +29,7 @@ public class Skill_BuffDamage : Skill_Buff
 	public override void HandleHammerHitTrigger(Hammer_Instance hammer)
 	{
 		base.HandleHammerHitTrigger(hammer);
-		float hitChance = float.Parse(SkillModel.Data);
+		float hitChance = float.Parse(SkillModel.Data, CultureInfo.InvariantCulture);
 		if(Random.Range (0f, 1f) < hitChance)
 		{
 			SkillModel.Awaken = SkillModel.Base;

@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 using System.Collections.Generic;
 
 public class Skill_Explotion : Skill_Gameplay 
@@ -42,7 +43,7 @@ public class Skill_Explotion : Skill_Gameplay
 	public override void HandleSkillUseTrigger(Hammer_Instance hammer)
 	{
 		base.HandleSkillUseTrigger(hammer);
-		float hitChance = float.Parse(SkillModel.Data);
+		float hitChance = float.Parse(SkillModel.Data, CultureInfo.InvariantCulture);
         if(Random.Range(0f, 1f) < hitChance)
         {
             float multiplier = SkillModel.Base;

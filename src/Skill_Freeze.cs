@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 using System.Collections;
 
 public class Skill_Freeze : Skill_Gameplay
@@ -15,7 +16,7 @@ public class Skill_Freeze : Skill_Gameplay
 	public override void HandleSkillUseTrigger(Hammer_Instance hammer)
 	{
 		base.HandleSkillUseTrigger(hammer);
-		float hitChance = float.Parse(SkillModel.Data);
+		float hitChance = float.Parse(SkillModel.Data, CultureInfo.InvariantCulture);
 		if(Random.Range(0f, 1f) < hitChance)
 		{
             GameEvents.Freeze(SkillModel.Duration, this.CanFreezeSheep, this.IgnoresDefenses);
@@ -25,7 +26,7 @@ public class Skill_Freeze : Skill_Gameplay
 	public override void HandleHammerHitTrigger(Hammer_Instance hammer)
 	{
 		base.HandleHammerHitTrigger(hammer);
-		float hitChance = float.Parse(SkillModel.Data);
+		float hitChance = float.Parse(SkillModel.Data, CultureInfo.InvariantCulture);
 		if(Random.Range(0f, 1f) < hitChance)
 		{
 			hammer.CanFreeze = true;

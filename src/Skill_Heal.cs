@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 
 public class Skill_Heal : Skill_Gameplay
 {
@@ -22,7 +23,7 @@ public class Skill_Heal : Skill_Gameplay
 	{
 		base.HandleHammerHitTrigger (hammer);
 
-		float healChance = float.Parse (SkillModel.Data);
+		float healChance = float.Parse (SkillModel.Data, CultureInfo.InvariantCulture);
 
 		if(Random.Range(0.0f, 1.0f) <= healChance)
 		{
@@ -36,7 +37,7 @@ public class Skill_Heal : Skill_Gameplay
 	{
 		base.HandleSkillUseTrigger (hammer);
 		
-		float healChance = float.Parse (SkillModel.Data);
+		float healChance = float.Parse (SkillModel.Data, CultureInfo.InvariantCulture);
 		
 		if(Random.Range(0.0f, 1.0f) < healChance)
 		{

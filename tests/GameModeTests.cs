@@ -218,6 +218,65 @@ namespace Tests
         }
 
         [Fact]
+        public void ALevelWithoutAPointsObjectiveShowsTheScoreAloneAndNoProgress()
+        {
+            // The time survival's objective is to stay alive: it has no points to reach.
+            PlayEvent("time_survival");
+            Enemy soldier = null;
+            EngineLoop.RunUntil(() => (soldier = Level._enemiesOnScreen.FirstOrDefault(e => e.State == Enemy.EnemyState.STAYING)) != null, 600);
+            Touch(soldier);
+            Touch(soldier);
+            EngineLoop.Run(30);
+            Assert.Equal("10", GameUI.Instance.PointsScore.text);
+            Assert.Equal(0f, GameUI.Instance.PlayerScore_Progress.fillAmount);
+        }
+
+        [Fact]
+        public void AWeeklySurvivalEventsSecondWaveComesInACommaDecimalLocale()
+        {
+            PlayEvent("week_survival");
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("fr-FR");
+            try
+            {
+                // The player lets the first soldier get away, smashes the next three (two taps each), and heals once with the hammer's skill.
+                var level = (SurvivalGameController)Level;
+                var seen = new System.Collections.Generic.List<float>();
+                var before = new System.Collections.Generic.List<Enemy>();
+                Enemy first = null;
+                var firstGone = false;
+                var taps = 0;
+                var healed = false;
+                while (GameOver == null && Time.time < 60f * 5)
+                {
+                    foreach (var e in level._enemiesOnScreen.Except(before)) { seen.Add(Time.time); first = first ?? e; }
+                    before = level._enemiesOnScreen.ToList();
+                    firstGone = firstGone || (first != null && !before.Contains(first));
+                    var soldier = level._enemiesOnScreen.Where(e => e.State == Enemy.EnemyState.STAYING && e.IsAlive() && (firstGone || e != first))
+                        .OrderBy(e => e.GetCurrentHealth()).FirstOrDefault();
+                    if (!healed && level.CurrentHealth < 3f)
+                    {
+                        healed = true;
+                        Touch(UnityEngine.Object.FindObjectOfType<SkillButton>());
+                    }
+                    else if (soldier != null && taps < 6)
+                    {
+                        taps++;
+                        Touch(soldier);
+                    }
+                    else EngineLoop.Step();
+                }
+                // The second wave (soldiers and sheep, weights written with a dot) comes ten seconds after the first.
+                Assert.True(seen.Max() - seen.Min() >= 10f - 0.1f);
+                EndsWith(false, 10);
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void ANinjaEventPostsItsScoreToTheLeaderboardWhetherWonOrLost()
         {
             PlayEvent("ninja");

@@ -205,6 +205,62 @@ namespace Tests
         }
 
         [Fact]
+        public void TheWinButtonWinsALevelOnceAndTheServerPaysItOnce()
+        {
+            OnMap();
+            Tap(Object.FindObjectOfType<CMap>().Worlds[0].Levels[0]);
+            EngineLoop.RunUntil(() => SceneName == "03 Game" && Level != null, 600);
+            Standing(EnemyType.BAD);
+            var errors = new List<string>();
+            Application.LogCallback record = (text, stack, type) => { if (type == LogType.Exception) errors.Add(text); };
+            Application.logMessageReceived += record;
+            try
+            {
+                // The win button of a debug build.
+                GameEvents.ButtonWin();
+                EngineLoop.Run(30);
+                Settle();
+            }
+            finally
+            {
+                Application.logMessageReceived -= record;
+            }
+            // The level's end is determined once: the frames after it determine nothing again.
+            Assert.Empty(errors);
+            Assert.True(GameOver.WonPanel.activeSelf);
+            Assert.Equal("40", (string)ServerData("counters")["xp"]);
+        }
+
+        [Fact]
+        public void ALevelWhoseEndTheServerCannotRecordStillShowsItsGameOver()
+        {
+            PlayALevelAsReturningPlayer();
+            Standing(EnemyType.BAD);
+            // The connection drops during the level; its clock runs out.
+            PlayFabServer.Reset();
+            EngineLoop.RunUntil(() => GameOver != null, 60 * 40);
+            Assert.NotNull(GameOver);
+            Assert.True(GameOver.LostPanel.activeSelf);
+            Assert.True(Singleton<CNoConnection>.Instance.Panel.activeSelf);
+        }
+
+        [Fact]
+        public void ALevelsEnemyWeightsReadTheSameInACommaDecimalLocale()
+        {
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("fr-FR");
+            try
+            {
+                PlayALevelAsReturningPlayer(1, LevelDifficulty.NONE, GameMode.CLASSIC);
+                Assert.NotNull(Standing(EnemyType.BAD));
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void PauseFreezesTheLevelUntilResumedAndLeavingFromPauseRecordsTheLevelAsLost()
         {
             var level = PlayALevelAsReturningPlayer();

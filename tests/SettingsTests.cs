@@ -198,6 +198,22 @@ namespace Tests
         }
 
         [Fact]
+        public void PressingAWorldBadgeWithTheMouseShowsItsHelpUntilTheButtonIsReleased()
+        {
+            StartAsReturningPlayer();
+            Settle();
+            var at = Host.PlayerTaps.ScreenPoint(GameObject.Find("farm_bonus"));
+            Input.SetMouse(at, 0, true);
+            Settle();
+            var popup = Object.FindObjectOfType<HelpPopup>();
+            Assert.Equal(Localization.Get("farm_bonus"), popup.Title.text);
+
+            Input.SetMouse(at, 0, false);
+            Settle();
+            Assert.False(popup.isActiveAndEnabled);
+        }
+
+        [Fact]
         public void ASmashShakesTheScreenUntilTheSettingSwitchesItOff()
         {
             Assert.Equal("03 Game", StartGame());
