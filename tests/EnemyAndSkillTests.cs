@@ -508,21 +508,21 @@ namespace Tests
         public void APassiveDamageBuffComesAtItsChanceOnAHitInACommaDecimalLocale()
         {
             Play("time_attack", hammer: "5");
-            var culture = System.Globalization.CultureInfo.CurrentCulture;
             var buffs = 0;
             Action<Skill_Buff> added = b => buffs += b.SkillModel.ID == "buffdmg_2" ? 1 : 0;
             BuffController.OnBuffAdded += added;
             try
             {
-                System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
-                var hits = 0;
-                for (; hits < 8; hits++) Smash(Standing<SoldierEnemy>(s => s.IsAlive()));
-                // The title gives it a chance of 0.2 a hit: some hits, not every one.
-                Assert.InRange(buffs, 1, hits / 2);
+                InCommaDecimalLocale(() =>
+                {
+                    var hits = 0;
+                    for (; hits < 8; hits++) Smash(Standing<SoldierEnemy>(s => s.IsAlive()));
+                    // The title gives it a chance of 0.2 a hit: some hits, not every one.
+                    Assert.InRange(buffs, 1, hits / 2);
+                });
             }
             finally
             {
-                System.Globalization.CultureInfo.CurrentCulture = culture;
                 BuffController.OnBuffAdded -= added;
             }
         }

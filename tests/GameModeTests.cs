@@ -235,9 +235,7 @@ namespace Tests
         public void AWeeklySurvivalEventsSecondWaveComesInACommaDecimalLocale()
         {
             PlayEvent("week_survival");
-            var culture = System.Globalization.CultureInfo.CurrentCulture;
-            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("fr-FR");
-            try
+            InCommaDecimalLocale(() =>
             {
                 // The player lets the first soldier get away, smashes the next three (two taps each), and heals once with the hammer's skill.
                 var level = (SurvivalGameController)Level;
@@ -269,11 +267,7 @@ namespace Tests
                 // The second wave (soldiers and sheep, weights written with a dot) comes ten seconds after the first.
                 Assert.True(seen.Max() - seen.Min() >= 10f - 0.1f);
                 EndsWith(false, 10);
-            }
-            finally
-            {
-                System.Globalization.CultureInfo.CurrentCulture = culture;
-            }
+            });
         }
 
         [Fact]

@@ -178,6 +178,21 @@ namespace Tests
             Settle();
         }
 
+        /// <summary>Runs part of a test on a phone whose locale writes decimals with a comma (French), then back.</summary>
+        protected static void InCommaDecimalLocale(Action run)
+        {
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("fr-FR");
+            try
+            {
+                run();
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+            }
+        }
+
         /// <summary>
         /// A player who has been through the tutorials: a new player starts, the game records the first,
         /// the map's and the parts tutorials as done in the player's data, and the game starts again, opening the map.

@@ -247,17 +247,11 @@ namespace Tests
         [Fact]
         public void ALevelsEnemyWeightsReadTheSameInACommaDecimalLocale()
         {
-            var culture = System.Globalization.CultureInfo.CurrentCulture;
-            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("fr-FR");
-            try
+            InCommaDecimalLocale(() =>
             {
                 PlayALevelAsReturningPlayer(1, LevelDifficulty.NONE, GameMode.CLASSIC);
                 Assert.NotNull(Standing(EnemyType.BAD));
-            }
-            finally
-            {
-                System.Globalization.CultureInfo.CurrentCulture = culture;
-            }
+            });
         }
 
         [Fact]
