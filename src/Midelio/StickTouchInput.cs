@@ -1,5 +1,5 @@
 /*
- * Touch event payload for a stick move; it copies only Key from t and adds the stick direction.
+ * Touch event payload for a stick move; it copies only Key from the touch and adds the stick direction.
  */
 using UnityEngine;
 
@@ -9,10 +9,10 @@ namespace Midelio
     {
         public Vector3 Direction;
 
-        public StickTouchInput(TouchInput t, Vector3 dir)
+        public StickTouchInput(TouchInput touch, Vector3 direction)
         {
-            this.Key = t.Key;
-            this.Direction = dir;
+            this.Key = touch.Key;
+            this.Direction = direction;
 
         }
     }

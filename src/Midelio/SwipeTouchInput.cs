@@ -1,6 +1,6 @@
 /*
- * Touch event payload for a swipe; it takes Key from t, the position from p and the swipe delta,
- * then logs the position.
+ * Touch event payload for a swipe; it takes Key from the touch, the position given and the swipe
+ * delta, then logs the position.
  */
 using UnityEngine;
 
@@ -11,12 +11,12 @@ namespace Midelio
 
         public Vector2 SwipeDelta;
 
-        public SwipeTouchInput(TouchInput t,Vector2 swipeDelta, Vector2 p)
+        public SwipeTouchInput(TouchInput touch,Vector2 swipeDelta, Vector2 position)
         {
             this.SwipeDelta = swipeDelta;
 
-            this.Key = t.Key;
-            this.Position = p;
+            this.Key = touch.Key;
+            this.Position = position;
             Debug.Log(Position);
         }
     }
