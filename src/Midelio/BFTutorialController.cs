@@ -63,12 +63,12 @@ namespace Midelio
 				completedStageNumber = Steps.Length;
 			}
 
-			var gc = Singleton<MidelioTutorial>.Instance;
+			var tutorialManager = Singleton<MidelioTutorial>.Instance;
 			var progress = new BFTutorialProgress {
 				TutorialID = TutorialID,
 				CurrentStage = completedStageNumber
 			};
-			gc.SaveTutorialProgress(progress);
+			tutorialManager.SaveTutorialProgress(progress);
 		}
 
 		[ContextMenu("Skip Tutorial")]

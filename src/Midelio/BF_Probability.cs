@@ -80,10 +80,10 @@ namespace Midelio
         public float Weight;
         public string ObjectName;
 
-        public ProbabilityObject(string goName, float w)
+        public ProbabilityObject(string goName, float weight)
         {
             this.ObjectName = goName;
-            this.Weight = w;
+            this.Weight = weight;
         }
     }
 }

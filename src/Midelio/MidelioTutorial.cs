@@ -220,14 +220,14 @@ namespace Midelio
 			SaveTutorialProgress();	
 		}
 
-		public void SaveTutorialProgress(BFTutorialProgress s)
+		public void SaveTutorialProgress(BFTutorialProgress progress)
 		{
 			bool found = false;
 			for(int i = 0; i < TutorialProgress.Count; i ++)
 			{
-				if(TutorialProgress[i].TutorialID == s.TutorialID)
+				if(TutorialProgress[i].TutorialID == progress.TutorialID)
 				{
-					TutorialProgress[i].CurrentStage = s.CurrentStage;
+					TutorialProgress[i].CurrentStage = progress.CurrentStage;
 					found = true;
 					break;
 				}
@@ -235,7 +235,7 @@ namespace Midelio
 
 			if(found == false)
 			{
-				TutorialProgress.Add(s);
+				TutorialProgress.Add(progress);
 			}
 
 			SaveTutorialProgress();

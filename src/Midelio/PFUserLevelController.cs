@@ -60,10 +60,10 @@ namespace Midelio
 
             if (_dependeciesLoaded == PlayfabDepencies)
             {
-                string s = PFGameData.GetFromTitleData("level_tiers");
-                CrashlyticsLogger.Log($"loading user level data: {s}");
+                string levelTiersJson = PFGameData.GetFromTitleData("level_tiers");
+                CrashlyticsLogger.Log($"loading user level data: {levelTiersJson}");
 
-                LevelTiers = JsonUtility.FromJson<LevelsData>(s);
+                LevelTiers = JsonUtility.FromJson<LevelsData>(levelTiersJson);
 
                 var playerData = PFPlayerData.GetFromPlayerData<Dictionary<string, string>>("counters");
 
