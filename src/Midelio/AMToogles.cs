@@ -15,7 +15,7 @@ namespace Midelio {
 
 		void Awake() {
 			// Set in Awake so the key is ready before Start's first ValueChanged.
-			PreferenceKey = IXTERELPreferences.PREF_MUSIC_ON.ToString();
+			PreferenceKey = IXTERELPreferences.PREF_MUSIC_ON;
 		}
 
 
@@ -34,7 +34,7 @@ namespace Midelio {
 	[ExecuteInEditMode()]
 	public class AMToogleSound : ToogleEffect {
 		void Awake() {
-			PreferenceKey = IXTERELPreferences.PREF_SOUND_ON.ToString();
+			PreferenceKey = IXTERELPreferences.PREF_SOUND_ON;
 		}
 
 		void Start ()
