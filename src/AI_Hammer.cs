@@ -36,14 +36,14 @@ public class AI_Hammer : Hammer
         ConfigHammerSkeleton();
     }
 
-    private Hammer_Instance GetAIHammer(BaseLevelDTO _dto)
+    private Hammer_Instance GetAIHammer(BaseLevelDTO dto)
     {
-        AIData p = JsonUtility.FromJson<AIData>(_dto.ExtraData);
+        AIData aiData = JsonUtility.FromJson<AIData>(dto.ExtraData);
         Hammer_Instance hamm = new Hammer_Instance();
-        hamm.ItemId = p.HammerId;
-        hamm.EarnedStars = p.EarnedStars;
-        hamm.Level = p.Level;
-        hamm.Awaken = p.Awaken;
+        hamm.ItemId = aiData.HammerId;
+        hamm.EarnedStars = aiData.EarnedStars;
+        hamm.Level = aiData.Level;
+        hamm.Awaken = aiData.Awaken;
 
         return hamm;
     }

@@ -22,11 +22,11 @@ public class Daily_Controller : MonoBehaviour
 
     private void FetchEventInformation()
     {
-        DailyMissions test = new DailyMissions();
+        DailyMissions missions = new DailyMissions();
 
-        test.Missions = SPlayfab.GetDailyMissions();
+        missions.Missions = SPlayfab.GetDailyMissions();
 
-        StartCoroutine(EventInformationResult(JsonUtility.ToJson(test)));
+        StartCoroutine(EventInformationResult(JsonUtility.ToJson(missions)));
     }
 
     private IEnumerator EventInformationResult(string eventResultJson)

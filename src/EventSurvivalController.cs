@@ -24,11 +24,11 @@ public class EventSurvivalController : SurvivalGameController
             {
                 string[] split = baseDTO.Enemies[i].Split(':');
 
-                var type = Singleton<EnemyController>.Instance.GetEnemyConfig(split[0]);
+                var config = Singleton<EnemyController>.Instance.GetEnemyConfig(split[0]);
 
-                string bundle = type.AssetBundle;
+                string bundle = config.AssetBundle;
 
-                MidelioPrefab prefab = new MidelioPrefab { BundleName = bundle, PrefabName = type.Name };
+                MidelioPrefab prefab = new MidelioPrefab { BundleName = bundle, PrefabName = config.Name };
 
                 prefabs.Add(prefab);
             }

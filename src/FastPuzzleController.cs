@@ -128,22 +128,22 @@ public class FastPuzzleController : SurvivalGameController
     {
         for (int j = 0; j < amountToSpawn; j++)
         {
-            Midelio.ProbabilityObject name = EnemyProbability.Choose();
+            Midelio.ProbabilityObject chosen = EnemyProbability.Choose();
 
-            Enum_Affinity affinity = GetAffinity(name.ObjectName);
+            Enum_Affinity affinity = GetAffinity(chosen.ObjectName);
             SpawnPosition spawnPosition = GetSpawnPosition(affinity); 
 
             if (spawnPosition != null)
             {
                 GameObject _newEnemy = null;
-                if (name != null)
+                if (chosen != null)
                 {
-                    _newEnemy = Pool.GetObjectForType(name.ObjectName, false);
+                    _newEnemy = Pool.GetObjectForType(chosen.ObjectName, false);
                 }
 
                 if (_newEnemy != null)
                 {
-                    if (name.ObjectName == "Link")
+                    if (chosen.ObjectName == "Link")
                     {
                         if (GetAvailablePositions().Count == 0 || _links == 1)
                         {
@@ -153,7 +153,7 @@ public class FastPuzzleController : SurvivalGameController
                         }
                     }
 
-                    if (name.ObjectName == "Link")
+                    if (chosen.ObjectName == "Link")
                     {
                         _links++;
                     }

@@ -126,19 +126,19 @@ public class Hammer_Damage : MonoBehaviour
 			_currentHammer.BaseHammer.Affinity, 
 			en.Config.Affinity, _currentHammer.Damage);
 
-        bool isSheep = false;
+        bool wasHit = false;
 
         if (_currentHammer.CanIgnoreDefense)
         {
-			isSheep = en.TrueDamage(dmg, isPlayer);
+			wasHit = en.TrueDamage(dmg, isPlayer);
         }
         else
         {
-			isSheep = en.Smash(dmg, isPlayer);   
+			wasHit = en.Smash(dmg, isPlayer);   
         }
 
 
-        if (isSheep)
+        if (wasHit)
         {
             SendSkillTrigger(Enum_SkillTrigger.HAMMER_HIT);
             if (_currentHammer.CanFreeze)

@@ -195,7 +195,7 @@ public class InGameHelp : MonoBehaviour
         ShowUnknownHelp();
     }
 
-    private void EnemyKilled(Enemy e, bool p)
+    private void EnemyKilled(Enemy e, bool wasHitByPlayer)
     {
         if(e.Config.Type != EnemyType.GOOD && e.Config.PointsLostIfNotKilled > 0)
         {
@@ -213,7 +213,7 @@ public class InGameHelp : MonoBehaviour
         }
     }
 
-    private void SheepCaptured(Enemy e, bool p)
+    private void SheepCaptured(Enemy e, bool wasCapturedByPlayer)
     {
         UpdateKnownEnemies(e.Config.Name);
 

@@ -77,17 +77,17 @@ public class MyHammerSkills : MonoBehaviour
         }
     }
 
-    void SetupSkill(Image sprite, Skill_Model skill)
+    void SetupSkill(Image icon, Skill_Model skill)
     {
         Debug.Log(skill.ID);
 
-        sprite.sprite = SAssetBundles.LoadIcon("ui/skill_icons", "Skills Icons", skill.ID);
+        icon.sprite = SAssetBundles.LoadIcon("ui/skill_icons", "Skills Icons", skill.ID);
 
-        var go = sprite.gameObject;
+        var go = icon.gameObject;
 
         BoxCollider col = go.AddComponent<BoxCollider>();
         col.isTrigger = true;
-        col.size = new Vector3(sprite.preferredWidth, sprite.preferredHeight, 1);
+        col.size = new Vector3(icon.preferredWidth, icon.preferredHeight, 1);
 
         HelpTrigger trigger = go.AddComponent<HelpTrigger>();
         trigger.TitleKey = skill.ID.Substring(0, skill.ID.Length - 2) + "help_title";

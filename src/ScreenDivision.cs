@@ -66,12 +66,12 @@ public class DivideScreen : SpawnPositionController
                 float y = UnityEngine.Random.Range(d.RectBounds.yMin + offset, d.RectBounds.yMax - offset);
                 sp.transform.position = new Vector3(x, y, 0);
                 sp.GetComponent<SpawnPosition>().UpdateOrder();
-                SpawnPosition z = sp.GetComponent<SpawnPosition>();
-                z.Division = d;
+                SpawnPosition spawnPosition = sp.GetComponent<SpawnPosition>();
+                spawnPosition.Division = d;
 
-                z.AutoScale.ApplyScale();
+                spawnPosition.AutoScale.ApplyScale();
                 
-                return z;
+                return spawnPosition;
             }
             else
             {

@@ -6,13 +6,13 @@ public class SurvivalGameController : GameController
 {
     public float CurrentHealth;
     private float _totalHealth;
-	protected bool csd = false;
+	protected bool _isDead = false;
     public override void Awake()
     {
         base.Awake();
         _totalHealth = SPlayfab.GetPlayerHealth();
         CurrentHealth = _totalHealth;
-		csd = false;
+		_isDead = false;
     }
 
     public void ConfigSurvivalGameController(BaseLevelDTO baseDTO)
@@ -51,9 +51,9 @@ public class SurvivalGameController : GameController
     {
         CurrentHealth -= damage;
 		
-		if(CurrentHealth <= 0 && !csd)
+		if(CurrentHealth <= 0 && !_isDead)
 		{
-			csd = true;
+			_isDead = true;
 			EnemyEvents.DisableHammer();
 			Invoke("EndGame", 2);
 		}
