@@ -77,8 +77,7 @@ public class EnemyController : Midelio.Singleton<EnemyController> {
   }
 
   public EnemyConfig GetEnemyConfig(string enemyName) {
-    EnemyConfig conf = Config.Enemies.Where(en => en.Name == enemyName).FirstOrDefault();
-    return conf;
+    return Config.Enemies.Where(en => en.Name == enemyName).FirstOrDefault();
   }
 
   public EnemyConfig[] GetEnemiesConfig(string[] enemyNames) {

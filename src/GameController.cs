@@ -344,7 +344,7 @@ public class GameController : Singleton<GameController> {
 		else
 		{
 			GameEvents.EndGame(false);
-			xpToRecieve = (int)(xpToRecieve / 4);
+			xpToRecieve = xpToRecieve / 4;
 		}
 		//Store the items the player earned playing. These items will be 
 		//sent to the PlayFab server

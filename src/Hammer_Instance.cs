@@ -11,7 +11,7 @@ public class Hammer_Instance
     public string InstanceId;
     public string ItemId;
 
-    public float LevelPercentage { get { return (float)this.Xp / (float)SPlayfab.GetTotalXpForHammerLevel(Stars, Level); } }
+    public float LevelPercentage { get { return (float)this.Xp / SPlayfab.GetTotalXpForHammerLevel(Stars, Level); } }
 
     public bool IsMaxLevel { get { if ((Stars == 1 && Level == 10) || (Stars == 2 && Level == 15) || (Stars == 3 && Level == 20) || (Stars == 4 && Level == 25) || (Stars == 5 && Level == 30) || (Stars == 6 && Level == 35)) { return true; } ; return false; } }
 

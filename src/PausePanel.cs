@@ -41,9 +41,7 @@ public class PausePanel : MonoBehaviour
     public void GoToMain()
     {
         GameEvents.GameEndedFromPause();
-        string clickSound = ClickSound;
-
-        MasterAudio.PlaySound(clickSound);
+        MasterAudio.PlaySound(ClickSound);
         Singleton<GameController>.Instance.SetLevelPlayed(false);
         Time.timeScale = 1;
 
