@@ -83,9 +83,7 @@ public class CShop : Singleton<CShop>
 
     public CatalogItem GetIAPCatalogItem(string id)
     {
-        var shopItem = _shopItems.Where(x => x.ItemId == id).FirstOrDefault();
-
-        return shopItem;
+        return _shopItems.Where(x => x.ItemId == id).FirstOrDefault();
     }
 
     public void ValidateGooglePlayPurchase(SA.CrossPlatform.InApp.UM_iTransaction transaction, SA.CrossPlatform.InApp.UM_iProduct product)

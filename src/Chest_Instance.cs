@@ -27,7 +27,7 @@ public class Chest_Instance
                 CatalogItem item = PFGameData.GetItemFromCatalog("Chests", ItemId);
                 _baseChest = JsonUtility.FromJson<Chest_Model>(item.CustomData);
             }
-            return (Chest_Model)_baseChest;
+            return _baseChest;
         }
     }
 
