@@ -129,9 +129,9 @@ public class ChestSlotUI : MonoBehaviour
 
 	private int GetNumbersFromString(string s)
     {
-        string num = System.Text.RegularExpressions.Regex.Match(s, @"\d+").Value;
+        string digits = System.Text.RegularExpressions.Regex.Match(s, @"\d+").Value;
         int number = -1;
-        int.TryParse(num, out number);
+        int.TryParse(digits, out number);
         return number;
     }
 
