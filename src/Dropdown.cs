@@ -98,7 +98,7 @@ public class Dropdown : MonoBehaviour
         panel.sizeDelta = new Vector2(panel.sizeDelta.x, Mathf.Min(MaxHeight, itemHeight * Data.Count));
     }
 
-    public virtual void Add(string key, string o)
+    public virtual void Add(string key, string value)
     {
         if (Data == null)
         {
@@ -106,7 +106,7 @@ public class Dropdown : MonoBehaviour
         }
 
         // Dictionary.Add throws on a duplicate key.
-        Data.Add(key, o);
+        Data.Add(key, value);
     }
 
     public virtual string GetValue(string key)

@@ -232,9 +232,9 @@ public class TutorialCircleController : MonoBehaviour, ICanvasRaycastFilter
 		float screenPosYReal = sp.y/ Screen.height * _size.y;
 		float screenPosY = screenPosYReal;
 
-		Vector2 furstaScreenPos = WhiteCircle.rectTransform.anchoredPosition;
+		Vector2 circlePos = WhiteCircle.rectTransform.anchoredPosition;
 
-		float dist = Vector2.Distance(new Vector2(screenPosX, screenPosY), furstaScreenPos);
+		float dist = Vector2.Distance(new Vector2(screenPosX, screenPosY), circlePos);
 		// Returns true outside the circle, so the dim layer takes the click there; with a width of
 		// 1080 and Radius 0.113, clicks within about 122 units of the centre pass through.
 		var ret = dist > (Radius * _size.x);
