@@ -226,19 +226,15 @@ public class TutorialCircleController : MonoBehaviour, ICanvasRaycastFilter
 
 	bool ICanvasRaycastFilter.IsRaycastLocationValid (Vector2 sp, Camera eventCamera)
 	{
-		float screenPosXReal = sp.x / Screen.width * _size.x;
-		float screenPosX = screenPosXReal;
+		float screenPosX = sp.x / Screen.width * _size.x;
 
-		float screenPosYReal = sp.y/ Screen.height * _size.y;
-		float screenPosY = screenPosYReal;
+		float screenPosY = sp.y/ Screen.height * _size.y;
 
 		Vector2 circlePos = WhiteCircle.rectTransform.anchoredPosition;
 
 		float dist = Vector2.Distance(new Vector2(screenPosX, screenPosY), circlePos);
 		// Returns true outside the circle, so the dim layer takes the click there; with a width of
 		// 1080 and Radius 0.113, clicks within about 122 units of the centre pass through.
-		var ret = dist > (Radius * _size.x);
-
-		return ret;
+		return dist > (Radius * _size.x);
 	}
 }
