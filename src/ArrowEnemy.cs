@@ -21,12 +21,12 @@ public class ArrowEnemy : Enemy
     {
         base.ConfigEnemy(parent);
         Killed = false;
-        var upOrLeft = UnityEngine.Random.Range(0, 2) == 0;
+        var upOrRight = UnityEngine.Random.Range(0, 2) == 0;
         direction = Vector3.zero;
         Vector3 correctionPos = new Vector3(transform.position.x / 40f, 0f, 0f);
         if (UnityEngine.Random.Range(0, 2) == 0)
         {
-            if (upOrLeft)
+            if (upOrRight)
             {
                 direction = Vector3.right;
                 Arrow.sprite = Directions[0];
@@ -39,7 +39,7 @@ public class ArrowEnemy : Enemy
         }
         else
         {
-            if (upOrLeft)
+            if (upOrRight)
             {
                 direction = Vector3.up - correctionPos;
                 Arrow.sprite = Directions[2];

@@ -180,18 +180,18 @@ public class Hexagon : MonoBehaviour
 
     public void GetAllSpritesExceptBases()
     {
-        SpriteRenderer[] GetAllSprites = GetComponentsInChildren<SpriteRenderer>();
-        List<SpriteRenderer> GetWithoutBases = new List<SpriteRenderer>();
+        SpriteRenderer[] allSprites = GetComponentsInChildren<SpriteRenderer>();
+        List<SpriteRenderer> withoutBases = new List<SpriteRenderer>();
 
-        for (int i = 0; i < GetAllSprites.Length; i++)
+        for (int i = 0; i < allSprites.Length; i++)
         {
-            if (GetAllSprites[i].sortingLayerID != SortingLayer.NameToID("bases"))
+            if (allSprites[i].sortingLayerID != SortingLayer.NameToID("bases"))
             {
-                GetWithoutBases.Add(GetAllSprites[i]);
+                withoutBases.Add(allSprites[i]);
             }
         }
 
-        Sprites = GetWithoutBases.ToArray();
+        Sprites = withoutBases.ToArray();
     }
 
     public void SetOverlayStatus(OverlayValues type, bool withAnim = false, float animTime = 0f)

@@ -12,9 +12,9 @@ public class LinkCollider : MonoBehaviour
     private void Awake()
     {
         Dictionary<string, object> dictionary = JsonWrapper.DeserializeObject<Dictionary<string, object>>(PFGameData.GetFromTitleData("link_size"));
-        float returnValue = float.Parse(dictionary["size"].ToString());
-        Col.radius = returnValue;
-        Sphere.localScale = Vector3.one * returnValue * 2;
+        float size = float.Parse(dictionary["size"].ToString());
+        Col.radius = size;
+        Sphere.localScale = Vector3.one * size * 2;
         Sphere.gameObject.SetActive(bool.Parse(dictionary["enabled"].ToString()));
     }
 

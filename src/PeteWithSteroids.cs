@@ -91,9 +91,9 @@ public class PeteWithSteroids : Enemy
 
     public void ConfigPete(string data, BaseLevelDTO baseLevelDTO)
     {
-        var Krabs = JsonUtility.FromJson<PeteStages>(data);
+        var peteStages = JsonUtility.FromJson<PeteStages>(data);
 
-        Stages = Krabs.Stages;
+        Stages = peteStages.Stages;
         _baseLevelDTO = baseLevelDTO;
     }
 
@@ -327,17 +327,17 @@ public class PeteWithSteroids : Enemy
             if (_punchSide == PunchSide.LEFT)
             {
                 ScreenShake.ShakeScreen(new Shake(0.3f, 0.3f));
-                TrackEntry a = _anim.state.SetAnimation(0, "Left Punch", false);
-                a.TrackEnd = float.PositiveInfinity;
-                a.TimeScale = 2;
+                TrackEntry punch = _anim.state.SetAnimation(0, "Left Punch", false);
+                punch.TrackEnd = float.PositiveInfinity;
+                punch.TimeScale = 2;
                 _anim.state.AddAnimation(0, "Idle", true, 0);
             }
             else if (_punchSide == PunchSide.RIGHT)
             {
                 ScreenShake.ShakeScreen(new Shake(0.3f, 0.3f));
-                TrackEntry a = _anim.state.SetAnimation(0, "Right Punch", false);
-                a.TrackEnd = float.PositiveInfinity;
-                a.TimeScale = 2;
+                TrackEntry punch = _anim.state.SetAnimation(0, "Right Punch", false);
+                punch.TrackEnd = float.PositiveInfinity;
+                punch.TimeScale = 2;
                 _anim.state.AddAnimation(0, "Idle", true, 0);
             }
             ShowCrack();

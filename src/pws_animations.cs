@@ -34,8 +34,8 @@ public class pws_animations : MonoBehaviour
 
         if (Input.GetKeyDown(KeyCode.Alpha4))  
         {
-            var k = _anim.state.SetAnimation(0, "Defeated", false);
-            k.TrackEnd = float.PositiveInfinity;
+            var defeatedTrack = _anim.state.SetAnimation(0, "Defeated", false);
+            defeatedTrack.TrackEnd = float.PositiveInfinity;
             var track = _anim.state.AddAnimation(0, "Hit",false, 0.667f);
             track.TrackEnd = float.PositiveInfinity;
         }
