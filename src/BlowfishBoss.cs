@@ -265,10 +265,7 @@ public class BlowfishBoss : Enemy
 
     private Vector3 GetEndPoint(float angle)
     {
-		Vector3 endPoint = Vector3.zero;
-		endPoint = Vector3.zero + Quaternion.Euler(0, 0, angle) * new Vector3(1000f, 0f, 0f);
-
-		return endPoint;
+		return Vector3.zero + Quaternion.Euler(0, 0, angle) * new Vector3(1000f, 0f, 0f);
     }
 
 	private bool IsIntersecting(Vector2 l1a, Vector2 l1b, Vector2 l2a, Vector2 l2b)
@@ -328,24 +325,24 @@ public class BlowfishBoss : Enemy
 		float d = Vector3.Distance(_cD, _cA);
 
 		float length = a + b + c + d;
-		float step = length / (float)sheepsAmount;
+		float step = length / sheepsAmount;
 		float pointOnRectangle = step * ((float)sheepIndex + 1);
 		pointOnRectangle = pointOnRectangle > length ? length : pointOnRectangle;
 		pointOnRectangle = pointOnRectangle < 0 ? 0 : pointOnRectangle;
 
 		if (pointOnRectangle <= a)
 		{
-			float percentDes = ((float)a - pointOnRectangle) / a;
+			float percentDes = (a - pointOnRectangle) / a;
 			pos =  Vector3.Lerp(_cA, _cB, percentDes);
 		}
 		else if (pointOnRectangle <= a + b)
 		{
-			float percentDes = ((float)a + b - pointOnRectangle) / (a + b);
+			float percentDes = (a + b - pointOnRectangle) / (a + b);
 			pos = Vector3.Lerp(_cB, _cC, percentDes);
 		}
 		else if (pointOnRectangle <= a + b + c)
 		{
-			float percentDes = ((float)a + b + c - pointOnRectangle) / (a + b + c);
+			float percentDes = (a + b + c - pointOnRectangle) / (a + b + c);
 			pos = Vector3.Lerp(_cC, _cD, percentDes);
 		}
 		else

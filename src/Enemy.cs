@@ -412,8 +412,7 @@ public class Enemy : MonoBehaviour {
 
   public bool HasAnimation(string animName) {
     Spine.SkeletonData data = _anim.SkeletonDataAsset.GetSkeletonData(false);
-    var hasAnim = (data.FindAnimation(animName) != null);
-    return hasAnim;
+    return data.FindAnimation(animName) != null;
   }
 
   virtual protected IEnumerator KillEnemyAfterDieAnimation() {

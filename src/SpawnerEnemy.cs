@@ -72,8 +72,8 @@ public class SpawnerEnemy : Enemy
         int posX = i % 2;
         int posY = i / 2;
 
-        float randomX = (float)(UnityEngine.Random.Range(-4, 4) / 10f) + posX * 2f - 1;
-        float randomY = (float)(UnityEngine.Random.Range(-4, 2) / 10f) + posY * 2f - 5;
+        float randomX = (UnityEngine.Random.Range(-4, 4) / 10f) + posX * 2f - 1;
+        float randomY = (UnityEngine.Random.Range(-4, 2) / 10f) + posY * 2f - 5;
 
         child.transform.localPosition = new Vector3(randomX, randomY, 0);
         cEnemy.Config.DamageMultiplier = Config.DamageMultiplier;

@@ -119,7 +119,7 @@ public class SwimmingEnemy : SpawnerEnemy
         _swimmingTarget = GetNextTarget();
         SetSwimmingAnim();
         Vector3 direction = (_swimmingTarget - transform.position).normalized;
-        var st = (float)UnityEngine.Random.Range(_phase.MiST * 100, _phase.MaST * 100) / 100;
+        var st = UnityEngine.Random.Range(_phase.MiST * 100, _phase.MaST * 100) / 100;
         float swimmingTime = 0;
         while (_currentHealth > 0 && swimmingTime < st)
         {
@@ -186,7 +186,7 @@ public class SwimmingEnemy : SpawnerEnemy
         _hitCollider.enabled = false;
         _anim.gameObject.SetActive(false);
         GameEvents.TookDamage(Config.CurrentDamage);
-        float ht = (float)UnityEngine.Random.Range(_phase.MiHT * 100, _phase.MaHT * 100) / 100;
+        float ht = UnityEngine.Random.Range(_phase.MiHT * 100, _phase.MaHT * 100) / 100;
         yield return new WaitForSeconds(ht - animTime);
     }
 
