@@ -463,7 +463,7 @@ public class CAnalytics : MonoBehaviour {
 
     void BoughtIAP_IOS(CatalogItem item, ValidateIOSReceiptRequest request) 
     {
-        GameAnalytics.NewBusinessEvent(request.CurrencyCode, (int)request.PurchasePrice, item.ItemClass, item.ItemId, "shop");
+        GameAnalytics.NewBusinessEvent(request.CurrencyCode, request.PurchasePrice, item.ItemClass, item.ItemId, "shop");
     }
 
     void BoughtIAP(string id, MRewardResult reward, string itemClass)

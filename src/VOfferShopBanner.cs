@@ -41,7 +41,7 @@ public class VOfferShopBanner : VOffer {
         Price.text = string.Format("$ {0}", (_offer.Cost.RM / 100f).ToString());
 
         FeatureImage.sprite = COfferManager.GetShopBannerImageForOffer(_offer.Id);
-        ((Image)FeatureImage).SetNativeSize();
+        FeatureImage.SetNativeSize();
     }
 
     void SetupSpecificUI() {

@@ -14,10 +14,10 @@ public static class WWHelpers
             return keyValue + amount.ToString();
         }
         else if (amount >= 1000 && amount < 1000000) {
-            return keyValue + (float)(amount / 1000f) + "k";
+            return keyValue + amount / 1000f + "k";
         }
         else {
-            return keyValue + (float)(amount / 1000000f) + "m";
+            return keyValue + amount / 1000000f + "m";
         }
     }
 }
