@@ -88,8 +88,7 @@ public static class COfferManager {
       _offerImages[imageKey] = SAssetBundles.LoadFromAssetBundle<Sprite>(string.Format("offer/{0}", key), "badge", ".png");
     }
 
-    Sprite image = _offerImages[imageKey];
-    return image;
+    return _offerImages[imageKey];
   }
 
   public static Sprite GetShopBannerImageForOffer(string offerId) {
@@ -99,8 +98,7 @@ public static class COfferManager {
       _offerImages[imageKey] = SAssetBundles.LoadFromAssetBundle<Sprite>(string.Format("offer/{0}", key), "shop_banner", ".png");
     }
 
-    Sprite image = _offerImages[imageKey];
-    return image;
+    return _offerImages[imageKey];
   }
 
   public static Sprite GetPopupImageForOffer(string offerId) {
@@ -110,7 +108,6 @@ public static class COfferManager {
       _offerImages[imageKey] = SAssetBundles.LoadFromAssetBundle<Sprite>(string.Format("offer/{0}", key), "popup", ".png");
     }
 
-    Sprite image = _offerImages[imageKey];
-    return image;
+    return _offerImages[imageKey];
   }
 }

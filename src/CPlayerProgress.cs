@@ -181,14 +181,12 @@ public class CPlayerProgress : Singleton<CPlayerProgress>
 
 	public MWorldProgress GetWorldProgress(int worldId)
 	{
-		var worldProgress = Progress.WorldProgresses.Where(x => x.WorldId == worldId).FirstOrDefault();
-		return worldProgress;
+		return Progress.WorldProgresses.Where(x => x.WorldId == worldId).FirstOrDefault();
 	}
 
 	public MWorldProgress GetWorldProgress(string part)
 	{
-		var worldProgress = Progress.WorldProgresses.Where(x => x.PartName == part).FirstOrDefault();
-		return worldProgress;
+		return Progress.WorldProgresses.Where(x => x.PartName == part).FirstOrDefault();
 	}
 
 	public void UpdateCurrentParts(int worldId)
@@ -240,7 +238,7 @@ public class CPlayerProgress : Singleton<CPlayerProgress>
 	{
 		var world = CWorlds.Instance.GetWorld(worldId);
 		int levelNumber = world.NBLevels;
-		SPlayfab.UnlockLevel(worldId, levelIndex, levelNumber, bossProb, cost, chest, new System.Action<PFBaseResponse>(delegate (PFBaseResponse result)
+		SPlayfab.UnlockLevel(worldId, levelIndex, levelNumber, bossProb, cost, chest, delegate (PFBaseResponse result)
 		{
 			SPlayfab.SubstractCostLocal(cost);
 			// Deserializar recompensa (result.data);
@@ -280,14 +278,14 @@ public class CPlayerProgress : Singleton<CPlayerProgress>
 			}
 
 			callback(unlockedLevel, reward);
-		}), delegate (string error)
+		}, delegate (string error)
 		{
 		});
 	}
 
 	public void UnlockWorld(int worldId, MCost cost, Action callback)
 	{
-		SPlayfab.UnlockWorld(worldId, cost, new System.Action<PFBaseResponse>(delegate (PFBaseResponse result)
+		SPlayfab.UnlockWorld(worldId, cost, delegate (PFBaseResponse result)
 		{
 			SPlayfab.SubstractCostLocal(cost);
 			var worldProgress = Progress.WorldProgresses.Where(x => x.WorldId == worldId).FirstOrDefault();
@@ -295,7 +293,7 @@ public class CPlayerProgress : Singleton<CPlayerProgress>
 			if (OnWorldUnlocked != null)
 				OnWorldUnlocked(worldId);
 			callback();
-		}), delegate (string error)
+		}, delegate (string error)
 		{
 		});
 	}
@@ -309,7 +307,7 @@ public class CPlayerProgress : Singleton<CPlayerProgress>
 	public void LevelStarted(BaseLevelDTO dto)
 	{
 		if (Singleton<MidelioTutorial>.Instance.IsCompleted("FTUE"))
-		SPlayfab.LevelStarted(dto, new System.Action<PFBaseResponse>(delegate (PFBaseResponse result)
+		SPlayfab.LevelStarted(dto, delegate (PFBaseResponse result)
 		{
 			PFPlayerData.AddLocalCurrency("EN", dto.EnergyCost * -1);
 			if (dto is EventDTO) return;
@@ -352,7 +350,7 @@ public class CPlayerProgress : Singleton<CPlayerProgress>
 				worldProgress.PlayedLevels++;	
 			}
 			
-		}));
+		});
 	}
 	#endregion
 

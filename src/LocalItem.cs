@@ -59,7 +59,7 @@ public class LocalItem : MidelioSerializableObject
     public ItemInstance GetItemInstance()
     {
         // The JSON shapes here must match what the constructor wrote.
-        var item = new ItemInstance
+        return new ItemInstance
         {
             ItemId = ItemId,
             ItemInstanceId = ItemInstanceId,
@@ -77,6 +77,5 @@ public class LocalItem : MidelioSerializableObject
             BundleContents = JsonWrapper.DeserializeObject<List<string>>(BundleContents),
             CustomData = JsonWrapper.DeserializeObject<Dictionary<string, string>>(CustomData),
         };
-        return item;
     }
 }

@@ -51,8 +51,7 @@ public class MPrereq
 
     private bool CheckEnabled()
     {
-        bool comp = true;
-        return Bool == comp;
+        return Bool;
     }
     
     public bool IsEqual(MPrereq other)

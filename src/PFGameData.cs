@@ -121,8 +121,7 @@ public class PFGameData : Loggable
     public static CatalogItem GetItemFromCatalog(string catalogName, string itemId)
     {
         var items = GetCatalog(catalogName).CatalogItems.Where(i => i.ItemId == itemId);
-        var item = items.FirstOrDefault();
-        return item;
+        return items.FirstOrDefault();
     }
 
     private static void SaveOfflineTitleData()

@@ -18,8 +18,7 @@ public class PFHelpers : MonoBehaviour
         path = GetPath("/" + pathName);
         if (File.Exists(path))
         {
-            var fromJson = Serializer.LoadSerializableObjectFromFile<T>(path);
-            return fromJson;
+            return Serializer.LoadSerializableObjectFromFile<T>(path);
         }
 
         return null;

@@ -205,9 +205,7 @@ public class SAssetBundles : ILoadable
         // Loads every sprite in the bundle, then picks the first whose name equals iconName. The
         // result is null when there is no match or the bundle is not loaded.
         var icons = LoadAllAssetFromBundle<Sprite>(assetBundle, fileName, ".png");
-        var sprite = icons.Where(e => e.name == iconName).FirstOrDefault();
-
-        return sprite;
+        return icons.Where(e => e.name == iconName).FirstOrDefault();
     }
 
     public static IEnumerator LoadListOfBundles (List<string> bundles, string id, Action callback, bool isFromStreaming) {

@@ -392,8 +392,7 @@ public class SPlayfab : MonoBehaviour
             return null;
         }
 
-        var hammerInstance = Hammer_Instance.GetInstance(item);
-        return hammerInstance;
+        return Hammer_Instance.GetInstance(item);
     }
     #endregion
 
