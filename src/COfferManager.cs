@@ -65,8 +65,8 @@ public static class COfferManager {
       popupTime = DateTime.Parse(popupCounter);
     }
     var interval = (DateTime.UtcNow - popupTime).TotalSeconds;
-    bool comparison = interval >= offer.Interval;
-    if (comparison || !checkForTimer) {
+    bool intervalPassed = interval >= offer.Interval;
+    if (intervalPassed || !checkForTimer) {
       if (checkForTimer) {
         MCounter popupCounters = new MCounter {
           Type = string.Format("popup_{0}", offer.Id),

@@ -221,9 +221,9 @@ public class CPlayerProgress : Singleton<CPlayerProgress>
 			}
 			worldProgress.CurrentParts = 0;
 			
-			string texKey = string.Format("world_{0}_tier", worldProgress.WorldId);
+			string counterKey = string.Format("world_{0}_tier", worldProgress.WorldId);
 			MCounter counter = new MCounter{
-				Type = texKey,
+				Type = counterKey,
 				Amount = worldProgress.CurrentTier.ToString()
 			};
 			PFPlayerData.SetCounter(counter, true);

@@ -24,7 +24,7 @@ public class LocalNotificationsController : Singleton<LocalNotificationsControll
   
   private int _setting; // 0 - off, 1 - on
   private UM_iNotificationsClient _client;
-  private bool _abDownloaded;
+  private bool _localizationInited;
   private bool _progressLoaded;
   private int _indexLogin;
 
@@ -69,13 +69,13 @@ public class LocalNotificationsController : Singleton<LocalNotificationsControll
 
   private void TryLogin() {
     _indexLogin = 0;
-    _abDownloaded = true;
+    _localizationInited = true;
     if (_progressLoaded) Login();
   }
 
   private void PlayerProgressLoaded() {
     _progressLoaded = true; 
-    if (_abDownloaded) Login();
+    if (_localizationInited) Login();
   }
 
   private void Login() {
@@ -107,14 +107,14 @@ public class LocalNotificationsController : Singleton<LocalNotificationsControll
 
   public bool HasPendingNotification(string id) {
     var time = GetNotificationTime(id);
-    var hasNot = false;
+    var hasPending = false;
     if (!string.IsNullOrEmpty(time)) {
       DateTime dateTime = DateTime.Parse(time);
       if (dateTime > SPlayfab.GetServerUtcTime()) {
-        hasNot = true;
+        hasPending = true;
       }
     }
-    return hasNot;
+    return hasPending;
   }
 
   private string GetNotificationTime(string id) {

@@ -63,10 +63,10 @@ public class MPrereq
     
     private bool CheckTimer()
     {
-        int currentTime = Int;
+        int seconds = Int;
         string counterName = String;
         
-        TimeSpan timeToAdd = new TimeSpan(0, 0, currentTime);
+        TimeSpan timeToAdd = new TimeSpan(0, 0, seconds);
         string value = PFPlayerData.GetCounter(counterName);
         if (!string.IsNullOrEmpty(value))
         {

@@ -179,10 +179,10 @@ public class PFGameData : Loggable
             PlayFabClientAPI.GetCatalogItems(request,
                 result =>
                 {
-                    var catalogResult = (GetCatalogItemsRequest)result.Request;
+                    var catalogRequest = (GetCatalogItemsRequest)result.Request;
                     var catalog = new Catalog
                     {
-                        Name = catalogResult.CatalogVersion,
+                        Name = catalogRequest.CatalogVersion,
                         CatalogItems = result.Catalog
                     };
 

@@ -48,13 +48,13 @@ public class PFPlayerData : Loggable {
 
 	public static AwakenMaterials GetAwakenMaterials(Enum_Affinity affinity) {
 		AwakenMaterials materials   = new AwakenMaterials();
-		var             ItemInstanceWhere = _playerInventory.Where(item => item.ItemClass == "sheep");
+		var             sheepItems = _playerInventory.Where(item => item.ItemClass == "sheep");
 
-		var lowItem = ItemInstanceWhere.Where(x => x.ItemId == affinity + "_low").FirstOrDefault();
+		var lowItem = sheepItems.Where(x => x.ItemId == affinity + "_low").FirstOrDefault();
 		if (lowItem != null) materials.S_low   = lowItem.RemainingUses == null ? 0 : (int) lowItem.RemainingUses;
-		var midItem = ItemInstanceWhere.Where(x => x.ItemId == affinity + "_mid").FirstOrDefault();
+		var midItem = sheepItems.Where(x => x.ItemId == affinity + "_mid").FirstOrDefault();
 		if (midItem != null) materials.S_mid    = midItem.RemainingUses == null ? 0 : (int) midItem.RemainingUses;
-		var highItem = ItemInstanceWhere.Where(x => x.ItemId == affinity + "_high").FirstOrDefault();
+		var highItem = sheepItems.Where(x => x.ItemId == affinity + "_high").FirstOrDefault();
 		if (highItem != null) materials.S_high    = highItem.RemainingUses == null ? 0 : (int) highItem.RemainingUses;
 		return materials;
 	}
@@ -306,9 +306,9 @@ public class PFPlayerData : Loggable {
 	}
 		
 	public static void AddItemToPlayerInventory(string itemId, string itemInstanceId = "", string itemClass = "", int amount = 1, Dictionary<string,string> dict = null, bool forceAdd = false) {
-		var hasInInventory = _playerInventory.Where(it => it.ItemId == itemId && it.ItemClass == itemClass).FirstOrDefault();
-		if (hasInInventory != null && !forceAdd) {
-			hasInInventory.RemainingUses += amount;
+		var existingItem = _playerInventory.Where(it => it.ItemId == itemId && it.ItemClass == itemClass).FirstOrDefault();
+		if (existingItem != null && !forceAdd) {
+			existingItem.RemainingUses += amount;
 		}
 		else {
 			var newItem = new ItemInstance {ItemId = itemId, RemainingUses = amount, ItemClass = itemClass, ItemInstanceId = itemInstanceId};
@@ -320,9 +320,9 @@ public class PFPlayerData : Loggable {
 	}
 
 	public static void AddItemToPlayerInventory(ItemInstance instance, bool forceAdd = true) {
-		var hasInInventory = _playerInventory.Where(it => it.ItemId == instance.ItemId && it.ItemClass == instance.ItemClass).FirstOrDefault();
-		if ( hasInInventory != null && !forceAdd ) {
-			_playerInventory.Remove(hasInInventory);
+		var existingItem = _playerInventory.Where(it => it.ItemId == instance.ItemId && it.ItemClass == instance.ItemClass).FirstOrDefault();
+		if ( existingItem != null && !forceAdd ) {
+			_playerInventory.Remove(existingItem);
 		}
 		_playerInventory.Add(instance);
 	}
@@ -330,8 +330,8 @@ public class PFPlayerData : Loggable {
 	private static void PrintInventory() {
 		Debug.Log("Inventory");
 		for ( int i = 0; i < _playerInventory.Count; i++ ) {
-			var dict = JsonWrapper.SerializeObject(_playerInventory[i].CustomData);
-			Debug.Log(_playerInventory[i].ItemId + " " + _playerInventory[i].ItemInstanceId + " " + dict);
+			var customData = JsonWrapper.SerializeObject(_playerInventory[i].CustomData);
+			Debug.Log(_playerInventory[i].ItemId + " " + _playerInventory[i].ItemInstanceId + " " + customData);
 		}
 	}
 
@@ -339,8 +339,8 @@ public class PFPlayerData : Loggable {
 		_playerInventory.RemoveAll(x => x.ItemInstanceId == instanceId);
 	}
 
-	public static void DeleteItemFromPlayerInventory(string[] instanceId) {
-		_playerInventory.RemoveAll(x => instanceId.Contains(x.ItemInstanceId));
+	public static void DeleteItemFromPlayerInventory(string[] instanceIds) {
+		_playerInventory.RemoveAll(x => instanceIds.Contains(x.ItemInstanceId));
 	}
 
 	private static void GetOfflineInventory() {

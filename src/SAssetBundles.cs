@@ -54,8 +54,8 @@ public class SAssetBundles : ILoadable
 	IEnumerator LoadBundles (string contentUrl, string platformKey, string manifestFileName) {
 		// Get the Url and get the base url and get the params
 		string[] urlParams = contentUrl.Split('?');
-		string stringName = string.Format($"{platformKey}{manifestFileName}");
-		string baseUrl = urlParams[0].Replace(stringName, string.Empty);
+		string manifestPath = string.Format($"{platformKey}{manifestFileName}");
+		string baseUrl = urlParams[0].Replace(manifestPath, string.Empty);
 
 		AssetBundleManager.SetSourceAssetBundleURL(baseUrl);
 		var request = AssetBundleManager.Initialize(manifestFileName, "main_manifest", urlParams[1]);

@@ -54,12 +54,12 @@ public class SPlayfab : MonoBehaviour
                     BFHelpers.HideSpinner();
                 }
             },
-            result =>
+            playFabError =>
             {
                 Singleton<CNoConnection>.Instance.Show();
-                CrashlyticsLogger.Log("CloudScript: " + name + ". " + result.ErrorMessage);
-                Loggable.Log(ELogType.Error, name, result.ErrorMessage);
-                error?.Invoke(result.ErrorMessage);
+                CrashlyticsLogger.Log("CloudScript: " + name + ". " + playFabError.ErrorMessage);
+                Loggable.Log(ELogType.Error, name, playFabError.ErrorMessage);
+                error?.Invoke(playFabError.ErrorMessage);
                 
                 if (showSpinner)
                 {
@@ -719,9 +719,9 @@ public class SPlayfab : MonoBehaviour
             GameEvents.ChestFinishOpen(chest);
             GameEvents.ChestSpeededUp(chest.BaseChest, cost, origin, instant);
             GameEvents.ChestOpenReward(chest.BaseChest, reward, origin, instant);
-        }, onError =>
+        }, error =>
         {
-            onFail.Invoke(onError);
+            onFail.Invoke(error);
         });
     }
 

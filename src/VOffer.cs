@@ -58,8 +58,8 @@ public class VOffer : MonoBehaviour {
             if(prereqStart != null && prereqEnd != null) {
                 DateTime endTime = DateTime.ParseExact(prereqEnd.String, "MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture);
                 if(endTime > serverTime) {
-                    TimeSpan start = endTime - SPlayfab.GetServerUtcTime();
-                    StartTimer(start);
+                    TimeSpan remaining = endTime - SPlayfab.GetServerUtcTime();
+                    StartTimer(remaining);
                     return true;
                 }
             }
@@ -82,8 +82,8 @@ public class VOffer : MonoBehaviour {
             if(!String.IsNullOrEmpty(storedCounter)) {
                 DateTime storedTime = DateTime.Parse(storedCounter);
                 DateTime endTime = storedTime.Add(time);
-                TimeSpan start = endTime - SPlayfab.GetServerUtcTime();
-                StartTimer(start);
+                TimeSpan remaining = endTime - SPlayfab.GetServerUtcTime();
+                StartTimer(remaining);
             }
             else {
                 MCounter c = new MCounter {
