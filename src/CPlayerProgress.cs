@@ -54,7 +54,7 @@ public class CPlayerProgress : Singleton<CPlayerProgress>
 						AttackedLevels = null,
 						UnlockedLevels = null,
 						SetCompleted = false,
-						State = 0,
+						State = (int)WorldState.UNLOCKABLE,
 						PlayedLevels = 0
 					};
 				}
@@ -289,7 +289,7 @@ public class CPlayerProgress : Singleton<CPlayerProgress>
 		{
 			SPlayfab.SubstractCostLocal(cost);
 			var worldProgress = Progress.WorldProgresses.Where(x => x.WorldId == worldId).FirstOrDefault();
-			worldProgress.State = 1;
+			worldProgress.State = (int)WorldState.UNLOCKED;
 			if (OnWorldUnlocked != null)
 				OnWorldUnlocked(worldId);
 			callback();
