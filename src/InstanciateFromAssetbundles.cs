@@ -1,5 +1,5 @@
 /*
- * Loads a prefab from a named content pack through SAssetBundles.Load and places a copy under this
+ * Loads a prefab from a named asset bundle through SAssetBundles.Load and places a copy under this
  * object. It then applies the configured local scale, local position and mesh renderer sorting
  * order, and can start a Spine animation. Instantiation can run from Awake, from Start, or from an
  * outside call.

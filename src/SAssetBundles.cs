@@ -117,7 +117,7 @@ public class SAssetBundles : ILoadable
 
     public static Sprite LoadEnemyIcon(string enemyName)
     {
-        // Enemy icons come from the "bubble_atlas" sprite atlas rather than from a content pack.
+        // Enemy icons come from the "bubble_atlas" sprite atlas rather than from an asset bundle.
         var atlas = Midelio.Singleton<SpriteAtlasHelper>.Instance.GetSpriteAtlas("bubble_atlas");
         return atlas.GetSprite(enemyName);
     }
