@@ -121,8 +121,7 @@ public class PFGameData : Loggable
     public static CatalogItem GetItemFromCatalog(string catalogName, string itemId)
     {
         var items = GetCatalog(catalogName).CatalogItems.Where(i => i.ItemId == itemId);
-        var item = items.FirstOrDefault();
-        return item;
+        return items.FirstOrDefault();
     }
 
     private static void SaveOfflineTitleData()
@@ -180,10 +179,10 @@ public class PFGameData : Loggable
             PlayFabClientAPI.GetCatalogItems(request,
                 result =>
                 {
-                    var catalogResult = (GetCatalogItemsRequest)result.Request;
+                    var catalogRequest = (GetCatalogItemsRequest)result.Request;
                     var catalog = new Catalog
                     {
-                        Name = catalogResult.CatalogVersion,
+                        Name = catalogRequest.CatalogVersion,
                         CatalogItems = result.Catalog
                     };
 

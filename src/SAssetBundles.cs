@@ -54,8 +54,8 @@ public class SAssetBundles : ILoadable
 	IEnumerator LoadBundles (string contentUrl, string platformKey, string manifestFileName) {
 		// Get the Url and get the base url and get the params
 		string[] urlParams = contentUrl.Split('?');
-		string stringName = string.Format($"{platformKey}{manifestFileName}");
-		string baseUrl = urlParams[0].Replace(stringName, string.Empty);
+		string manifestPath = string.Format($"{platformKey}{manifestFileName}");
+		string baseUrl = urlParams[0].Replace(manifestPath, string.Empty);
 
 		AssetBundleManager.SetSourceAssetBundleURL(baseUrl);
 		var request = AssetBundleManager.Initialize(manifestFileName, "main_manifest", urlParams[1]);
@@ -117,7 +117,7 @@ public class SAssetBundles : ILoadable
 
     public static Sprite LoadEnemyIcon(string enemyName)
     {
-        // Enemy icons come from the "bubble_atlas" sprite atlas rather than from a content pack.
+        // Enemy icons come from the "bubble_atlas" sprite atlas rather than from an asset bundle.
         var atlas = Midelio.Singleton<SpriteAtlasHelper>.Instance.GetSpriteAtlas("bubble_atlas");
         return atlas.GetSprite(enemyName);
     }
@@ -205,9 +205,7 @@ public class SAssetBundles : ILoadable
         // Loads every sprite in the bundle, then picks the first whose name equals iconName. The
         // result is null when there is no match or the bundle is not loaded.
         var icons = LoadAllAssetFromBundle<Sprite>(assetBundle, fileName, ".png");
-        var sprite = icons.Where(e => e.name == iconName).FirstOrDefault();
-
-        return sprite;
+        return icons.Where(e => e.name == iconName).FirstOrDefault();
     }
 
     public static IEnumerator LoadListOfBundles (List<string> bundles, string id, Action callback, bool isFromStreaming) {
